@@ -1,0 +1,13 @@
+using FenvaLin.Common;
+
+namespace FenvaLin.Player.Localization
+{
+    /// <summary>
+    /// Only the Player scope is overridden; everything else is inherited from Localization.
+    /// </summary>
+    public class ElLocalization : Localization
+    {
+        // Scopes
+        public override PlayerScope Player { get; } = new El_Player();
+    }
+}

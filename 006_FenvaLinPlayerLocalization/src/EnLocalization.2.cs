@@ -1,0 +1,7 @@
+namespace FenvaLin.Player.Localization
+{
+    public class EnLocalization : Localization
+    {
+        public override MobilePlayerScope MobilePlayer { get; } = new En_MobilePlayer();
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+
+namespace FenvaLin.Player.Localization;
+
+
+public abstract class Localization
+{
+    /// <summary>
+    /// Every concrete subclass must override this to supply its player scope.
+    /// </summary>
+    public abstract PlayerScope Player { get; }
+}
