@@ -1,6 +1,6 @@
 namespace FenvaLin.Player.Localization
 {
-    public class ElLocalization : Localization
+    public partial class ElLocalization : Localization
     {
         public override MobilePlayerScope MobilePlayer { get; } = new El_MobilePlayer();
     }

@@ -1,6 +1,6 @@
 namespace FenvaLin.Player.Localization
 {
-    public class EnLocalization : Localization
+    public partial class EnLocalization : Localization
     {
         public override MobilePlayerScope MobilePlayer { get; } = new En_MobilePlayer();
     }

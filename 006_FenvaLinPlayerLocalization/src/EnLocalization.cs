@@ -1,9 +1,6 @@
-using FenvaLin.Player.Localization.Core;
-using FenvaLin.Player.Localization.Base;
-
 namespace FenvaLin.Player.Localization;
 
-public class EnLocalization : Localization
+public partial class EnLocalization : Localization
 {
     /// <summary>
     /// Built once per instance, so every read returns the same object.

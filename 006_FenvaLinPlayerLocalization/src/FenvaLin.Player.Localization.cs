@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 namespace FenvaLin.Player.Localization;
 
 
-public abstract class Localization
+public abstract partial class Localization
 {
     /// <summary>
     /// Every concrete subclass must override this to supply its player scope.

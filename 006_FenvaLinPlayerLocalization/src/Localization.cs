@@ -1,6 +1,6 @@
 namespace FenvaLin.Player.Localization;
 
-public abstract class Localization
+public abstract partial class Localization
 {
     public abstract MobilePlayerScope MobilePlayer { get; }
 }

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 
 namespace FenvaLin.Player.Localization;
 
-internal static class LocalizationResources
+internal static partial class LocalizationResources
 {
-    internal static readonly HashSet<string> AvailableLanguages = new(["el", "en", "tr"]);
-
-    private static readonly Dictionary<string, Dictionary<string, string>> Resources = new()
+    private static readonly Dictionary<string, Dictionary<string, string>> MobileResources = new()
 {
     ["el"] = new Dictionary<string, string>()
     {
@@ -1293,15 +1291,4 @@ internal static class LocalizationResources
         ["MobilePlayer.WorkingHours.Today"] = "Bugün",
     },
 };
-
-    internal static string? GetValue(string key, string language)
-    {
-        if (Resources.TryGetValue(language, out var languageResources) &&
-            languageResources.TryGetValue(key, out var value))
-        {
-            return value;
-        }
-
-        return null;
-    }
 }

@@ -12,6 +12,11 @@ namespace FenvaLin.Player.Localization
             {
                 return value;
             }
+            if (MobileResources.TryGetValue(language, out var mobileResource)
+                && mobileResource.TryGetValue(key, out var mobileValue))
+            {
+                return mobileValue;
+            }
             // A miss at either level yields null rather than an exception.
             return null;
         }

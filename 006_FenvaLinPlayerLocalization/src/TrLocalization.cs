@@ -1,6 +1,6 @@
 namespace FenvaLin.Player.Localization;
 
-public class TrLocalization : Localization
+public partial class TrLocalization : Localization
 {
     /// <summary>
     /// Created once per TrLocalization instance, so every language switch builds fresh text.
