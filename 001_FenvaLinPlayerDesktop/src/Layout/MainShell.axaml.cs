@@ -28,7 +28,7 @@ public partial class MainShell : UserControl
 
     // The last density the fit settled on — kept from one measure pass to the next so the
     // fit has memory of where it was.
-    private NavDensity _navDensity = NavDensity.Normal;
+    private NavDensity _navDensity = NavDensity.Full;
     private readonly ILocalizationService _loc;
     private readonly ISyncService _sync;
     private readonly PlayerLifecycleService _player;
@@ -345,7 +345,7 @@ public partial class MainShell : UserControl
     private NavDensity ApplyDensity(NavDensity density)
     {
         // Tight padding applies to both Tight and Bare.
-        NavTabs.Classes.Set("tight", density != NavDensity.Normal);
+        NavTabs.Classes.Set("tight", density != NavDensity.Full);
         // Bare hides the tab icons on top of the tight padding.
         NavTabs.Classes.Set("bare", density == NavDensity.Bare);
         return density;

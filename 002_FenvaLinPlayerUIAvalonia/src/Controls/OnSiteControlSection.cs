@@ -22,6 +22,35 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
     /// </summary>
     public partial class OnSiteControlSection : global::Avalonia.Controls.UserControl
     {
+        public OnSiteControlSection()
+        {
+            InitializeComponent();
+        }
+
+        private ViewModels.OnSiteControlViewModel? Vm => DataContext as ViewModels.OnSiteControlViewModel;
+
+        private void OnToggleLock(object? sender, RoutedEventArgs e) => Vm?.ToggleLock();
+
+        private void OnRequestUnlock(object? sender, RoutedEventArgs e) => Vm?.RequestUnlock();
+
+        private void OnSetPin(object? sender, RoutedEventArgs e) => Vm?.BeginSetPin();
+
+        private void OnChangePin(object? sender, RoutedEventArgs e) => Vm?.BeginChangePin();
+
+        private void OnRemovePin(object? sender, RoutedEventArgs e) => Vm?.BeginRemovePin();
+
+        private void OnCancelPinForm(object? sender, RoutedEventArgs e) => Vm?.CancelPinForm();
+
+        private void OnSavePinForm(object? sender, RoutedEventArgs e) => Vm?.SavePinForm();
+
+        private void OnLowerMode(object? sender, RoutedEventArgs e) => Vm?.BeginLowerMode();
+
+        private void OnRefresh(object? sender, RoutedEventArgs e) => Vm?.BeginRefresh();
+
+        private void OnFullReset(object? sender, RoutedEventArgs e) => Vm?.BeginFullReset();
+
+        private void OnUnpair(object? sender, RoutedEventArgs e) => Vm?.BeginUnpair();
+
         /// <summary>
         /// Builds the tree in code. The whole card shows only while IsOnSite is true, and the
         /// shortcut grid only while CanShowShortcuts is true. All binding paths resolve against the
@@ -33,8 +62,8 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
 
             var card = new Border { Margin = new Thickness(0, 18, 0, 0) };
             card.Classes.Add("np-card");
-            card.Bind(IsVisibleProperty, new Binding("IsOnSite"));
-            card.Bind(AutomationProperties.NameProperty, new Binding("Strings.SectionBannerTitle"));
+            card.Bind(IsVisibleProperty, new Binding("IsAvailable"));
+            card.Bind(AutomationProperties.NameProperty, new Binding("L.OnSiteTitle"));
             Content = card;
 
             var body = new StackPanel { Spacing = 16 };
@@ -44,7 +73,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             body.Children.Add(BuildLockedCell());
 
             var shortcuts = new ZoneCardGrid { MinItemWidth = 280, MaxColumns = 2, Spacing = 18 };
-            shortcuts.Bind(IsVisibleProperty, new Binding("CanShowShortcuts"));
+            shortcuts.Bind(IsVisibleProperty, new Binding("CanControl"));
             shortcuts.Children.Add(BuildPinCard());
             shortcuts.Children.Add(BuildActionsCard());
             body.Children.Add(shortcuts);
@@ -103,11 +132,11 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             var titles = new StackPanel { Spacing = 2, VerticalAlignment = VerticalAlignment.Center };
             Grid.SetColumn(titles, 1);
             var title = new TextBlock { FontWeight = FontWeight.Bold, FontSize = 16 };
-            title.Bind(TextBlock.TextProperty, new Binding("Strings.SectionBannerTitle"));
+            title.Bind(TextBlock.TextProperty, new Binding("L.OnSiteTitle"));
             BindResource(title, TextBlock.FontFamilyProperty, "BizDisplayFont");
             BindResource(title, TextBlock.ForegroundProperty, "BizTextPrimary");
             titles.Children.Add(title);
-            titles.Children.Add(CreateText("Strings.SectionBannerSub", "np-note"));
+            titles.Children.Add(CreateText("L.OnSiteSub", "np-note"));
             grid.Children.Add(titles);
 
             var toggle = new Button { VerticalAlignment = VerticalAlignment.Top };
@@ -115,8 +144,8 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             toggle.Classes.Add("biz-ghost");
             toggle.Classes.Add("sm");
             toggle.Click += OnToggleLock;
-            toggle.Bind(ToolTip.TipProperty, new Binding("ToggleLockTooltip"));
-            toggle.Bind(AutomationProperties.NameProperty, new Binding("ToggleLockAutomationName"));
+            toggle.Bind(ToolTip.TipProperty, new Binding("LockButtonTip"));
+            toggle.Bind(AutomationProperties.NameProperty, new Binding("LockButtonName"));
             // The lock toggle shows only when HasPin and IsUnlocked are both true. Without a PIN
             // no lock is offered, and while locked the locked cell's unlock request takes its
             // place.
@@ -126,8 +155,8 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             toggle.Bind(IsVisibleProperty, toggleVisible);
 
             var toggleIcon = new BizIcon { Size = 15, VerticalAlignment = VerticalAlignment.Center };
-            toggleIcon.Bind(BizIcon.IconNameProperty, new Binding("ToggleLockIcon"));
-            var toggleText = CreateText("ToggleLockLabel");
+            toggleIcon.Bind(BizIcon.IconNameProperty, new Binding("LockButtonIcon"));
+            var toggleText = CreateText("LockButtonLabel");
             toggleText.VerticalAlignment = VerticalAlignment.Center;
             toggle.Content = new StackPanel
             {
@@ -154,16 +183,16 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
 
             var texts = new StackPanel { Spacing = 2, VerticalAlignment = VerticalAlignment.Center };
             Grid.SetColumn(texts, 1);
-            texts.Children.Add(CreateText("Strings.LockedTitle", "np-reason-title"));
-            texts.Children.Add(CreateText("Strings.LockedSub", "np-reason-sub"));
+            texts.Children.Add(CreateText("L.OnSiteLockedTitle", "np-reason-title"));
+            texts.Children.Add(CreateText("L.OnSiteLockedBody", "np-reason-sub"));
             grid.Children.Add(texts);
 
             var request = new Button { VerticalAlignment = VerticalAlignment.Center };
             Grid.SetColumn(request, 2);
             request.Classes.Add("biz-btn");
             request.Click += OnRequestUnlock;
-            request.Bind(AutomationProperties.NameProperty, new Binding("Strings.RequestUnlock"));
-            var requestText = CreateText("Strings.RequestUnlock");
+            request.Bind(AutomationProperties.NameProperty, new Binding("L.Unlock"));
+            var requestText = CreateText("L.Unlock");
             requestText.VerticalAlignment = VerticalAlignment.Center;
             request.Content = new StackPanel
             {
@@ -187,7 +216,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
         private Control BuildPinCard()
         {
             var column = new StackPanel { Spacing = 10 };
-            column.Children.Add(CreateText("Strings.SectionShortcutsTitle", "section"));
+            column.Children.Add(CreateText("L.PinTitle", "section"));
 
             var cell = new Border();
             cell.Classes.Add("np-cell");
@@ -200,30 +229,30 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             status.FontSize = 13;
             content.Children.Add(status);
 
-            var success = CreateText("PinSuccessText", "ok");
-            success.Bind(IsVisibleProperty, new Binding("HasPinSuccess"));
+            var success = CreateText("PinMessage", "ok");
+            success.Bind(IsVisibleProperty, new Binding("HasPinMessage"));
             content.Children.Add(success);
 
             var pinActions = new WrapPanel { ItemSpacing = 8, LineSpacing = 8 };
             pinActions.Bind(IsVisibleProperty, new Binding("IsPinActionsVisible"));
             // The "!HasPin" negation shows Set only when no PIN exists, and Change and Remove only
             // when one does, so the two groups never show together.
-            pinActions.Children.Add(CreateTextButton("Strings.SetPinLabel", OnSetPin, "!HasPin", "biz-ghost", "sm"));
-            pinActions.Children.Add(CreateTextButton("Strings.ChangePinLabel", OnChangePin, "HasPin", "biz-ghost", "sm"));
-            pinActions.Children.Add(CreateTextButton("Strings.RemovePinLabel", OnRemovePin, "HasPin", "biz-ghost", "sm"));
+            pinActions.Children.Add(CreateTextButton("L.SetPin", OnSetPin, "!HasPin", "biz-ghost", "sm"));
+            pinActions.Children.Add(CreateTextButton("L.ChangePin", OnChangePin, "HasPin", "biz-ghost", "sm"));
+            pinActions.Children.Add(CreateTextButton("L.RemovePin", OnRemovePin, "HasPin", "biz-ghost", "sm"));
             content.Children.Add(pinActions);
 
             var form = new StackPanel { Spacing = 10 };
-            form.Bind(IsVisibleProperty, new Binding("IsPinFormVisible"));
-            form.Children.Add(CreateText("PinFormHeading", "np-reason-title"));
+            form.Bind(IsVisibleProperty, new Binding("IsPinFormOpen"));
+            form.Children.Add(CreateText("PinFormTitle", "np-reason-title"));
             // Each field has its own visibility path, so the same form can ask for the current
             // PIN, a new PIN with its confirmation, or both.
-            form.Children.Add(CreatePinBox("PinFormCurrent", "Strings.PinFormCurrentHint", "ShowCurrentPinField"));
-            form.Children.Add(CreatePinBox("PinFormNew", "Strings.PinFormNewHint", "ShowNewPinFields"));
-            form.Children.Add(CreatePinBox("PinFormConfirm", "Strings.PinFormConfirmHint", "ShowNewPinFields"));
+            form.Children.Add(CreatePinBox("CurrentPinEntry", "L.CurrentPin", "IsCurrentPinVisible"));
+            form.Children.Add(CreatePinBox("NewPinEntry", "L.NewPin", "IsNewPinVisible"));
+            form.Children.Add(CreatePinBox("RepeatPinEntry", "L.RepeatPin", "IsNewPinVisible"));
 
-            var note = CreateText("Strings.PinFormNote", "np-note");
-            note.Bind(IsVisibleProperty, new Binding("ShowNewPinFields"));
+            var note = CreateText("L.PinRule", "np-note");
+            note.Bind(IsVisibleProperty, new Binding("IsNewPinVisible"));
             form.Children.Add(note);
 
             var error = CreateText("PinFormError", "error");
@@ -237,10 +266,10 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
                 HorizontalAlignment = HorizontalAlignment.Right
             };
             // Cancel and Save have no visibility path, so they show whenever the form does.
-            formButtons.Children.Add(CreateTextButton("Strings.CancelPinLabel", OnCancelPinForm, null, "biz-ghost", "sm"));
+            formButtons.Children.Add(CreateTextButton("L.Cancel", OnCancelPinForm, null, "biz-ghost", "sm"));
             // The save label comes from SavePinLabel rather than a fixed string, so its wording
             // can follow the current form.
-            formButtons.Children.Add(CreateTextButton("SavePinLabel", OnSavePinForm, null, "biz-btn", "sm"));
+            formButtons.Children.Add(CreateTextButton("PinFormSubmit", OnSavePinForm, null, "biz-btn", "sm"));
             form.Children.Add(formButtons);
 
             content.Children.Add(form);
@@ -254,7 +283,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
         private Control BuildActionsCard()
         {
             var column = new StackPanel { Spacing = 10 };
-            column.Children.Add(CreateText("Strings.SectionActionsTitle", "section"));
+            column.Children.Add(CreateText("L.DeviceTitle", "section"));
 
             var cell = new Border { Padding = new Thickness(6) };
             cell.Classes.Add("np-cell");
@@ -262,21 +291,21 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
 
             var actions = new StackPanel { Spacing = 2 };
             cell.Child = actions;
-            actions.Children.Add(CreateActionButton("monitor", "Strings.LowerModeLabel", "Strings.LowerModeSub", OnLowerMode, false));
-            actions.Children.Add(CreateActionButton("refresh-cw", "Strings.RefreshLabel", "Strings.RefreshSub", OnRefresh, false));
-            actions.Children.Add(CreateActionButton("rotate-ccw", "Strings.FullResetLabel", "Strings.FullResetSub", OnFullReset, true));
-            actions.Children.Add(CreateActionButton("unlink", "Strings.UnpairLabel", "Strings.UnpairSub", OnUnpair, true));
+            actions.Children.Add(CreateActionButton("monitor", "L.ModeTitle", "L.ModeSub", OnLowerMode, false));
+            actions.Children.Add(CreateActionButton("refresh-cw", "L.RefreshTitle", "L.RefreshSub", OnRefresh, false));
+            actions.Children.Add(CreateActionButton("rotate-ccw", "L.FullResetTitle", "L.FullResetSub", OnFullReset, true));
+            actions.Children.Add(CreateActionButton("unlink", "L.UnpairTitle", "L.UnpairSub", OnUnpair, true));
 
             // Exactly one of the two texts below shows, chosen by ActionStatusIsError and its
             // negation. This panel hides both while HasActionStatus is false. Both bind the same
             // ActionStatusText, so they differ only in their "error" or "ok" colour.
             var status = new Panel();
-            status.Bind(IsVisibleProperty, new Binding("HasActionStatus"));
-            var statusError = CreateText("ActionStatusText", "error");
-            statusError.Bind(IsVisibleProperty, new Binding("ActionStatusIsError"));
+            status.Bind(IsVisibleProperty, new Binding("HasDeviceMessage"));
+            var statusError = CreateText("DeviceMessage", "error");
+            statusError.Bind(IsVisibleProperty, new Binding("IsDeviceMessageError"));
             status.Children.Add(statusError);
-            var statusOk = CreateText("ActionStatusText", "ok");
-            statusOk.Bind(IsVisibleProperty, new Binding("!ActionStatusIsError"));
+            var statusOk = CreateText("DeviceMessage", "ok");
+            statusOk.Bind(IsVisibleProperty, new Binding("!IsDeviceMessageError"));
             status.Children.Add(statusOk);
             column.Children.Add(status);
 
@@ -296,7 +325,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
                 button.Classes.Add("danger");
             button.Click += onClick;
             // All four action buttons share ActionsEnabled, so they enable or disable together.
-            button.Bind(IsEnabledProperty, new Binding("ActionsEnabled"));
+            button.Bind(IsEnabledProperty, new Binding("IsIdle"));
             button.Bind(AutomationProperties.NameProperty, new Binding(labelPath));
 
             var grid = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,*,Auto"), ColumnSpacing = 12 };

@@ -26,33 +26,33 @@ public partial class SystemContent : UserControl
             HorizontalAlignment = HorizontalAlignment.Center,
             VerticalAlignment = VerticalAlignment.Center
         };
-        zoneIcon.Bind(BizIcon.IconNameProperty, new Binding("IconName"));
+        zoneIcon.Bind(BizIcon.IconNameProperty, new Binding("Icon"));
 
         // No column is set, so the icon box sits in column 0.
         var iconBox = new Border { Classes = { "zone-ic" }, Child = zoneIcon };
-        iconBox.BindClass("bad", new Binding("IsBad"), null);
+        iconBox.BindClass("bad", new Binding("IsMissing"), null);
         grid.Children.Add(iconBox);
 
         var info = new StackPanel { VerticalAlignment = VerticalAlignment.Center };
         Grid.SetColumn(info, 2);
 
         var name = new TextBlock { Classes = { "zone-name" } };
-        name.Bind(TextBlock.TextProperty, new Binding("Name"));
-        name.Bind(ToolTip.TipProperty, new Binding("Name"));
+        name.Bind(TextBlock.TextProperty, new Binding("Zone"));
+        name.Bind(ToolTip.TipProperty, new Binding("Zone"));
         info.Children.Add(name);
 
         var device = new DockPanel { HorizontalAlignment = HorizontalAlignment.Left };
-        device.Bind(ToolTip.TipProperty, new Binding("DeviceTooltip"));
+        device.Bind(ToolTip.TipProperty, new Binding("DeviceLine"));
 
         var deviceStatus = new TextBlock { Classes = { "zone-dev" } };
         // DockPanel fills its remaining space with the last child, so the status is docked and
         // added first to keep it beside the device name.
         DockPanel.SetDock(deviceStatus, Dock.Right);
-        deviceStatus.Bind(TextBlock.TextProperty, new Binding("DeviceStatus"));
+        deviceStatus.Bind(TextBlock.TextProperty, new Binding("ChannelSuffix"));
         device.Children.Add(deviceStatus);
 
         var deviceName = new TextBlock { Classes = { "zone-dev" } };
-        deviceName.Bind(TextBlock.TextProperty, new Binding("DeviceName"));
+        deviceName.Bind(TextBlock.TextProperty, new Binding("Device"));
         device.Children.Add(deviceName);
 
         info.Children.Add(device);
@@ -67,9 +67,9 @@ public partial class SystemContent : UserControl
         };
         Grid.SetColumn(state, 4);
         // Each flag toggles its own class, so more than one can apply at once.
-        state.BindClass("ok", new Binding("IsOk"), null);
-        state.BindClass("warn", new Binding("IsWarn"), null);
-        state.BindClass("bad", new Binding("IsBad"), null);
+        state.BindClass("ok", new Binding("IsReady"), null);
+        state.BindClass("warn", new Binding("IsNotPlaying"), null);
+        state.BindClass("bad", new Binding("IsMissing"), null);
 
         var stateIcon = new BizIcon
         {
@@ -80,7 +80,7 @@ public partial class SystemContent : UserControl
         state.Children.Add(stateIcon);
 
         var stateText = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
-        stateText.Bind(TextBlock.TextProperty, new Binding("StateText"));
+        stateText.Bind(TextBlock.TextProperty, new Binding("State"));
         state.Children.Add(stateText);
 
         grid.Children.Add(state);

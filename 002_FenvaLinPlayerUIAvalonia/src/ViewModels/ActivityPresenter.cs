@@ -75,7 +75,7 @@ public sealed class ActivityPresenter
 
         switch (health.Level)
         {
-            case HealthLevel.Downloading:
+            case HealthLevel.Checking:
                 // Downloading without a reconnect still reads as checking.
                 if (!health.IsReconnecting)
                 {
@@ -88,14 +88,14 @@ public sealed class ActivityPresenter
                 return new ActivityStatusView(ActivityStatusTone.Neutral, "map-pin",
                     t.StatusNoZonesTitle, t.StatusNoZonesDesc, new ViewList<ActivityStatusItem>());
 
-            case HealthLevel.AllGood:
+            case HealthLevel.Healthy:
                 return Healthy(events);
 
             default:
                 List<ActivityStatusItem> items = OpenItems(health, events);
                 // Outside hours a quiet zone only counts while its lost-device row is still open.
                 ILookup<bool, string> quiet = health.Zones
-                    .Where(z => z.State == ZoneAudioState.Quiet)
+                    .Where(z => z.State == ZoneAudioState.DeviceMissing)
                     .ToList()
                     .ToLookup(z => !health.OutsideHours || HasOpenRow(z.ZoneId, events), z => z.ZoneName);
                 // When OutsideHours is false every quiet zone counts. Outside hours, a quiet zone
@@ -117,7 +117,7 @@ public sealed class ActivityPresenter
                         t.PlaybackBlockedTitle, body, list);
                 }
 
-                if (health.Connection == ConnectionHealth.Disconnected)
+                if (health.Connection == ConnectionHealth.Lost)
                 {
                     return new ActivityStatusView(ActivityStatusTone.Bad, "wifi-off",
                         t.StatusConnectionTitle, t.StatusConnectionDesc, list);
@@ -173,8 +173,8 @@ public sealed class ActivityPresenter
         var resolved = todays.Count(e => e.IsProblem && !e.IsOpen);
         // Only these two count as missed; skips for a muted or paused zone or for unfinished music
         // do not.
-        var missed = todays.Count(e => e.Type is ActivityEventType.AnnouncementMissed
-            or ActivityEventType.AnnouncementFailedToPlay);
+        var missed = todays.Count(e => e.Type is ActivityEventType.AnnouncementNoFile
+            or ActivityEventType.AnnouncementFailed);
 
         if (resolved > 0 || missed > 0)
         {
@@ -216,14 +216,14 @@ public sealed class ActivityPresenter
                 ActivityLink.None));
         }
 
-        if (health.Connection == ConnectionHealth.Disconnected)
+        if (health.Connection == ConnectionHealth.Lost)
         {
             items.Add(new ActivityStatusItem(t.ConnectionLostTitle,
                 health.DisconnectedSince is { } since ? string.Format(t.SinceFormat, Clock(since)) : "",
                 tab.System, ActivityLink.System));
         }
 
-        foreach (ZoneAudioHealth zone in health.Zones.Where(z => z.State == ZoneAudioState.Quiet))
+        foreach (ZoneAudioHealth zone in health.Zones.Where(z => z.State == ZoneAudioState.DeviceMissing))
         {
             items.Add(new ActivityStatusItem(t.AudioDeviceLostTitle + " · " + zone.ZoneName,
                 OpenSince(ActivityEventType.AudioDeviceLost, zone.ZoneId), tab.System, ActivityLink.System));
@@ -241,7 +241,7 @@ public sealed class ActivityPresenter
         if (!health.LastSyncReachedServer && health.Connection == ConnectionHealth.Connected)
         {
             items.Add(new ActivityStatusItem(t.SyncFailedTitle,
-                OpenSince(ActivityEventType.SyncFailedAfterRetries), tab.Downloads, ActivityLink.Downloads));
+                OpenSince(ActivityEventType.SyncFailed), tab.Downloads, ActivityLink.Downloads));
         }
 
         return items;
@@ -380,9 +380,9 @@ public sealed class ActivityPresenter
     /// </summary>
     private static bool Matches(ActivityFeedEvent e, ActivityFilter filter) => filter switch
     {
-        ActivityFilter.Playback => e.Kind is ActivityKind.Playback or ActivityKind.Announcement,
-        ActivityFilter.Problems => e.Kind == ActivityKind.Problem,
-        ActivityFilter.Device => e.Kind == ActivityKind.Device,
+        ActivityFilter.Playback => e.Kind is ActivityKind.Music,
+        ActivityFilter.Problems => e.Kind == ActivityKind.Warning,
+        ActivityFilter.Device => e.Kind == ActivityKind.System,
         _ => true,
     };
 
@@ -414,9 +414,9 @@ public sealed class ActivityPresenter
     }
 
     private static bool IsMissType(ActivityEventType type) => type is
-        ActivityEventType.AnnouncementMissed or ActivityEventType.AnnouncementFailedToPlay
-        or ActivityEventType.AnnouncementSkippedZoneMuted or ActivityEventType.AnnouncementSkippedZonePaused
-        or ActivityEventType.AnnouncementSkippedMusicUnfinished;
+        ActivityEventType.AnnouncementNoFile or ActivityEventType.AnnouncementFailed
+        or ActivityEventType.AnnouncementZoneMuted or ActivityEventType.AnnouncementZonePaused
+        or ActivityEventType.AnnouncementLate;
 
     // Folding: consecutive misses of the same kind, announcement and zone are one row, and one announcement
     // played in several zones within the same fire is one row. Adjacency is in the order the events arrive.
@@ -593,13 +593,13 @@ public sealed class ActivityPresenter
         {
             // A miss is only highlighted when its kind is Problem; a skip while the music was still
             // playing is not.
-            var problem = e.Kind == ActivityKind.Problem;
+            var problem = e.Kind == ActivityKind.Warning;
             var reason = e.Type switch
             {
-                ActivityEventType.AnnouncementMissed => t.MissNoFile,
-                ActivityEventType.AnnouncementFailedToPlay => t.MissFailed,
-                ActivityEventType.AnnouncementSkippedZoneMuted => t.MissZoneMuted,
-                ActivityEventType.AnnouncementSkippedZonePaused => t.MissZonePaused,
+                ActivityEventType.AnnouncementNoFile => t.MissNoFile,
+                ActivityEventType.AnnouncementFailed => t.MissFailed,
+                ActivityEventType.AnnouncementZoneMuted => t.MissZoneMuted,
+                ActivityEventType.AnnouncementZonePaused => t.MissZonePaused,
                 _ => t.MissLate,
             };
             // A folded miss shows the span from its oldest to its newest time.
@@ -622,11 +622,11 @@ public sealed class ActivityPresenter
                 string.Format(t.PrayerStartedMetaFormat, e.Number), ""),
             ActivityEventType.PrayerEnded => Row(e, "moon", ActivityTone.None,
                 t.PrayerEndedTitle, t.PrayerEndedMeta, ""),
-            ActivityEventType.SyncSucceeded => Row(e, "refresh-cw", ActivityTone.None, SyncText.ScheduleSyncTitle),
-            ActivityEventType.AnnouncementsSynced => Row(e, "refresh-cw", ActivityTone.None, SyncText.AnnouncementsSyncTitle),
-            ActivityEventType.BroadcastHoursSynced => Row(e, "refresh-cw", ActivityTone.None, SyncText.HoursSyncTitle),
-            ActivityEventType.PrayerTimesSynced => Row(e, "refresh-cw", ActivityTone.None, SyncText.PrayerSyncTitle),
-            ActivityEventType.PlayerStarted => Row(e, "power", ActivityTone.None, t.AppStartedTitle),
+            ActivityEventType.ScheduleSync => Row(e, "refresh-cw", ActivityTone.None, SyncText.ScheduleSyncTitle),
+            ActivityEventType.AnnouncementsSync => Row(e, "refresh-cw", ActivityTone.None, SyncText.AnnouncementsSyncTitle),
+            ActivityEventType.HoursSync => Row(e, "refresh-cw", ActivityTone.None, SyncText.HoursSyncTitle),
+            ActivityEventType.PrayerSync => Row(e, "refresh-cw", ActivityTone.None, SyncText.PrayerSyncTitle),
+            ActivityEventType.AppStarted => Row(e, "power", ActivityTone.None, t.AppStartedTitle),
             ActivityEventType.ZonePaused => Row(e, "pause", ActivityTone.None, t.ZonePausedTitle, "", zone),
             ActivityEventType.ZoneResumed => Row(e, "play", ActivityTone.None, t.ZoneResumedTitle, "", zone),
             _ => Row(e, "activity", ActivityTone.None, "", "", zone),
@@ -643,7 +643,7 @@ public sealed class ActivityPresenter
         {
             ActivityEventType.ConnectionLost => ("wifi-off", t.ConnectionLostTitle, ""),
             ActivityEventType.AudioDeviceLost => ("volume-x", t.AudioDeviceLostTitle, e.Name ?? ""),
-            ActivityEventType.SyncFailedAfterRetries => ("refresh-cw-off", t.SyncFailedTitle, ""),
+            ActivityEventType.SyncFailed => ("refresh-cw-off", t.SyncFailedTitle, ""),
             ActivityEventType.DownloadsFailed => ("file-warning", CountText.Format(e.Number, t.DownloadsFailedOneFormat,
                 t.DownloadsFailedFormat), ""),
             // The PlaybackBlocked row's name carries the block reason.
@@ -669,7 +669,7 @@ public sealed class ActivityPresenter
         }
 
         // Sync and download failures are a warning; a lost connection, device or a block is an alert.
-        var amber = e.Type is ActivityEventType.SyncFailedAfterRetries or ActivityEventType.DownloadsFailed;
+        var amber = e.Type is ActivityEventType.SyncFailed or ActivityEventType.DownloadsFailed;
         return Row(e, icon, amber ? ActivityTone.Warning : ActivityTone.Alert, title,
             Join(code, Lasting(clock.GetUtcNow() - e.Timestamp)), zone, t.StateOngoing, ongoing: true, wraps: true);
     }

@@ -201,7 +201,7 @@ public sealed class ActivityViewModel : ObservableObject, IDisposable
     {
         if (link == ActivityLink.Downloads)
         {
-            _bus.RaiseTabRequested(PlayerTab.Sync);
+            _bus.RaiseTabRequested(PlayerTab.Downloads);
             return;
         }
 

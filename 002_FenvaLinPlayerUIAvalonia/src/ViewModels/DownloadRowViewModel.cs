@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using FenvaLin.Player.Core.Downloads;
-using FenvaLin.Player.Core.Models;
-using FenvaLin.Player.Host.Abstractions;
 using FenvaLin.Player.Localization;
 
 namespace FenvaLin.Player.UI.Avalonia.ViewModels;

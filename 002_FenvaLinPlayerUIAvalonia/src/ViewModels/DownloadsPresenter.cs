@@ -76,7 +76,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
         var counter = new DownloadsChip("download", EmphasisText.From(d.FilesLocalFormat, $"{local} / {total}"));
         var disk = s.FreeDiskBytes is { } free
             ? new DownloadsChip("hard-drive", EmphasisText.From(d.FreeDiskFormat, FormatSize(free)),
-                Emphasized: kind is DownloadsHeroKind.DiskFull)
+                IsWarn: kind is DownloadsHeroKind.DiskFull)
             : null;
         var latest = Latest(s.Music.LastDownloadedAt, s.Announcements.LastDownloadedAt);
 
@@ -191,9 +191,9 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
     /// TotalAll counts the same three lists, so the page count matches.
     /// </summary>
     public IReadOnlyList<DownloadRowViewModel> AllRows(DownloadStatusSnapshot s, bool paused, int page = 0)
-        => Page(s.Queue.Where(e => e.State == DownloadEntryState.InProgress)
+        => Page(s.Queue.Where(e => e.State == DownloadEntryState.Downloading)
             .Concat(s.Failed)
-            .Concat(s.Queue.Where(e => e.State != DownloadEntryState.InProgress))
+            .Concat(s.Queue.Where(e => e.State != DownloadEntryState.Downloading))
             .Concat(s.Downloaded), s, paused, page);
 
     public static int TotalAll(DownloadStatusSnapshot s)
@@ -202,20 +202,30 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
     public IReadOnlyList<DownloadsSyncRow> SyncRows(IReadOnlyList<SyncSourceStatus> sources)
     {
         var dl = loc.Current.Player.Sync.Downloads;
-        return sources.Select(src => new DownloadsSyncRow
+        return sources.Select(src =>
         {
-            Id = src.Id,
-            IsMusic = src.Kind == DeliveryRefreshKind.Music,
-            Name = src.IsCustomProcess ? dl.SourceManualName : (src.Name ?? src.Id),
-            LastText = src.LastSyncedAt is { } sl ? dl.SourceLastSyncFormat(FormatAgo(sl)) : dl.SourceNeverSynced,
-            NextText = src.NextSyncedAt is { } sn ? dl.SourceNextSyncFormat(FormatAgo(sn)) : "",
-            OnStartup = src.SyncOnStartup,
-            // Prozivni natpis govori točno što pritisak pokreće: za vrstu bez procesa jedini
-            // dohvat je učitavanje popisâ u izvorište.
-            Refresh = src.IsCustomProcess
-                ? dl.RefreshProcess
-                : src.Kind == DeliveryRefreshKind.Playlists ? dl.LoadPlaylists : dl.RefreshNow,
-            Running = src.Running
+            // The panel's newer revision, when the cloud holds one the device has yet to apply.
+            var panel = src.NextSyncedAt is { } sn ? FormatMoment(sn) : "";
+            var applied = src.LastSyncedAt is { } sl ? FormatMoment(sl) : dl.Never;
+            var upToDate = src.LastSyncedAt is not null && src.NextSyncedAt is null;
+            return new DownloadsSyncRow(
+                Name: src.Name ?? src.Kind switch
+                {
+                    DeliveryRefreshKind.Music => dl.Music,
+                    DeliveryRefreshKind.Playlists => dl.SourceSchedule,
+                    DeliveryRefreshKind.Announcements => dl.Announcements,
+                    _ => dl.SourceHours,
+                },
+                PanelChanged: panel,
+                Applied: applied,
+                PanelLine: panel.Length > 0 ? string.Format(dl.SyncPanelChangedFormat, panel) : "",
+                AppliedLine: string.Format(dl.SyncAppliedFormat, applied),
+                StatusText: src.Running ? dl.NowStarting
+                    : upToDate ? dl.SyncUpToDate
+                    : src.LastSyncedAt is null && src.NextSyncedAt is null ? dl.SyncNone
+                    : string.Format(dl.SyncPanelChangedFormat, panel),
+                IsOk: upToDate && !src.Running,
+                IsFailed: false);
         }).ToList();
     }
 
@@ -236,7 +246,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
                                      Dictionary<Guid, int> positions)
     {
         var d = loc.Current.Player.Sync.Downloads;
-        bool queuedOrActive = e.State is DownloadEntryState.InProgress or DownloadEntryState.Pending;
+        bool queuedOrActive = e.State is DownloadEntryState.Downloading or DownloadEntryState.Waiting;
         var row = new DownloadRowViewModel
         {
             Id = e.Id,
@@ -245,7 +255,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
             IsAnnouncement = e.Kind == DownloadKind.Announcement,
             Middle = e.State switch
             {
-                DownloadEntryState.Downloaded => e.Kind == DownloadKind.Music ? d.Music : d.AnnouncementKind,
+                DownloadEntryState.Local => e.Kind == DownloadKind.Music ? d.Music : d.AnnouncementKind,
                 DownloadEntryState.Failed => e.Failure == DownloadFailureReason.NoSource
                     ? ""
                     : string.Format(d.AttemptsFormat, e.RetryCount, s.MaxRetries),
@@ -254,16 +264,16 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
             Size = FormatSize(e.SizeBytes),
             StatusText = e.State switch
             {
-                DownloadEntryState.Downloaded => e.DownloadedAt is { } at ? FormatMoment(at) : "",
+                DownloadEntryState.Local => e.DownloadedAt is { } at ? FormatMoment(at) : "",
                 DownloadEntryState.Failed => FailureText(e.Failure),
                 _ => paused
                     ? d.StatusPaused
                     : string.Format(d.StatusQueuedFormat, positions.GetValueOrDefault(e.Id)),
             },
-            IsDownloading = !paused && e.State == DownloadEntryState.InProgress,
-            IsQueued = !paused && e.State == DownloadEntryState.Pending,
+            IsDownloading = !paused && e.State == DownloadEntryState.Downloading,
+            IsQueued = !paused && e.State == DownloadEntryState.Waiting,
             IsPaused = paused && queuedOrActive,
-            IsDone = e.State == DownloadEntryState.Downloaded,
+            IsDone = e.State == DownloadEntryState.Local,
             IsFailed = e.State == DownloadEntryState.Failed,
             PercentFormatter = FormatPercent,
         };
@@ -343,14 +353,14 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
         long remaining = Math.Max(0, stream.RemainingBytes - inFlight);
         return new DownloadsStreamCard(
             Meta: meta,
-            Local: stream.Local.ToString(CultureInfo.InvariantCulture),
-            LocalOf: string.Format(ofFormat, stream.Total),
-            LocalCount: stream.Local, DownloadingCount: stream.Downloading,
-            WaitingCount: stream.Waiting, FailedCount: stream.Failed,
-            LegendLocal: string.Format(d.LegendLocalFormat, stream.Local),
-            LegendDownloading: string.Format(d.LegendDownloadingFormat, stream.Downloading),
-            LegendWaiting: string.Format(d.LegendWaitingFormat, stream.Waiting),
-            LegendFailed: string.Format(d.LegendFailedFormat, stream.Failed),
+            LocalCount: stream.Local.ToString(CultureInfo.InvariantCulture),
+            OfTotal: string.Format(ofFormat, stream.Total),
+            Local: stream.Local, Downloading: stream.Downloading,
+            Waiting: stream.Waiting, Failed: stream.Failed,
+            LocalLegend: string.Format(d.LegendLocalFormat, stream.Local),
+            DownloadingLegend: string.Format(d.LegendDownloadingFormat, stream.Downloading),
+            WaitingLegend: string.Format(d.LegendWaitingFormat, stream.Waiting),
+            FailedLegend: string.Format(d.LegendFailedFormat, stream.Failed),
             Rows:
             [
                 new DownloadsStatRow(d.LocalSize,
@@ -358,10 +368,10 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
                              : string.Format(d.LocalOfSizeFormat, FormatSize(local), FormatSize(stream.TotalBytes))),
                 new DownloadsStatRow(d.Remaining,
                     target > 0 ? string.Format(remainingFormat, target, FormatSize(remaining)) : d.None,
-                    Muted: target == 0),
+                    IsOk: target == 0),
                 new DownloadsStatRow(d.Failed,
                     stream.Failed > 0 ? string.Format(d.FailedCountFormat, stream.Failed) : d.None,
-                    Muted: stream.Failed == 0, Bad: stream.Failed > 0),
+                    IsOk: stream.Failed == 0, IsBad: stream.Failed > 0),
                 new DownloadsStatRow(d.LastDownloaded,
                     stream.LastDownloadedAt is { } at ? FormatMoment(at) : d.Never),
             ]);
@@ -428,7 +438,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
                     : string.Format(d.WhyRetryReasonFormat, entry.RetryCount, maxRetries, FailureText(entry.Failure));
             return string.Format(d.WhyRetryFormat, entry.RetryCount, maxRetries);
         }
-        if (entry.Priority == DownloadPriority.Now)
+        if (entry.Priority == DownloadPriority.Critical)
             return entry.Kind != DownloadKind.Music ? d.WhyAnnouncementNow : d.WhyNow;
         // ScheduleStart is compared by date with the clock's local date as given, with no zone
         // conversion. Only today and tomorrow get relative wording. Later dates print without a

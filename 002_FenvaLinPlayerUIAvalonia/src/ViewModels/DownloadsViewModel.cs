@@ -2,7 +2,7 @@ namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 
 using System.Collections.ObjectModel;
 using System.Linq;
-using Avalonia.Threading;
+using global::Avalonia.Threading;
 using FenvaLin.Player.Core.Delivery;
 using FenvaLin.Player.Core.Download;
 using FenvaLin.Player.Core.Scheduling;

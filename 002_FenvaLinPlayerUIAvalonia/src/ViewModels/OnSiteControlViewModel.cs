@@ -213,7 +213,7 @@ public sealed class OnSiteControlViewModel : ObservableObject, IDisposable
     /// <summary>
     /// This depends only on the confirm kind being Reset, not on whether ConfirmWarning has text.
     /// </summary>
-    public bool HasConfirmWarning => Confirm == DeviceConfirmKind.Reset;
+    public bool HasConfirmWarning => Confirm == DeviceConfirmKind.FullReset;
 
     public string ConfirmButtonLabel => _core.ConfirmButtonLabel;
 

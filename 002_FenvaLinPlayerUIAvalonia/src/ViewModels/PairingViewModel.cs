@@ -3,7 +3,7 @@ using FenvaLin.Player.Core.Configuration;
 using FenvaLin.Player.Core.Pairing;
 using System.Threading.Tasks;
 using FenvaLin.Player.Localization;
-using FenvaLin.Player.Localization.PlayerScope;
+using static FenvaLin.Player.Localization.PlayerScope;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -129,8 +129,8 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
         var sys = _loc.Current.Player.Pairing.System;
         var detail = mark.Source switch
         {
-            GatewayAddressSource.Bound => sys.GatewayBound,
-            GatewayAddressSource.Corrupt => sys.GatewayCorrupt,
+            GatewayAddressSource.RegisteredDeviceLatch => sys.GatewayBound,
+            GatewayAddressSource.CorruptLatchFallback => sys.GatewayCorrupt,
             _ => sys.GatewayTarget,
         };
         GatewayLine = string.Format(_loc.Current.Player.Pairing.Pairing.GatewayLineFormat, mark.Host, detail);
@@ -274,7 +274,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
         var p = _loc.Current.Player.Pairing.Pairing;
         switch (change)
         {
-            case PairingCodeChange.RequestStarted:
+            case PairingCodeChange.AttemptStarted:
                 IsRequesting = true;
                 // Only the first request shows the waiting hint. Later starts change the status
                 // only while retrying, so the auto-renew text stays in place.
@@ -288,10 +288,10 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
                     StatusMessage = RetryingStatus(inFlight: true);
                 }
                 break;
-            case PairingCodeChange.RequestFinished:
+            case PairingCodeChange.AttemptEnded:
                 IsRequesting = false;
                 break;
-            case PairingCodeChange.CodeAvailable:
+            case PairingCodeChange.CodeArrived:
                 // A CodeAvailable event with no code leaves the screen unchanged.
                 if (_flow.Code is not { } info)
                 {
@@ -313,7 +313,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
                 SetState(false, false, false, failed: true);
                 StatusMessage = RetryingStatus(inFlight: false);
                 break;
-            case PairingCodeChange.ClockTick:
+            case PairingCodeChange.Tick:
                 RefreshExpiryClock();
                 break;
             case PairingCodeChange.Expired:
@@ -321,7 +321,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
                 SetState(false, true, false);
                 StatusMessage = p.Expired;
                 break;
-            case PairingCodeChange.AutoRenewing:
+            case PairingCodeChange.Renewing:
                 RefreshGatewayMark();
                 IsRetrying = false;
                 ClearCode();

@@ -2,7 +2,6 @@ using System.Linq;
 using Avalonia;
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
-using FenvaLin.Player.UI.Models;
 
 namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 

@@ -52,8 +52,8 @@ public sealed record ScheduleBlockCard(
     /// All three flags test the one ContentState value, so at most one of them is true.
     /// </summary>
     public bool IsContentOk => ContentState == ScheduleContentState.Ok;
-    public bool IsContentBusy => ContentState == ScheduleContentState.Partial;
-    public bool IsContentBad => ContentState == ScheduleContentState.Unavailable;
+    public bool IsContentBusy => ContentState == ScheduleContentState.Busy;
+    public bool IsContentBad => ContentState == ScheduleContentState.Bad;
 
     /// <summary>
     /// Tint must be a colour string that Avalonia's Color.Parse accepts, or reading this property

@@ -4,7 +4,7 @@ using FenvaLin.Player.Core.Data.Entities;
 using FenvaLin.Player.Core.Scheduling;
 using FenvaLin.Player.Core.Sync;
 using FenvaLin.Player.Localization;
-using FenvaLin.Player.Localization.PlayerScope;
+using static FenvaLin.Player.Localization.PlayerScope;
 
 namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 
@@ -115,24 +115,24 @@ public sealed class SchedulePresenter
 
         switch (status.State)
         {
-            case WorkingHoursState.Malformed:
+            case WorkingHoursState.Unreadable:
                 // The company sent something and taught no valid window.
                 return new ScheduleHoursView(s.HoursUnreadableBadge, s.HoursUnreadableTitle, s.HoursUnreadableHint, false, true);
-            case WorkingHoursState.Unavailable:
+            case WorkingHoursState.NoLimit:
                 return new ScheduleHoursView(s.NoWorkingHoursBadge, s.NoWorkingHoursTitle, s.NoWorkingHoursHint, false, false);
-            case WorkingHoursState.WeekClosed:
+            case WorkingHoursState.ClosedAllWeek:
                 return new ScheduleHoursView(s.StatusClosed, s.ClosedAllWeekTitle, s.ClosedAllWeekHint, false, false);
-            case WorkingHoursState.TodayClosed:
+            case WorkingHoursState.ClosedToday:
                 return new ScheduleHoursView(s.StatusClosed, s.TodayClosedTitle, "", false, false);
-            case WorkingHoursState.BeforeOpening:
+            case WorkingHoursState.NotOpenYet:
                 return new ScheduleHoursView(s.StatusBeforeOpen,
                     Join(WindowText(status), string.Format(s.OpensInFormat, Until(status.NextChange!.Value))),
                     "", false, false);
-            case WorkingHoursState.AfterClose:
+            case WorkingHoursState.ClosedForToday:
                 return new ScheduleHoursView(s.StatusAfterClose,
                     Join(WindowText(status), s.WindowClosed),
                     "", false, false);
-            case WorkingHoursState.OpenToday:
+            case WorkingHoursState.Open:
                 // The three cases are checked in this order. With no next change the window is
                 // always open. An all-day window has no countdown worth saying. Otherwise the text
                 // gives the time until closing.
@@ -397,7 +397,7 @@ public sealed class SchedulePresenter
         // This reads the status again only for whether hours exist. The hint comes from the hours
         // passed in, so both agree.
         WorkingHoursState hoursState = WorkingHoursStatus.At(json, Now, Location).State;
-        bool hasHours = hoursState != WorkingHoursState.Unavailable && hoursState != WorkingHoursState.Malformed;
+        bool hasHours = hoursState != WorkingHoursState.NoLimit && hoursState != WorkingHoursState.Unreadable;
         Dictionary<Guid, string> colors = ColorsOf(data.Blocks);
         List<CachedScheduleBlock> zoneBlocks = data.Blocks.Where(b => b.ZoneId == zoneId).ToList();
         var hoursRows = new List<(string Range, List<DayOfWeek> Days)>();
@@ -482,7 +482,7 @@ public sealed class SchedulePresenter
         // The hours note is said only when some window plays somewhere in the week.
         string hoursNote = hasWindow ? Join(hoursRows.Select(g => string.Join(", ", g.Days.Select(WeekdayName)) + " " + g.Range).ToArray()) : "";
         return new ScheduleWeekView(
-            new ViewList<ScheduleDayRow>(rows), new ViewList<ScheduleLegendChip>(legend), HasHours: hasHours, hoursNote, hours.Hint,
+            new ViewList<ScheduleDayRow>(rows), new ViewList<ScheduleLegendChip>(legend), ShowKeys: hasHours, hoursNote, hours.Hint,
             overlap, overlap.InTurn || overlap.NotHeard ? s.LaneRule : "");
     }
 
@@ -672,9 +672,9 @@ public sealed class SchedulePresenter
         return new ScheduleBar(
             Lane: lane, LeftPercent: Percent(part.StartMinute), WidthPercent: Percent(part.EndMinute - part.StartMinute),
             Name: name, Range: range,
-            Note: apart.Count == 0 ? "" : allApart ? s.NotHeard : string.Format(s.NotHeardRangesFormat, notHeardRanges),
-            Tip: Join(sentence.ToArray()), Wide: (part.EndMinute - part.StartMinute) >= MinutesForRange,
-            HasPriority: b.HasPriority, IsPaused: !b.IsActive, AllNotHeard: allApart,
+            NotHeard: apart.Count == 0 ? "" : allApart ? s.NotHeard : string.Format(s.NotHeardRangesFormat, notHeardRanges),
+            Tip: Join(sentence.ToArray()), ShowRange: (part.EndMinute - part.StartMinute) >= MinutesForRange,
+            HasPriority: b.HasPriority, IsPaused: !b.IsActive, IsAllNotHeard: allApart,
             Tint: tint, Edge: edge, Pieces: new ViewList<ScheduleBarPiece>(pieces));
     }
 
@@ -744,7 +744,7 @@ public sealed class SchedulePresenter
 
         IEnumerable<ScheduleAnnouncementRow> rows = ours
             .Select(x => (Item: x, Outlook: AnnouncementPlan.OutlookAt(x, json, Now, Location)))
-            .OrderBy(x => x.Outlook.State switch { AnnouncementState.Scheduled => 0, AnnouncementState.Planned => 1, _ => 2 })
+            .OrderBy(x => x.Outlook.State switch { AnnouncementState.Scheduled => 0, AnnouncementState.NotStarted => 1, _ => 2 })
             .ThenBy(x => x.Outlook.Next)
             .Select(x => AnnouncementRow(x.Item, x.Outlook, zones));
         return new ScheduleAnnouncementsView(todayCount, new ViewList<ScheduleAnnouncementRow>(rows));
@@ -769,7 +769,7 @@ public sealed class SchedulePresenter
                 when = nextIsToday ? string.Format(announcements.NextPillFormat, time) : WeekdayName(local.DayOfWeek) + " " + time;
                 break;
 
-            case AnnouncementState.Planned:
+            case AnnouncementState.NotStarted:
                 tag = new ScheduleTag("calendar-clock", string.Format(s.StartsOnFormat, ShortDate(outlook.StartDate!.Value)), ScheduleTagKind.Planned);
                 break;
 
@@ -777,15 +777,15 @@ public sealed class SchedulePresenter
                 tag = new ScheduleTag("", s.Expired, ScheduleTagKind.Off);
                 break;
 
-            case AnnouncementState.NothingToPlay:
+            case AnnouncementState.NoInterval:
                 tag = new ScheduleTag("", announcements.NoInterval, ScheduleTagKind.Off);
                 break;
 
-            case AnnouncementState.OutsideHours:
+            case AnnouncementState.OutOfHours:
                 tag = new ScheduleTag("", s.OutOfHours, ScheduleTagKind.Off);
                 break;
 
-            case AnnouncementState.NothingToAir:
+            case AnnouncementState.NoTicksLeft:
                 tag = new ScheduleTag("", announcements.NoTicksLeft, ScheduleTagKind.Off);
                 break;
 
@@ -820,7 +820,7 @@ public sealed class SchedulePresenter
         }
 
         return new ScheduleAnnouncementRow(announcement.Name, when, nextIsToday, tag, Join(sentence.ToArray()), new ViewList<ScheduleDayChip>(Chips(announcement.DaysActive)),
-            Muted: outlook.State is not AnnouncementState.Scheduled and not AnnouncementState.Planned);
+            IsOff: outlook.State is not AnnouncementState.Scheduled and not AnnouncementState.NotStarted);
     }
 
     /// <summary>The announcement's daily window, in plain words: "Every day, 00:00-23:59".</summary>

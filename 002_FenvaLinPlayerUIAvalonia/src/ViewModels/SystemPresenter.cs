@@ -35,7 +35,7 @@ public sealed class SystemPresenter
             return new(SystemTone.Neutral, "activity", text.StatusCheckingTitle, text.StatusCheckingDesc, checks);
         // Counted once so the one-zone and several-zone arms agree; one silent zone names its
         // device, several list only zone names.
-        var silentZones = health.Zones.Where(z => z.State == ZoneAudioState.Silent).ToList();
+        var silentZones = health.Zones.Where(z => z.State == ZoneAudioState.DeviceMissing).ToList();
         // The first matching arm wins, so arm order is the priority. A Healthy level never reaches
         // the failure arms, even with a block set. Any other level that matches none of the
         // failure arms falls through to the sync-failed headline.
@@ -53,8 +53,8 @@ public sealed class SystemPresenter
                         health.Zones.Count > 1 ? text.StatusHealthyZonesDesc : text.StatusHealthyZoneDesc),
                 checks),
             _ when health.Block != PlaybackBlockReason.None => new(SystemTone.Bad, "ban", text.StatusBlockedTitle,
-                health.Block == PlaybackBlockReason.Subscription ? text.StatusBlockedSubscriptionDesc : text.StatusBlockedLocationDesc, checks),
-            _ when health.Connection == ConnectionHealth.Offline => new(SystemTone.Bad, "wifi-off", text.StatusConnectionTitle, text.StatusConnectionDesc, checks),
+                health.Block == PlaybackBlockReason.SubscriptionExpired ? text.StatusBlockedSubscriptionDesc : text.StatusBlockedLocationDesc, checks),
+            _ when health.Connection == ConnectionHealth.Lost => new(SystemTone.Bad, "wifi-off", text.StatusConnectionTitle, text.StatusConnectionDesc, checks),
             _ when silentZones.Count == 1 => new(SystemTone.Bad, "volume-x",
                 string.Format(text.StatusZoneSilentFormat, silentZones[0].ZoneName),
                 string.Format(text.StatusDeviceMissingFormat, silentZones[0].Device ?? text.DefaultDevice), checks),
@@ -100,7 +100,7 @@ public sealed class SystemPresenter
     private SystemCheck ServerCheck(DeviceHealth health) => health.Connection switch
     {
         ConnectionHealth.Connected => new(Text.CheckServer, Loc.Current.Player.Sync.Connection.Connected, SystemTone.Ok, ActivityLink.None),
-        ConnectionHealth.Connecting => new(Text.CheckServer, health.IsReconnecting ? Text.CheckReconnecting : Text.CheckReading, SystemTone.Neutral, ActivityLink.None),
+        ConnectionHealth.Reconnecting => new(Text.CheckServer, health.IsReconnecting ? Text.CheckReconnecting : Text.CheckReading, SystemTone.Neutral, ActivityLink.None),
         _ => new(Text.CheckServer, string.Format(Text.CheckDisconnectedFormat,
             Math.Max(1, (int)(Clock.GetUtcNow() - (health.DisconnectedSince ?? Clock.GetUtcNow())).TotalMinutes)), SystemTone.Bad, ActivityLink.None),
     };
@@ -110,7 +110,7 @@ public sealed class SystemPresenter
     {
         var text = Text;
         var zones = health.Zones;
-        var silent = zones.Count(z => z.State == ZoneAudioState.Silent);
+        var silent = zones.Count(z => z.State == ZoneAudioState.DeviceMissing);
         // No zones comes first, then any silent zone outranks unknown ones, and one unknown zone
         // keeps the whole check neutral instead of ready.
         if (zones.Count == 0)
@@ -142,7 +142,7 @@ public sealed class SystemPresenter
         // A device that has never synced is neutral, not a warning.
         if (health.LastSyncAt is not { } at) return new(Text.LastSync, Text.CheckNoSync, SystemTone.Neutral, ActivityLink.None);
         // Connecting counts as not offline, so a reached sync stays Ok during a reconnect.
-        return new(Text.LastSync, Ago(at), health.LastSyncReachedServer && health.Connection != ConnectionHealth.Offline ? SystemTone.Ok : SystemTone.Warning, ActivityLink.None);
+        return new(Text.LastSync, Ago(at), health.LastSyncReachedServer && health.Connection != ConnectionHealth.Lost ? SystemTone.Ok : SystemTone.Warning, ActivityLink.None);
     }
 
     /// <summary>How long ago something happened, worded as the screens word it.</summary>
@@ -184,10 +184,10 @@ public sealed class SystemPresenter
         {
             // Playing with IsSilent means the device is there but nothing sounds; this reads as
             // not playing, which differs from the Silent state's missing device.
-            var notPlaying = zone is { State: ZoneAudioState.Playing, IsSilent: true };
+            var notPlaying = zone is { State: ZoneAudioState.Ready, IsSilent: true };
             yield return new(zone.ZoneName, zone.Device ?? text.DefaultDevice, Channel(zone.Output),
                 notPlaying ? text.StateNotPlaying
-                : zone.State switch { ZoneAudioState.Playing => text.StateReady, ZoneAudioState.Silent => text.StateMissing, _ => text.Unknown },
+                : zone.State switch { ZoneAudioState.Ready => text.StateReady, ZoneAudioState.DeviceMissing => text.StateMissing, _ => text.Unknown },
                 zone.State, notPlaying);
         }
     }

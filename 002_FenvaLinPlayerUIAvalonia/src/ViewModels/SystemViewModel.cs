@@ -309,8 +309,8 @@ public sealed class SystemViewModel : ObservableObject, IDisposable
         // Any source other than Bound or Corrupt shows the target label.
         GatewayStateLabel = address.Source switch
         {
-            GatewayAddressSource.Bound => _gatewayBoundLabel,
-            GatewayAddressSource.Corrupt => _gatewayCorruptLabel,
+            GatewayAddressSource.RegisteredDeviceLatch => _gatewayBoundLabel,
+            GatewayAddressSource.CorruptLatchFallback => _gatewayCorruptLabel,
             _ => _gatewayTargetLabel,
         };
     }
@@ -386,7 +386,7 @@ public sealed class SystemViewModel : ObservableObject, IDisposable
         if (link == ActivityLink.Downloads)
             _bus.RaiseTabRequested(PlayerTab.Downloads);
         else if (link == ActivityLink.System)
-            _bus.RaiseTabRequested(PlayerTab.SystemMonitoring);
+            _bus.RaiseTabRequested(PlayerTab.System);
     }
 
     public void SetVisible(bool visible)

@@ -4,7 +4,7 @@ namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 
 /// <summary>
 /// One configured zone as the System page shows it, with its audio state. A zone whose device is
-/// not visible to the system is <see cref="ZoneAudioState.AudioDeviceMissing"/> and says so.
+/// not visible to the system is <see cref="ZoneAudioState.DeviceMissing"/> and says so.
 /// <see cref="Channel"/> and <see cref="State"/> are presentation-ready strings.
 /// </summary>
 public sealed record SystemZoneRow( string Zone, string Device, string Channel, string State, ZoneAudioState AudioState, bool IsNotPlaying = false )
@@ -14,12 +14,12 @@ public sealed record SystemZoneRow( string Zone, string Device, string Channel, 
     /// <summary>The status line's zone part: device, then its channel.</summary>
     public string DeviceLine => Device + ChannelSuffix;
     /// <summary>True when audio is present and something is to play.</summary>
-    public bool IsReady => AudioState == ZoneAudioState.Ok && !IsNotPlaying;
+    public bool IsReady => AudioState == ZoneAudioState.Ready && !IsNotPlaying;
     /// <summary>
     /// Only AudioDeviceMissing switches the zone glyph to volume-x. A zone that is Ok but not
     /// playing keeps the speaker glyph, yet gets the alert state icon because IsReady is false.
     /// </summary>
-    public bool IsMissing => AudioState == ZoneAudioState.AudioDeviceMissing;
+    public bool IsMissing => AudioState == ZoneAudioState.DeviceMissing;
     /// <summary>
     /// Unknown is neither ready nor missing, so it shows the speaker glyph with the alert state
     /// icon.

@@ -134,7 +134,7 @@ public sealed class ZoneControlRowViewModel : ObservableObject
     public string AnnouncementFor(Guid? trackId, string title, string artist) =>
         _owner.Core.StepAnnouncement(ZoneId, Name, trackId, title, artist, IsPaused);
 
-    public bool IsSteppingPrevious => _owner.Core.SteppingWay(ZoneId) == TrackStep.Prev;
+    public bool IsSteppingPrevious => _owner.Core.SteppingWay(ZoneId) == TrackStep.Previous;
 
     public bool IsSteppingNext => _owner.Core.SteppingWay(ZoneId) == TrackStep.Next;
 
@@ -166,7 +166,7 @@ public sealed class ZoneControlRowViewModel : ObservableObject
 
     public string SoundGroupName => Format(L.SoundGroupFormat);
 
-    public Task StepPrevious() => _owner.Core.StepTrackAsync(ZoneId, TrackStep.Prev, StepZone);
+    public Task StepPrevious() => _owner.Core.StepTrackAsync(ZoneId, TrackStep.Previous, StepZone);
 
     public Task StepNext() => _owner.Core.StepTrackAsync(ZoneId, TrackStep.Next, StepZone);
 

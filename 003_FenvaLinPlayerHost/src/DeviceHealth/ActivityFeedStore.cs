@@ -203,8 +203,8 @@ public sealed class ActivityFeedStore : IDisposable
         DateTimeOffset utc = new(DateTime.SpecifyKind(row.PlayedAt, DateTimeKind.Utc));
         DateTimeOffset localAt = utc.ToLocalTime();
         ActivityEventType type = row.AnnouncementId is null
-            ? ActivityEventType.Song
-            : ActivityEventType.Announcement;
+            ? ActivityEventType.TrackPlayed
+            : ActivityEventType.AnnouncementPlayed;
         // Blank or whitespace titles become null.
         string? name = string.IsNullOrWhiteSpace(row.TrackTitle) ? null : row.TrackTitle;
         string? artist = row.ArtistName;

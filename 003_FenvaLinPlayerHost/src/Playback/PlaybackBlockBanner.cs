@@ -18,7 +18,7 @@ public static class PlaybackBlockBanner
     /// Title/detail for overlay banners, or <c>null</c> when local playback stays allowed
     /// (no banner is posted).
     /// </summary>
-    public static (string Title, string Detail)? For(
+    public static (string Title, string Hint)? For(
         PlaybackBlockReason reason, ILocalizationService loc)
     {
         // Strings are read from the current localization on every call, so the result is not meant
@@ -27,10 +27,10 @@ public static class PlaybackBlockBanner
         // Any reason without a case here yields null, so no banner is posted for it.
         return reason switch
         {
-            PlaybackBlockReason.SubscriptionLapsed =>
+            PlaybackBlockReason.SubscriptionExpired =>
                 (p.DeviceHealth.Subscription.ExpiredBanner,
                     p.DeviceHealth.Subscription.ExpiredBannerHint),
-            PlaybackBlockReason.LocationQuotaExceeded =>
+            PlaybackBlockReason.LocationQuotaClosed =>
                 (p.DeviceHealth.LocationQuota.ClosedBanner,
                     p.DeviceHealth.LocationQuota.ClosedBannerHint),
             _ => null,

@@ -259,14 +259,14 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
         var due = day is null
             ? Array.Empty<PrayerDuckTracker.Duck>()
             : _prayers.TakeDue(
-                now, DateOnly.FromDateTime(now), ParsePrayers(day), config!.AdhanPauseBefore, _clock.GetOffset());
+                now, DateOnly.FromDateTime(now), ParsePrayers(day), config!.AdhanPauseBefore, config!.AdhanResumeAfter);
 
         foreach (var duck in due)
         {
             _logger.LogInformation(
                 "PRAYER: {Prayer} ({Time:HH:mm}) - ducking volume (resume at {Resume:HH:mm})",
                 duck.Name, duck.PrayerTime, duck.RestoreAt);
-            _bus.RaisePrayerStarted(duck.Name, duck.CityNameAr);
+            _bus.RaisePrayerStarted(duck.Name, config!.AdhanResumeAfter);
             // Duck every active zone.
             var zoneIds = await source.ActiveZoneIdsAsync(ct);
             foreach (var zoneId in zoneIds)
@@ -394,8 +394,9 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
             _standbyStopApplied = false;
             await ReconcileZonesAsync(source, now, timeZone, ct);
             await ReconcileAnnouncementsAsync(source, config?.CachedWorkingHoursJson, now, timeZone, ct);
-            // Prayer ducking only runs inside working hours.
-            await ReconcilePrayersAsync(source, config, now.DateTime, ct);
+            // Prayer ducking only runs inside working hours. Prayer times are location wall-clock
+            // times, so the pass compares them with the location's local time.
+            await ReconcilePrayersAsync(source, config, TimeZoneInfo.ConvertTime(now, timeZone).DateTime, ct);
         }
         finally { _gate.Release(); }
     }
@@ -537,7 +538,7 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
             // Consulted only when the tick does not play. A fire that is neither played nor missed
             // by the plan leaves no record.
             if (AnnouncementPlan.TickMissed(ann, workingHoursJson, fireAt, now, timeZone))
-                _missed?.Report(ActivityEventType.AnnouncementMissed, announcement: ann, scheduledAt: fireAt);
+                _missed?.Report(ActivityEventType.AnnouncementLate, announcement: ann, at: fireAt);
             return;
         }
 

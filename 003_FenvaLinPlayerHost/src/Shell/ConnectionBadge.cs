@@ -4,7 +4,7 @@ public static class ConnectionBadge
 {
     public const string OffClass = "off";
 
-    public static (string Text, bool On) For(bool mqttConnected, string connectedText,
+    public static (string Label, bool Connected) For(bool mqttConnected, string connectedText,
         string disconnectedText, string connectedFor)
     {
         return mqttConnected

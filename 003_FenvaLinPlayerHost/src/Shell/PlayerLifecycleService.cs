@@ -758,9 +758,9 @@ public sealed class PlayerLifecycleService : IDeviceControlActions, IDisposable
         }
 
         ControlActionOutcome outcome = await _localControl.UnpairFromDeviceAsync(
-            ResetToPairingAsync,
+            () => ResetToPairingAsync("Unpaired from the device"),
             ct);
-        if (outcome == ControlActionOutcome.Acted)
+        if (outcome == ControlActionOutcome.Applied)
         {
             UnpairRequested?.Invoke();
         }

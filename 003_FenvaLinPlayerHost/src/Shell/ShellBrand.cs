@@ -40,7 +40,7 @@ public static class ShellBrand
     /// For example, ("Shop", "Lobby") gives ("Shop", " · Lobby"). A blank or whitespace name gives
     /// ("", "Lobby") with no separator.
     /// </summary>
-    public static (string Org, string Device) For(string organization, string device)
+    public static (string Host, string Device) For(string organization, string device)
     {
         if (!string.IsNullOrWhiteSpace(organization))
         {

@@ -25,7 +25,7 @@ public sealed class AnnouncementMissLog(
     {
         // Any block reason other than None suppresses the entry, whatever kind of miss is
         // reported.
-        if (block.Reason != PlayerBlockReason.None)
+        if (block.Reason != PlaybackBlockReason.None)
             return;
         try
         {

@@ -31,7 +31,7 @@ public sealed record DeviceEvent(
     /// false even with EndedAt unset.
     /// </summary>
     public static bool IsProblemType(ActivityEventType type) =>
-        type is ActivityEventType.NetworkDown or ActivityEventType.MqttOffline or
-            ActivityEventType.AudioDestinationDown or
-            ActivityEventType.RevenueGapShort or ActivityEventType.RevenueGapLong;
+        type is ActivityEventType.ConnectionLost or ActivityEventType.AudioDeviceLost or
+            ActivityEventType.SyncFailed or ActivityEventType.DownloadsFailed or
+            ActivityEventType.PlaybackBlocked;
 }

@@ -378,7 +378,7 @@ public sealed class DeviceEventRecorder : IDisposable
                 (!suspended || zone is null)) continue;
 
             if (ZoneDeviceReading.Of(_audio, zoneId, zone?.AudioDevice, hardware)
-                is not ZoneAudioState.Good) continue;
+                is not ZoneAudioState.Ready) continue;
 
             _log.Close(ActivityEventType.AudioDeviceLost, zoneId: zoneId);
         }

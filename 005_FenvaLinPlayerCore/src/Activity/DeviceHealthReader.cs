@@ -157,7 +157,8 @@ public sealed class DeviceHealthReader : IDisposable
         // Uses the same location clock as the working hours, so both checks judge the same local
         // moment.
         var now = _locationClock.GetUtcNow();
-        return blocks.Any(b => ScheduleEvaluator.IsActive(b, now));
+        return blocks.Any(b => b.IsActive && ScheduleResolver.IsBlockActiveAt(
+            b.StartTime, b.EndTime, b.DaysActive, b.DateFrom, b.DateUntil, now, _locationClock.LocalTimeZone));
     }
 
     /// One pure question, asked once, so the tray glyph and the console box cannot

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using FenvaLin.Player.Core.Data;
-using FenvaLin.Player.Localization.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Un4seen.Bass;
@@ -123,7 +122,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
 
         // -1 when the name does not resolve; the zero speaker count set for it is never used to
         // build a mixer.
-        int deviceIndex = _soundDevices.GetDeviceIndex(deviceName, throwIfNotFound: false);
+        int deviceIndex = _soundDevices.GetDeviceIndex(deviceName, fallbackToDefault: false);
         int speakerCount = deviceIndex == -1 ? 0 : _soundDevices.GetSpeakerCount(deviceIndex);
 
         ZoneContext ctx;
@@ -357,21 +356,22 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
 
     // ── Initialization ─────────────────────────────────────────────────
 
-    public Task InitializeAsync(CancellationToken ct = default)
+    public async Task InitializeAsync(CancellationToken ct = default)
     {
         // _initialized stays false when no device was found, so a later call can try again.
-        if (_initialized) return Task.CompletedTask;
+        if (_initialized) return;
 
+        // The device list stays empty until the library has opened the devices.
+        await _soundDevices.InitializeAsync(ct);
         var devices = _soundDevices.GetSoundDevices();
         if (devices.Count == 0)
         {
             _logger.LogWarning("[BASS] No sound devices available - audio engine disabled");
-            return Task.CompletedTask;
+            return;
         }
 
         _initialized = true;
         _logger.LogInformation("[BASS] Audio engine initialized with {Count} device(s)", devices.Count);
-        return Task.CompletedTask;
     }
 
     // ── Playback control ───────────────────────────────────────────────
@@ -406,25 +406,25 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             var track = schedule.CurrentTrack;
             return new ZonePlaybackInfo(
                 ZoneId: zoneId,
-                CurrentTrackId: track?.Id,
-                CurrentTrackTitle: track?.Title,
-                CurrentTrackArtist: track?.Artist,
-                CurrentTrackAlbum: track?.Album,
-                CurrentTrackCoverUrl: track?.CoverUrl,
-                CurrentTrackGenre: track?.PrimaryGenre,
-                CurrentTrackBpm: track?.Bpm,
+                TrackId: track?.Id,
+                TrackTitle: track?.Title,
+                ArtistName: track?.Artist,
+                Album: track?.Album,
+                CoverUrl: track?.CoverUrl,
+                Genre: track?.PrimaryGenre,
+                Bpm: track?.Bpm,
                 PlaylistId: schedule.PlaylistId,
                 PlaylistName: null,
                 Volume: schedule.Volume,
-                CurrentPositionSec: pos,
-                CurrentDurationSec: len,
+                PositionSeconds: pos,
+                DurationSeconds: len,
                 TrackIndex: schedule.TrackIndex,
                 TotalTracks: schedule.TotalTracks,
                 IsPaused: ctx.IsPaused,
                 Order: schedule.Order,
-                PendingSwitch: _switches.Pending(zoneId),
+                Switch: _switches.Pending(zoneId),
                 Outgoing: schedule.GetOutgoing(),
-                [.. schedule.Loop.Select(l => l.PlaylistId)]);
+                Loop: [.. schedule.Loop.Select(l => l.PlaylistId)]);
         }
     }
 
@@ -569,7 +569,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         {
             if (!IsStub(ctx) || ctx.PendingPlay is not { } pending) continue;
             // Only stubs whose requested device now resolves are reported.
-            if (_soundDevices.GetDeviceIndex(ctx.RequestedDeviceName, throwIfNotFound: false) != -1)
+            if (_soundDevices.GetDeviceIndex(ctx.RequestedDeviceName, fallbackToDefault: false) != -1)
                 stubs.Add(new WaitingStub(zoneId, new PlayRequest(pending.Item1, pending.Item2, pending.Item3)));
         }
         return stubs;
@@ -850,7 +850,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
 
         if (!_initialized) return;
 
-        int newDeviceIndex = _soundDevices.GetDeviceIndex(newDeviceName, throwIfNotFound: false);
+        int newDeviceIndex = _soundDevices.GetDeviceIndex(newDeviceName, fallbackToDefault: false);
         int newSpeakerCount = _soundDevices.GetSpeakerCount(newDeviceIndex);
         string newLabel = ZoneDeviceSwitch.Label(newDeviceName);
 
@@ -1381,7 +1381,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         int fadeDuration;
         (deviceName, audioOutput, agcPreset, fadeDuration) = await GetZoneAudioConfigAsync(zoneId);
 
-        deviceIndex = _soundDevices.GetDeviceIndex(deviceName, throwIfNotFound: false);
+        deviceIndex = _soundDevices.GetDeviceIndex(deviceName, fallbackToDefault: false);
         // A device that does not open is treated like one that is absent.
         if (deviceIndex == -1 || !_soundDevices.SelectDevice(deviceIndex))
         {

@@ -302,7 +302,7 @@ public class BassSoundDeviceService : ISoundDeviceService
         return UnknownMediaChannels;
     }
 
-    public int GetDeviceIndex(string deviceName, bool fallbackToDefault = true)
+    public int GetDeviceIndex(string? deviceName, bool fallbackToDefault = true)
     {
         // Before the first enumeration, every name gives the default index (1) or -1.
         if (_cachedDevices == null)

@@ -5,7 +5,7 @@ namespace FenvaLin.Player.Core.Audio;
 
 /// <summary>
 /// Boots the host's standing playback. Every lifecycle path calls this once the server is up, so a start is
-/// always the same: the schedule engine's rebuild followed by the device health monitor.
+/// always the same: the audio engine's start, the schedule engine's rebuild, then the device health monitor.
 /// </summary>
 public sealed class HostPlayback
 {
@@ -26,6 +26,8 @@ public sealed class HostPlayback
         // keeps running without music.
         try
         {
+            // The engine ignores plays until it has opened its devices.
+            await _audio.InitializeAsync(ct);
             await _scheduleEngine.RebuildAllAsync(ct);
             _logger.LogInformation("Schedule engine kicked - first reconcile complete, tick loop running");
         }

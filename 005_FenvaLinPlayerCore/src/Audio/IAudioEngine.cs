@@ -62,7 +62,7 @@ public interface IAudioEngine : IDisposable
     /// Plays an announcement's track files at <paramref name="volume"/>%,
     /// returning when the whole sequence has played.
     /// </summary>
-    Task<AnnouncementPlayResult> PlayAnnouncementAsync(
+    Task<AnnouncementPlayResult?> PlayAnnouncementAsync(
         Guid zoneId, IReadOnlyList<string> trackPaths, int volume,
         CancellationToken ct = default);
 
@@ -100,7 +100,7 @@ public interface IAudioEngine : IDisposable
     bool IsZonePlaying(Guid zoneId);
 
     /// <summary>Snapshot of a zone's playback state for the dashboard.</summary>
-    ZonePlaybackInfo GetPlaybackInfo(Guid zoneId);
+    ZonePlaybackInfo? GetPlaybackInfo(Guid zoneId);
 
     /// <summary>Fired when a zone's current track begins playing.</summary>
     event Action<Guid /*zoneId*/, Guid /*trackId*/>? TrackStarted;
@@ -118,7 +118,7 @@ public interface IAudioEngine : IDisposable
     bool IsZoneDeviceDisconnected(Guid zoneId);
 
     /// <summary>The output hold recorded for the zone.</summary>
-    ZoneOutputHold GetOutputHold(Guid zoneId);
+    ZoneOutputHold? GetOutputHold(Guid zoneId);
 
     /// <summary>
     /// True when the zone is out of music because its playlist could not be

@@ -11,7 +11,7 @@ internal interface IBassDeviceApi
     int DeviceCount();
 
     /// <summary>The entry snapshot at a slot.</summary>
-    BassDeviceEntry Entry(int index);
+    BassDeviceEntry? Entry(int index);
 
     /// <summary>Initializes the device at a slot.</summary>
     BASSError Init(int index);
@@ -23,5 +23,5 @@ internal interface IBassDeviceApi
     /// The output's channels and sample rate; null when no qualifying output
     /// exists.
     /// </summary>
-    (int Channels, int SampleRate)? OutputOf(int index);
+    (int Speakers, int SamplingRate)? OutputOf(int index);
 }

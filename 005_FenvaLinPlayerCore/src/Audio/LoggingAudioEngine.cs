@@ -196,7 +196,7 @@ public class LoggingAudioEngine : IAudioEngine
             Short(zoneId), step, playing ? "changed" : "nothing playing");
         // No track is resolved, so the two track fields are null whatever the outcome.
         return Task.FromResult(new TrackChangeResult(
-            playing ? TrackChangeOutcome.Changed : TrackChangeOutcome.NotPlaying, step, null, null));
+            playing ? TrackChangeOutcome.Changed : TrackChangeOutcome.NoMusic, step, null, null));
     }
 
     public Task StopAllAsync(CancellationToken ct = default)

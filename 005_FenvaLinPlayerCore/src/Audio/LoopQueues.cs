@@ -32,7 +32,7 @@ internal sealed class LoopQueues
         Guid playlistId,
         List<CachedTrack> tracks,
         ShuffleRule rule,
-        IReadOnlyDictionary<Guid, int> saved,
+        IReadOnlyDictionary<Guid, int>? saved,
         Guid? resumeAfter)
     {
         // An empty queue counts as none: a new one replaces it below.
@@ -42,12 +42,12 @@ internal sealed class LoopQueues
             {
                 // The order drawn under the old rule does not carry over: the queue is dealt again
                 // from the tracks under the new one.
-                queue.NewRound(rule, tracks);
+                queue.NewRound(rule, tracks, keepCurrent: false);
                 return (queue, queue.DeviceOrder);
             }
 
             // Adopt runs before Advance, so the step is taken over the adopted tracks.
-            var adopted = queue.Adopt(tracks);
+            var adopted = queue.Adopt(tracks, saved);
 
             // A reshuffle on the step, or adopted tracks in the queue's own order, are its own order.
             var step = queue.Advance();
@@ -62,8 +62,8 @@ internal sealed class LoopQueues
         var arrangement = queue.Arrange(saved, resumeAfter);
         _queues[playlistId] = queue;
 
-        // Only these three arrangements report an order of the queue's own.
-        return (queue, arrangement.Item1 is TrackQueue.Arrangement.DeviceOrder or TrackQueue.Arrangement.Resumed or TrackQueue.Arrangement.OnListing);
+        // Only these three arrangements dealt an order of the queue's own that is not saved yet.
+        return (queue, arrangement.Item1 is TrackQueue.Arrangement.FreshShuffle or TrackQueue.Arrangement.Merged or TrackQueue.Arrangement.Reshuffled);
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ internal sealed class LoopQueues
     /// queue, so it can be taken more than once without the answers drifting apart. Nothing when the
     /// table has fewer than two lists or would not move.
     /// </summary>
-    public LoopNext Peek(Guid current, Guid? to, List<CachedTrack> toTracks)
+    public LoopNext? Peek(Guid current, Guid? to, List<CachedTrack> toTracks)
     {
         // A table of one has no list to move to — its queue simply laps.
         if (Rotation.Lists.Count < 2 || to is not { } toList || toList == current) return null;

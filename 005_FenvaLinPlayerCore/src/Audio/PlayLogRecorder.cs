@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FenvaLin.Player.Core.Data;
 using FenvaLin.Player.Core.Data.Entities;
-using FenvaLin.Player.Core.Schedule;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;

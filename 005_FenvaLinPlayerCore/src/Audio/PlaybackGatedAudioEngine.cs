@@ -80,9 +80,9 @@ public sealed class PlaybackGatedAudioEngine : IAudioEngine
     /// callers must handle null. There is no unplayable check here because announcements take track
     /// paths, not a playlist.
     /// </summary>
-    public Task<AnnouncementPlayResult> PlayAnnouncementAsync(Guid zoneId, IReadOnlyList<string> trackPaths,
+    public Task<AnnouncementPlayResult?> PlayAnnouncementAsync(Guid zoneId, IReadOnlyList<string> trackPaths,
         int volume, CancellationToken ct = default) =>
-        Blocked(nameof(PlayAnnouncementAsync)) ? Task.FromResult<AnnouncementPlayResult>(null!)
+        Blocked(nameof(PlayAnnouncementAsync)) ? Task.FromResult<AnnouncementPlayResult?>(null)
         : _inner.PlayAnnouncementAsync(zoneId, trackPaths, volume, ct);
 
     public bool IsAnnouncementPlaying(Guid zoneId) => _inner.IsAnnouncementPlaying(zoneId);
@@ -138,10 +138,10 @@ public sealed class PlaybackGatedAudioEngine : IAudioEngine
     public Task SetAnnouncementVolumeAsync(Guid zoneId, int volume, CancellationToken ct = default) =>
         _inner.SetAnnouncementVolumeAsync(zoneId, volume, ct);
     public Task StopAllAsync(CancellationToken ct = default) => _inner.StopAllAsync(ct);
-    public Task ReconfigureZoneAudioAsync(Guid zoneId, string newDeviceName, string newAudioOutput, CancellationToken ct = default) =>
+    public Task ReconfigureZoneAudioAsync(Guid zoneId, string newDeviceName, string? newAudioOutput, CancellationToken ct = default) =>
         _inner.ReconfigureZoneAudioAsync(zoneId, newDeviceName, newAudioOutput, ct);
     public bool IsZoneDeviceDisconnected(Guid zoneId) => _inner.IsZoneDeviceDisconnected(zoneId);
-    public ZoneOutputHold GetOutputHold(Guid zoneId) => _inner.GetOutputHold(zoneId);
+    public ZoneOutputHold? GetOutputHold(Guid zoneId) => _inner.GetOutputHold(zoneId);
 
     // Zone-local state (no BASS): always pass through, regardless of a block.
     public Task SetLoopAsync(Guid zoneId, ZoneLoop loop, CancellationToken ct = default) => _inner.SetLoopAsync(zoneId, loop, ct);

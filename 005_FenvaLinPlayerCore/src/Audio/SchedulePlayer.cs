@@ -461,6 +461,22 @@ public partial class SchedulePlayer : IDisposable
     }
 
     /// <summary>
+    /// A change went through after a loop advance left a list that is no longer in the rotation:
+    /// the move off that list is reported once, with the track it left and the one it started.
+    /// </summary>
+    private void NoteMoveOffLeftList(Guid? from, Guid? now)
+    {
+        Guid? left;
+        using (_lock.EnterScope())
+        {
+            left = _leftList;
+            _leftList = null;
+        }
+
+        if (left != null) MovedOffLeftList?.Invoke(_zoneId, from, now);
+    }
+
+    /// <summary>
     /// The saved position this zone's loop starts at: the list last sounding (any loop
     /// list with a Position row), or the first list when none has one yet. Nothing
     /// when loops are off.
@@ -827,14 +843,14 @@ public partial class SchedulePlayer : IDisposable
             // here.
             if (endedTrack == null) _logger.LogInformation("[Schedule] Zone {Zone}: track {Step} requested - {Outcome}", S(_zoneId), step, outcome);
             return new(outcome, step,
-                From: from,
-                Started: outcome is TrackChangeOutcome.Changed or TrackChangeOutcome.Restarted ? now : null);
+                FromTrackId: from,
+                ToTrackId: outcome is TrackChangeOutcome.Changed or TrackChangeOutcome.Restarted ? now : null);
         }
         catch (Exception ex)
         {
             // An exception escaping here would kill the process; log it and report the failure.
             _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in ChangeTrack", S(_zoneId));
-            return new(TrackChangeOutcome.Failed, step, From: from, Started: null);
+            return new(TrackChangeOutcome.Failed, step, FromTrackId: from, ToTrackId: null);
         }
         finally { lock (_lock) _transition.Close(); }
     }
@@ -887,8 +903,8 @@ public partial class SchedulePlayer : IDisposable
 
             // The size before adopting is kept only for the log line.
             var keptCount = _queue.Kept.Count;
-            // With restart: false the queue keeps its position and only takes in the changed list.
-            if (refreshed != null && _queue.Adopt(refreshed, deviceOrder, restart: false))
+            // With force: false the queue keeps its position and only takes in the changed list.
+            if (refreshed != null && _queue.Adopt(refreshed, deviceOrder, force: false))
             {
                 _logger.LogInformation("[Schedule] Zone {Zone}: Track list {Change} {Old} → {New}", S(_zoneId), DescribeListChange(keptCount, _queue.Kept.Count), keptCount, _queue.Kept.Count);
                 // A changed list is persisted when the rule keeps a device order.
@@ -897,7 +913,7 @@ public partial class SchedulePlayer : IDisposable
 
             switch (_queue.Advance())
             {
-                case TrackQueue.Step.MoveOn: return;
+                case TrackQueue.Step.Empty: return; // an empty list has no order to save
                 case TrackQueue.Step.Reshuffled:
                     reorder = true; // the saved order must carry the re-shuffle
                     _logger.LogInformation("[Schedule] Zone {Zone}: Playlist loop - re-shuffled harmonically", S(_zoneId));

@@ -15,9 +15,9 @@ public sealed record TrackChangeResult(
     Guid? ToTrackId = null)
 {
     /// <summary>
-    /// Whether the change went through: the outcome is Loaded or EmptyListOnBoot.
+    /// Whether the change went through: the outcome is Changed or Restarted.
     /// </summary>
-    public bool Moved => Outcome is TrackChangeOutcome.Loaded or TrackChangeOutcome.EmptyListOnBoot;
+    public bool Moved => Outcome is TrackChangeOutcome.Changed or TrackChangeOutcome.Restarted;
 
     /// <summary>
     /// A change that did not move, with no track ids.

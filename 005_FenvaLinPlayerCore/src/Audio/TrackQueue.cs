@@ -308,7 +308,7 @@ internal sealed class TrackQueue
     /// </returns>
     public bool Adopt(
         List<CachedTrack> reloaded,
-        IReadOnlyDictionary<Guid, int> savedOrder,
+        IReadOnlyDictionary<Guid, int>? savedOrder,
         bool force = false)
     {
         // An empty queue meeting rows is a first load: it is dealt fresh with no resume point, and

@@ -63,7 +63,7 @@ internal sealed class TrackTransition
         // playing.
         refusal = IsOpen || Outgoing != 0
             ? TrackChangeOutcome.Busy
-            : currentStream == 0 ? TrackChangeOutcome.Stopped : TrackChangeOutcome.Changed;
+            : currentStream == 0 ? TrackChangeOutcome.NoMusic : TrackChangeOutcome.Changed;
         if (refusal != TrackChangeOutcome.Changed)
         {
             return false;

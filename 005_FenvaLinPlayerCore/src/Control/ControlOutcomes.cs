@@ -17,6 +17,8 @@ public enum ControlActionOutcome
     Offline,
     /// <summary>The request was refused.</summary>
     Refused,
+    /// <summary>The device is not paired, so there is nothing to act on.</summary>
+    NotPaired,
 }
 
 /// <summary>
@@ -30,6 +32,8 @@ public enum ControlCallOutcome
     Conflict,
     /// <summary>Refused.</summary>
     Refused,
+    /// <summary>Forbidden: the device may not make this call (HTTP 403).</summary>
+    Forbidden,
     /// <summary>The service is unavailable or the request itself failed.</summary>
     Unavailable,
 }

@@ -41,7 +41,7 @@ public class DeviceControlApi
     public virtual Task<ControlCallResult<ControlPolicy>> LowerModeAsync(string policyVersion, CancellationToken ct = default)
         => PolicyCallAsync(HttpMethod.Post, "mode", new { mode = "central", policyVersion }, ct);
 
-    public virtual Task<ControlCallResult<ControlPolicy>> SetPinAsync(string currentPin, string newPin, CancellationToken ct = default)
+    public virtual Task<ControlCallResult<ControlPolicy>> SetPinAsync(string? currentPin, string newPin, CancellationToken ct = default)
         => PolicyCallAsync(HttpMethod.Put, "pin", new { currentPin, newPin }, ct);
 
     public virtual Task<ControlCallResult<ControlPolicy>> RemovePinAsync(string currentPin, CancellationToken ct = default)
@@ -215,12 +215,12 @@ public class DeviceControlApi
                     method, url, (int)response.StatusCode, rejected);
                 return new ControlCallResult<T>(ControlCallOutcome.Refused, default, rejected);
             }
-            // 400, 403 and 404 are refusals and 409 is a conflict; every other status, 5xx
-            // included, is treated as temporarily unavailable.
+            // 400 and 404 are refusals, 403 is forbidden and 409 is a conflict; every other
+            // status, 5xx included, is treated as temporarily unavailable.
             var outcome = response.StatusCode switch
             {
-                HttpStatusCode.BadRequest or HttpStatusCode.Forbidden or HttpStatusCode.NotFound
-                    => ControlCallOutcome.Refused,
+                HttpStatusCode.BadRequest or HttpStatusCode.NotFound => ControlCallOutcome.Refused,
+                HttpStatusCode.Forbidden => ControlCallOutcome.Forbidden,
                 HttpStatusCode.Conflict => ControlCallOutcome.Conflict,
                 _ => ControlCallOutcome.Unavailable
             };

@@ -31,13 +31,13 @@ public sealed record PendingTrackChange(
     /// <summary>
     /// The wire name for a step result, or null for an outcome that made no track
     /// change. The engine already names <see cref="TrackChangeOutcome.Restarted"/>
-    /// and <see cref="TrackChangeOutcome.Stepped"/> apart, so the detail is not
+    /// and <see cref="TrackChangeOutcome.Changed"/> apart, so the detail is not
     /// re-derived from the track ids here.
     /// </summary>
     public static string? ActionOf(TrackChangeResult result) => result.Outcome switch
     {
         TrackChangeOutcome.Restarted => Restart,
-        TrackChangeOutcome.Stepped => result.Step == TrackStep.Previous ? Previous : Next,
+        TrackChangeOutcome.Changed => result.Step == TrackStep.Previous ? Previous : Next,
         _ => null,
     };
 }

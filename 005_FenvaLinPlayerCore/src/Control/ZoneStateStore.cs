@@ -529,6 +529,10 @@ public sealed partial class ZoneStateStore
 
         public ServerField<bool>? AnnouncementsMutedServer { get; set; }
 
+        /// <summary>Any field still waiting for the controller's acknowledgment.</summary>
+        public bool HasPending => PausedPendingAt is not null || VolumePendingAt is not null
+            || MutedPendingAt is not null || AnnouncementsMutedPendingAt is not null;
+
         public ZoneControlState ToState()
         {
             return new ZoneControlState(Paused, Volume, Muted, AnnouncementsMuted);

@@ -88,17 +88,17 @@ public class PlayerDbContext : DbContext
     }
 
     /// <summary>
-    /// Reads the device config row. `tracking: false` returns a detached copy;
-    /// `tracking: true` returns the tracked entity, reloaded from the database so
+    /// Reads the device config row. `track: false` returns a detached copy;
+    /// `track: true` returns the tracked entity, reloaded from the database so
     /// holders of that instance observe the current values.
     /// </summary>
     public async Task<DeviceConfig?> GetConfigAsync(
         CancellationToken ct = default,
-        bool tracking = false)
+        bool track = false)
     {
         // Ordering by Id makes "first" the same row every call when several rows exist.
         var query = DeviceConfig.OrderBy(c => c.Id);
-        if (!tracking)
+        if (!track)
             return await query.AsNoTracking().FirstOrDefaultAsync(ct);
 
         var cfg = await query.FirstOrDefaultAsync(ct);

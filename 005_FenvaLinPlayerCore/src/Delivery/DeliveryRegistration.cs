@@ -1,4 +1,3 @@
-using FenvaLin.Player.Core.Api;
 using FenvaLin.Player.Core.Mqtt;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;

@@ -141,8 +141,8 @@ public class DeliveryReportApi
             .ToList());
 
     internal sealed record ReportBody(List<SignalItem> Signals, List<CommandItem> Commands);
-    internal sealed record SignalItem(string Kind, Guid ScopeId, long Revision, string Stage, string Reason);
-    internal sealed record CommandItem(Guid CommandId, string Stage, string Reason);
+    internal sealed record SignalItem(string Kind, Guid ScopeId, long Revision, string Stage, string? Reason);
+    internal sealed record CommandItem(Guid CommandId, string Stage, string? Reason);
 
     private sealed class Envelope { [JsonPropertyName("data")] public AnswerDto? Data { get; set; } }
     private sealed class AnswerDto { [JsonPropertyName("rejected")] public List<RejectedDto>? Rejected { get; set; } }

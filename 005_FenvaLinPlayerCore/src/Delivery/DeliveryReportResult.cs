@@ -1,8 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using FenvaLin.Player.Core.Api;
 using FenvaLin.Player.Core.Mqtt;
-using FenvaLin.Player.Core.Mqtt.Messages;
 
 namespace FenvaLin.Player.Core.Delivery;
 

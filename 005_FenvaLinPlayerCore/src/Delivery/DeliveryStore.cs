@@ -78,8 +78,10 @@ public sealed class DeliveryStore
         IReadOnlyList<DeliveryReport> reports,
         CancellationToken ct = default) => WithDbAsync<long?>(async db =>
     {
-        // The duplicate check spans every player's rows, not just the current one.
-        if (await db.InboxMessages.AnyAsync(m => m.MessageId == message.MessageId, ct))
+        // The duplicate check spans every player's rows, not just the current one. Only a command
+        // carries an id; a signal is never a duplicate.
+        if (message.CommandId is { } commandId
+            && await db.InboxMessages.AnyAsync(m => m.CommandId == commandId, ct))
             return null;
 
         db.InboxMessages.Add(message);
@@ -96,7 +98,7 @@ public sealed class DeliveryStore
         catch (DbUpdateException)
         {
             // The window between the AnyAsync check and the insert is closed by the unique
-            // index on MessageId; whichever loses that race is treated as a duplicate.
+            // index on CommandId; whichever loses that race is treated as a duplicate.
             return null;
         }
     }, ct);

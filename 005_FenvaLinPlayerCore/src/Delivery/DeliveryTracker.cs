@@ -108,7 +108,7 @@ public sealed class DeliveryTracker
     /// processed; a kind's signals are marked read once its sync outcome is recorded.
     /// </summary>
     public async Task<InboxAdmission> AdmitSignalAsync(Guid playerId, string topic, string payload,
-        bool retained, string kind, Guid? scopeId, CancellationToken ct = default)
+        bool retained, string? kind, Guid? scopeId, CancellationToken ct = default)
     {
         var receivedAt = UtcNow;
         var message = new InboxMessage

@@ -38,7 +38,7 @@ public class DeviceIdentityService(
 
     public async Task<string> GetDeviceIdAsync()
     {
-        var config = await db.GetConfigAsync(activeOnly: true);
+        var config = await db.GetConfigAsync(track: true);
 
         // An empty stored ID is treated as absent and goes through recovery.
         if (config?.DeviceId is { Length: > 0 } existingId)

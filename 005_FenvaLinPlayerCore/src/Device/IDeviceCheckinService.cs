@@ -8,7 +8,7 @@ namespace FenvaLin.Player.Core.Device;
 public interface IDeviceCheckinService
 {
     /// <summary>Checks in, stamps the result, and returns what the server asked for.</summary>
-    Task<CheckinResult> CheckinAsync(CancellationToken ct = default);
+    Task<CheckinResult?> CheckinAsync(CancellationToken ct = default);
 
     /// <summary>Orderly disconnect on shutdown, so the following check-in is not a cold boot.</summary>
     Task<bool> CheckoutAsync(CancellationToken ct = default);

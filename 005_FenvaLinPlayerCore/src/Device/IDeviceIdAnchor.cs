@@ -7,7 +7,7 @@ namespace FenvaLin.Player.Core.Device;
 public interface IDeviceIdAnchor
 {
     /// <summary>The anchored id, or absent when nothing is there or the read failed.</summary>
-    string Read();
+    string? Read();
 
     /// <summary>
     /// Stores the device id so that a later install on the same machine recovers

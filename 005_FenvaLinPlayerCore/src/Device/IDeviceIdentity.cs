@@ -15,7 +15,7 @@ public interface IDeviceIdentity
     /// Replaces the active id after the server refused it as another install's, and returns
     /// the fresh one to pair under.
     /// </summary>
-    Task<string> ResetClonedIdentityAsync(string rejectedDeviceId, CancellationToken ct = default);
+    Task<string?> ResetClonedIdentityAsync(string rejectedDeviceId, CancellationToken ct = default);
 
     /// <summary>Operating system name, e.g. windows/osx/linux.</summary>
     string GetOsName();

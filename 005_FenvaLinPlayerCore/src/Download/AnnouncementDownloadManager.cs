@@ -100,13 +100,13 @@ public class AnnouncementDownloadManager : QueuedDownloadManager
                         track.DownloadStatus, track.LocalPath, track.FileUrl,
                         track.RetryCount, _config.MaxRetries);
 
-                    if (disposition == DownloadDisposition.Satisfied)
+                    if (disposition == DownloadDisposition.Local)
                     {
                         alreadyDownloaded++;
                         alreadyDownloadedBytes += track.FileSizeBytes ?? 0;
                         continue;
                     }
-                    // A disposition other than Satisfied or Queue leaves the track out of both the
+                    // A disposition other than Local or Queue leaves the track out of both the
                     // done count and the queue.
                     if (disposition != DownloadDisposition.Queue)
                         continue;

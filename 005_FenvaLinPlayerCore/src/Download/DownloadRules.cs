@@ -57,9 +57,9 @@ public static class DownloadRules
         // A Downloaded record whose file is gone falls through and goes back to the queue.
         if (status == DownloadStatus.Downloaded && !string.IsNullOrEmpty(localPath) && File.Exists(localPath))
             return DownloadDisposition.Local;
-        // Parsed as (None or Failed) and count at the limit; Downloading or Downloaded never
+        // Parsed as (NotDownloaded or Failed) and count at the limit; Downloading or Downloaded never
         // counts as exhausted.
-        if (status is DownloadStatus.None or DownloadStatus.Failed && retryCount >= maxRetries)
+        if (status is DownloadStatus.NotDownloaded or DownloadStatus.Failed && retryCount >= maxRetries)
             return DownloadDisposition.Exhausted;
         return string.IsNullOrEmpty(fileUrl) ? DownloadDisposition.NoSource : DownloadDisposition.Queue;
     }

@@ -84,14 +84,14 @@ public sealed class DownloadStatusReader
 
         var allEntries = entries.Concat(announcementEntries).ToList();
 
-        // RecentDownloads lists the newest first, and Failed sorts by title under the current
+        // Downloaded lists the newest first, and Failed sorts by title under the current
         // culture. Playlist names are deduplicated case-sensitively, with blank ones dropped.
         return new DownloadStatusSnapshot(
-            MusicCache: Summarize(entries),
-            LedsCache: Summarize(announcementEntries),
-            FetchOrder: FetchOrder(
+            Music: Summarize(entries),
+            Announcements: Summarize(announcementEntries),
+            Queue: FetchOrder(
                 InEngineOrder(entries, musicQueue), InEngineOrder(announcementEntries, announcementQueue)),
-            RecentDownloads: allEntries
+            Downloaded: allEntries
                 .Where(e => e.State == DownloadEntryState.Local)
                 .OrderByDescending(e => e.DownloadedAt)
                 .ToList(),
@@ -99,14 +99,14 @@ public sealed class DownloadStatusReader
                 .Where(e => e.State == DownloadEntryState.Failed)
                 .OrderBy(e => e.Title, StringComparer.CurrentCulture)
                 .ToList(),
-            Playlists: blocks
+            PlaylistNames: blocks
                 .Select(b => b.PlaylistName)
                 .Where(n => !string.IsNullOrWhiteSpace(n))
                 .Select(n => n!)
                 .Distinct().ToList(),
-            ActiveAnnouncementCount: announcements.Count(a => a.IsActive),
+            ActiveAnnouncements: announcements.Count(a => a.IsActive),
             MaxRetries: maxRetries,
-            MinFreeDiskBytes: _config.MinDiskSpaceBytes,
+            MinDiskSpaceBytes: _config.MinDiskSpaceBytes,
             FreeDiskBytes: ReadFreeDiskBytes());
     }
 
@@ -161,21 +161,21 @@ public sealed class DownloadStatusReader
         queue.TryGetValue(id, out var queued);
         var entryState = DownloadRules.EntryState(disposition, status);
         // Local entries never carry a reason. A waiting or downloading entry gets one only while
-        // an earlier error text is kept. Attempt prefers the queue's live retry count over the
+        // an earlier error text is kept. RetryCount prefers the queue's live retry count over the
         // stored one.
         return new DownloadEntry(
             kind, id, title, subtitle, size ?? 0,
-            EntryState: entryState,
-            Reason: entryState == DownloadEntryState.Failed || (entryState != DownloadEntryState.Local && error is not null)
+            State: entryState,
+            Failure: entryState == DownloadEntryState.Failed || (entryState != DownloadEntryState.Local && error is not null)
                 ? ReasonOf(disposition, status, error) : DownloadFailureReason.None,
-            Attempt: queued?.RetryCount ?? retryCount,
+            RetryCount: queued?.RetryCount ?? retryCount,
             // Only a file on disk has a download time; anything else carries nothing.
             DownloadedAt: entryState == DownloadEntryState.Local
                 ? new DateTimeOffset(File.GetLastWriteTimeUtc(localPath!), TimeSpan.Zero) : null,
             // Where the item sits in its engine's queue, if it is queued.
             Priority: queued?.Priority,
             ScheduleStart: queued?.ScheduleStart,
-            Waiting: entryState != DownloadEntryState.Local && DownloadRules.IsTransient(error));
+            RetriesWithoutLimit: entryState != DownloadEntryState.Local && DownloadRules.IsTransient(error));
     }
 
     private static DownloadFailureReason ReasonOf(
@@ -203,18 +203,18 @@ public sealed class DownloadStatusReader
     private static DownloadStreamStatus Summarize(List<DownloadEntry> entries)
     {
         var local = entries.Where(e => e.State == DownloadEntryState.Local).ToList();
-        // Failed bytes count toward ExpectedBytes but toward neither LocalBytes nor SkippedBytes.
-        // For example, local 10 MB, waiting 20 MB and failed 30 MB give expected 60, local 10 and
-        // skipped 20.
+        // Failed bytes count toward TotalBytes but toward neither LocalBytes nor RemainingBytes.
+        // For example, local 10 MB, waiting 20 MB and failed 30 MB give total 60, local 10 and
+        // remaining 20.
         return new DownloadStreamStatus(
-            LocalCount: local.Count,
-            DownloadingCount: entries.Count(e => e.State == DownloadEntryState.Downloading),
-            WaitingCount: entries.Count(e => e.State == DownloadEntryState.Waiting),
-            FailedCount: entries.Count(e => e.State == DownloadEntryState.Failed),
+            Local: local.Count,
+            Downloading: entries.Count(e => e.State == DownloadEntryState.Downloading),
+            Waiting: entries.Count(e => e.State == DownloadEntryState.Waiting),
+            Failed: entries.Count(e => e.State == DownloadEntryState.Failed),
             // What this player should hold: every file, whether or not it is on disk yet.
-            ExpectedBytes: entries.Sum(e => e.SizeBytes),
+            TotalBytes: entries.Sum(e => e.SizeBytes),
             LocalBytes: local.Sum(e => e.SizeBytes),
-            SkippedBytes: entries
+            RemainingBytes: entries
                 .Where(e => e.State is DownloadEntryState.Downloading or DownloadEntryState.Waiting)
                 .Sum(e => e.SizeBytes),
             LastDownloadedAt: local.Count == 0 ? null : local.Max(e => e.DownloadedAt));

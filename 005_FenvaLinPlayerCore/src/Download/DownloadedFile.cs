@@ -21,7 +21,7 @@ public static class DownloadedFile
 
     /// Backfill without a new check: a record from before the identity was kept
     /// names the source by the time it is loaded.
-    public static void Pin(IDownloadRecord record)
+    public static void Pin(this IDownloadRecord record)
     {
         // A record that holds no downloaded file has nothing on disk to describe, so it is left
         // blank.
@@ -73,7 +73,7 @@ public static class DownloadedFile
         => string.IsNullOrEmpty(path) || !File.Exists(path) ? null : new FileInfo(path).Length;
 
     /// The file is complete: what is on disk and what it came from, as one.
-    public static void Adopt(IDownloadRecord record, string? path, string? url, long? size)
+    public static void Adopt(this IDownloadRecord record, string? path, string? url, long? size)
     {
         record.LocalPath = path;
         record.LocalFileUrl = url;

@@ -85,7 +85,7 @@ public class MusicDownloadManager : QueuedDownloadManager
                 {
                     // Priority depends on the current time and the clock's zone, so the same
                     // schedule can give a different order at each rebuild.
-                    var (priority, start) = PriorityCalculator.Calculate(new ScheduleBlockRet<CachedScheduleBlock>(block), now, zone);
+                    var (priority, start) = PriorityCalculator.Calculate([block], now, zone);
 
                     var trackIds = playlistTracks.Where(pt => pt.PlaylistId == block.PlaylistId);
                     foreach (var pt in trackIds)
@@ -115,17 +115,17 @@ public class MusicDownloadManager : QueuedDownloadManager
                         track.RetryCount, _config.MaxRetries);
 
                     // A finished download whose file awaits replacement is queued again under a new name.
-                    var pricedOut = disposition == DownloadDisposition.Done
+                    var pricedOut = disposition == DownloadDisposition.Local
                         && DownloadedFile.AwaitsReplacement(track, _config.MaxRetries);
 
-                    if (disposition == DownloadDisposition.Done && !pricedOut)
+                    if (disposition == DownloadDisposition.Local && !pricedOut)
                     {
                         downloadedCount++;
                         downloadedSize += track.FileSizeBytes ?? 0;
                         continue;
                     }
 
-                    // Tracks that are neither Done nor Queue are left out of the queue, though
+                    // Tracks that are neither Local nor Queue are left out of the queue, though
                     // their size still counts toward totalSize.
                     if (disposition != DownloadDisposition.Queue && !pricedOut) continue;
 
@@ -335,7 +335,7 @@ public class MusicDownloadManager : QueuedDownloadManager
                 var zone = _clock.LocalTimeZone;
                 // Only blocks whose calculated priority is Critical count toward readiness; the
                 // result depends on the current time and zone.
-                activeBlocks = blocks.Where(b => PriorityCalculator.Calculate(new ScheduleBlockRet<CachedScheduleBlock>(b), now, zone).Item1 == DownloadPriority.Critical).ToList();
+                activeBlocks = blocks.Where(b => PriorityCalculator.Calculate([b], now, zone).Item1 == DownloadPriority.Critical).ToList();
 
                 // With no critical block nothing is reported, so the sink keeps whatever readiness
                 // it last received.

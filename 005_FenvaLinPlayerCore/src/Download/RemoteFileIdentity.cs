@@ -17,6 +17,6 @@ public static class RemoteFileIdentity
     /// <summary>
     /// Two null or empty URLs count as unchanged.
     /// </summary>
-    public static bool HasChanged(string? existing, string? incoming)
+    public static bool HasChanged(this string? existing, string? incoming)
         => !string.Equals(Of(existing), Of(incoming), StringComparison.Ordinal);
 }

@@ -20,7 +20,7 @@ public interface IMqttService
     bool IsConnected { get; }
 
     /// <summary>`host:port` of the active session, for diagnostics - empty when idle.</summary>
-    string BrokerEndpoint { get; }
+    string? BrokerEndpoint { get; }
 
     /// <summary>
     /// Takes the details that a credential refresh produced. BrokerEndpoint reflects this session

@@ -4,14 +4,6 @@ using Microsoft.Extensions.Logging;
 namespace FenvaLin.Player.Core.Mqtt;
 
 /// <summary>
-/// Re-authenticates the player against the server to obtain fresh MQTT credentials.
-/// </summary>
-public interface IMqttCredentialSource
-{
-    Task<MqttConnectionInfo?> RefreshAsync(CancellationToken ct = default);
-}
-
-/// <summary>
 /// Production credential source: PlayerAuthService is scoped (it holds the player's
 /// IHttpClientFactory client), so a long-lived singleton pulls a fresh one per refresh rather
 /// than capturing one that is meant to be short-lived.

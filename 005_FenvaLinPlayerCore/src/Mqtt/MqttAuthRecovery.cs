@@ -157,8 +157,8 @@ public sealed class MqttAuthRecovery : IDisposable
         // exception from it propagates before this line.
         Finish();
         return connected
-            ? AuthRecoveryLoop.AttemptResult.Stop
-            : AuthRecoveryLoop.AttemptResult.Completed;
+            ? AuthRecoveryLoop.AttemptResult.Done
+            : AuthRecoveryLoop.AttemptResult.Stop;
     }
 
     private async Task<bool> ConnectAsync(MqttConnectionInfo connection, CancellationToken ct)

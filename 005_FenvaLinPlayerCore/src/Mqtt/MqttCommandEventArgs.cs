@@ -6,7 +6,7 @@ namespace FenvaLin.Player.Core.Mqtt;
 public class MqttCommandEventArgs : EventArgs
 {
     public required string Action { get; init; }
-    public Dictionary<string, object>? Params { get; init; }
+    public Dictionary<string, object?>? Params { get; init; }
     public Guid CommandId { get; init; }
     public bool IsRetained { get; init; }
     public Guid PlayerId { get; init; }

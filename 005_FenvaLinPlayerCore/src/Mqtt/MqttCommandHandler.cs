@@ -180,7 +180,7 @@ public class MqttCommandHandler
         // Falls back to the default text when there are no params, no reason key, or its ToString
         // returns null.
         var reason = cmd.Params?.TryGetValue("reason", out var r) == true
-            ? r.ToString() ?? "Unpaired by administrator"
+            ? r?.ToString() ?? "Unpaired by administrator"
             : "Unpaired by administrator";
 
         _logger.LogWarning("Received MQTT unpair command. Reason: {Reason}", reason);
@@ -226,7 +226,7 @@ public class MqttCommandHandler
         // reset.
         var kind = cmd.Action.Equals("full_reset", StringComparison.OrdinalIgnoreCase)
             ? DataResetKind.Full
-            : DataResetKind.RefreshOnly;
+            : DataResetKind.Refresh;
         _logger.LogInformation("Command: {Action} - data reset ({Kind})", cmd.Action, kind);
 
         if (DataResetRequested == null)

@@ -4,11 +4,12 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
+using FenvaLin.Player.Core.Configuration;
 using FenvaLin.Player.Core.Delivery;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using MQTTnet;
 using MQTTnet.Adapter;
-using MQTTnet.Client;
 using MQTTnet.Formatter;
 using MQTTnet.Packets;
 using MQTTnet.Protocol;
@@ -42,7 +43,7 @@ public class MqttService : IMqttService, IDisposable
     private readonly Func<double> _roll;
     private readonly TimeSpan? _clientTimeout;
     private readonly bool _allowPlaintext;
-    private MqttConnectionInfo _connectionInfo;
+    private MqttConnectionInfo? _connectionInfo;
     private Timer? _heartbeatTimer;
     private readonly ZoneStatusReporter? _statusReporter;
     private readonly MqttInboundRouter _inbound;
@@ -81,6 +82,21 @@ public class MqttService : IMqttService, IDisposable
     // One connect attempt at a time: a CONNECT that arrives while another is already on
     // the wire is answered by the broker with a protocol error and closed.
     private readonly SemaphoreSlim _connectGate = new(1, 1);
+
+    /// <summary>
+    /// The container's constructor: a new broker client, the system clock and the plaintext switch
+    /// from <c>Player:MqttAllowPlaintext</c>.
+    /// </summary>
+    public MqttService(
+        ILogger<MqttService> logger,
+        IMqttCredentialSource credentials,
+        IOptions<PlayerConfig> config,
+        DeliveryTracker? delivery = null,
+        IZoneStatusSource? statusSource = null)
+        : this(logger, credentials, new MqttClientFactory().CreateMqttClient(), TimeProvider.System, roll: null,
+            allowPlaintext: config.Value.MqttAllowPlaintext, statusSource: statusSource, delivery: delivery)
+    {
+    }
 
     /// <summary>
     /// The broker client is created by the caller and disposed here.
@@ -122,7 +138,7 @@ public class MqttService : IMqttService, IDisposable
     private Task OnMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs args) =>
         _inbound.ReceiveAsync(
             args.ApplicationMessage.Topic,
-            Encoding.UTF8.GetString(args.ApplicationMessage.PayloadSegment),
+            Encoding.UTF8.GetString(args.ApplicationMessage.Payload),
             args.ApplicationMessage.Retain);
 
     /// <summary>The inbound dispatcher, exposed so the identity pipeline can route a one-shot control message through the same checks and events a broadcast control message uses.</summary>
@@ -318,12 +334,7 @@ public class MqttService : IMqttService, IDisposable
                     _logger.LogError("MQTT connection failed: {Message}", ex.Message);
                 }
 
-                // A refusal that escaped as an exception, rather than a result, is still a refusal.
-                if (ex is MqttConnectingFailedException mqttEx)
-                {
-                    NoteRefusal(mqttEx.ResultCode, generation);
-                }
-
+                // A refusal comes back in the connect result above, never as an exception.
                 ScheduleReconnect();
             }
         }
@@ -555,7 +566,7 @@ public class MqttService : IMqttService, IDisposable
         _logger.LogInformation("Subscribing to wildcard topic: {Topic}", wildcardTopic);
         try
         {
-            var subOptions = new MqttFactory().CreateSubscribeOptionsBuilder()
+            var subOptions = new MqttClientFactory().CreateSubscribeOptionsBuilder()
                 .WithTopicFilter(wildcardTopic, MqttQualityOfServiceLevel.AtLeastOnce)
                 .Build();
 

@@ -246,12 +246,12 @@ public class PlayerAuthService
             // inside the transaction.
             return (new MqttConnectionInfo(
                 PlayerId: cfg.PlayerId!.Value,
-                Token: data.Token,
+                Jwt: data.Token,
                 MqttHost: data.MqttHost,
                 MqttPort: data.MqttPort,
                 OrganizationId: data.OrganizationId,
                 ZoneIds: allZoneIds,
-                ExpiresAt: data.ExpiresAt,
+                ExpiresAtUtc: data.ExpiresAt,
                 MqttTls: data.MqttTls), false);
         }
         catch (Exception ex)
@@ -326,12 +326,12 @@ public class PlayerAuthService
 
         return new MqttConnectionInfo(
             PlayerId: cfg.PlayerId!.Value,
-            Token: cfg.JwtToken,
+            Jwt: cfg.JwtToken,
             MqttHost: cfg.MqttHost,
             MqttPort: cfg.MqttPort ?? 1883,
             OrganizationId: cfg.OrganizationId.Value,
             ZoneIds: zoneIds,
-            ExpiresAt: cfg.JwtExpiresAt,
+            ExpiresAtUtc: cfg.JwtExpiresAt,
             MqttTls: true);
     }
 

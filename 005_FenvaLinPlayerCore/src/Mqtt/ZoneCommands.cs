@@ -18,11 +18,11 @@ internal sealed class ZoneCommands
     private readonly ILogger _logger;
     private readonly IAudioEngine _audio;
     private readonly IServiceScopeFactory _scopeFactory;
-    private readonly ZoneStateStore _zoneStates;
-    private readonly TrackEndIntents _endIntents;
+    private readonly ZoneStateStore? _zoneStates;
+    private readonly TrackEndIntents? _endIntents;
 
     public ZoneCommands(ILogger logger, IAudioEngine audio, IServiceScopeFactory scopeFactory,
-        ZoneStateStore zoneStates, TrackEndIntents endIntents)
+        ZoneStateStore? zoneStates, TrackEndIntents? endIntents)
     {
         _logger = logger;
         _audio = audio;
@@ -34,14 +34,14 @@ internal sealed class ZoneCommands
     public Task<CommandOutcome> PlayAsync(MqttCommandEventArgs cmd) => ForEachZoneAsync(cmd, async zoneId =>
     {
         _logger.LogInformation("Command: play - resuming zone {ZoneId}", zoneId);
-        _zoneStates?.ChangeFromCommand(zoneId, new ZoneStateChange(IsPaused: false));
+        _zoneStates?.ChangeFromCommand(zoneId, new ZoneStateChange(Paused: false));
         await _audio.ResumeZoneAsync(zoneId);
     }, checkin: true);
 
     public Task<CommandOutcome> PauseAsync(MqttCommandEventArgs cmd) => ForEachZoneAsync(cmd, async zoneId =>
     {
         _logger.LogInformation("Command: pause - pausing zone {ZoneId}", zoneId);
-        _zoneStates?.ChangeFromCommand(zoneId, new ZoneStateChange(IsPaused: true));
+        _zoneStates?.ChangeFromCommand(zoneId, new ZoneStateChange(Paused: true));
         await _audio.PauseZoneAsync(zoneId);
     }, checkin: true);
 

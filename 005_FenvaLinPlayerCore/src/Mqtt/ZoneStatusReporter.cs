@@ -59,6 +59,9 @@ internal sealed class ZoneStatusReporter
                     continue;
 
                 var message = _source.Read(playerId, zoneId);
+                // Null until the host has anything to say for the zone.
+                if (message is null)
+                    continue;
                 if (heartbeat || !_sent.TryGetValue(zoneId, out var previous) || !SameState(previous, message))
                 {
                     _sent[zoneId] = message;

@@ -14,10 +14,10 @@ public interface IPairingService
     /// <summary>
     /// Registers the device and takes the code it is given.
     /// </summary>
-    Task<PairingInfo> RegisterDeviceAsync(CancellationToken ct = default);
+    Task<PairingInfo?> RegisterDeviceAsync(CancellationToken ct = default);
 
     /// <summary>Checks whether the device has been paired yet.</summary>
-    Task<PairingStatusResult> CheckPairingStatusAsync(CancellationToken ct = default);
+    Task<PairingStatusResult?> CheckPairingStatusAsync(CancellationToken ct = default);
 
     /// <summary>Whether the device is already paired.</summary>
     Task<bool> IsPairedAsync();

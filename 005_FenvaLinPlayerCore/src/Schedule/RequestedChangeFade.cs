@@ -1,4 +1,4 @@
-namespace FenvaLin.Player.Core.Schedule;
+namespace FenvaLin.Player.Core.Audio;
 
 /// <summary>
 /// The single short fade that every deliberate track change uses instead of

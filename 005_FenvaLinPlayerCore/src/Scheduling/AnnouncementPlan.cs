@@ -84,8 +84,8 @@ public static class AnnouncementPlan
     }
 
     /// <summary>
-    /// Where <paramref name="announcement"/> stands at <paramref name="now"/> — on air, else
-    /// over, disabled, pending, queued on a tick, or done or passing.
+    /// Where <paramref name="announcement"/> stands at <paramref name="now"/> — scheduled, else
+    /// expired, without interval, not started, out of hours, or with no tick left or none at all.
     /// </summary>
     public static AnnouncementOutlook OutlookAt(CachedAnnouncement announcement,
         string? workingHoursJson, DateTimeOffset now, TimeZoneInfo zone)
@@ -93,7 +93,7 @@ public static class AnnouncementPlan
         // Any working-hours tick within the horizon means on air. The states below apply only when
         // there is none.
         if (Next(announcement, workingHoursJson, now, zone) is { } on)
-            return new AnnouncementOutlook(AnnouncementState.OnAir, On: on);
+            return new AnnouncementOutlook(AnnouncementState.Scheduled, Next: on);
 
         DateOnly today = DateOnly.FromDateTime(TimeZoneInfo.ConvertTime(now, zone).DateTime);
         // An end date that does not parse is ignored.
@@ -101,29 +101,29 @@ public static class AnnouncementPlan
             && DateOnly.TryParse(announcement.EndDate, out DateOnly endDay)
             && today > endDay)
         {
-            return new AnnouncementOutlook(AnnouncementState.Over);
+            return new AnnouncementOutlook(AnnouncementState.Expired);
         }
 
         // A null or non-positive interval counts as disabled. It is checked after the end date, so
         // an ended announcement reports over.
         if (announcement.IntervalMinutes is not > 0)
-            return new AnnouncementOutlook(AnnouncementState.Disabled);
+            return new AnnouncementOutlook(AnnouncementState.NoInterval);
 
         // One whose date range opens later.
         if (!string.IsNullOrEmpty(announcement.StartDate)
             && DateOnly.TryParse(announcement.StartDate, out DateOnly startDay)
             && today < startDay)
         {
-            return new AnnouncementOutlook(AnnouncementState.Pending, StartsOn: startDay);
+            return new AnnouncementOutlook(AnnouncementState.NotStarted, StartDate: startDay);
         }
 
         // It still fires, but not in working hours within the horizon.
         if (ScheduleResolver.NextAnnouncementFire(announcement, now, zone) is not null)
-            return new AnnouncementOutlook(AnnouncementState.Queued);
+            return new AnnouncementOutlook(AnnouncementState.OutOfHours);
 
         return string.IsNullOrEmpty(announcement.EndDate)
-            ? new AnnouncementOutlook(AnnouncementState.Passing)
-            : new AnnouncementOutlook(AnnouncementState.Done);
+            ? new AnnouncementOutlook(AnnouncementState.NoOccurrence)
+            : new AnnouncementOutlook(AnnouncementState.NoTicksLeft);
     }
 
     /// <summary>Zone-targeted, by id.</summary>

@@ -113,8 +113,8 @@ public sealed class AnnouncementPlayback
             foreach (var zoneId in idle.Except(taking))
                 Missed(
                     _zoneStates!.Get(zoneId)!.Paused
-                        ? ActivityEventType.AnnouncementSkippedPaused
-                        : ActivityEventType.AnnouncementSkippedMuted,
+                        ? ActivityEventType.AnnouncementZonePaused
+                        : ActivityEventType.AnnouncementZoneMuted,
                     announcement,
                     zoneId, activeZones);
 

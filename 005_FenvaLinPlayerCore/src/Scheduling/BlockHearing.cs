@@ -1,7 +1,7 @@
 using FenvaLin.Player.Core.Data.Entities;
 using FenvaLin.Player.Core.Sync;
 using FenvaLin.Player.Localization;
-using FenvaLin.Player.Localization.PlayerScope.Player_ScheduleScope;
+using static FenvaLin.Player.Localization.PlayerScope.Player_ScheduleScope;
 
 namespace FenvaLin.Player.Core.Scheduling;
 

@@ -1,5 +1,5 @@
 using FenvaLin.Player.Core.Audio;
-using FenvaLin.Player.Localization.PlayerScope;
+using static FenvaLin.Player.Localization.PlayerScope;
 
 namespace FenvaLin.Player.Core.Scheduling;
 

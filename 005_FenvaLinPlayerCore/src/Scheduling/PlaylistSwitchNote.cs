@@ -1,4 +1,4 @@
-using FenvaLin.Player.Localization.PlayerScope;
+using static FenvaLin.Player.Localization.PlayerScope;
 
 namespace FenvaLin.Player.Core.Scheduling;
 

@@ -112,7 +112,7 @@ public sealed class ScheduleProgramReader : IPlaylistSwitchNotes
                 DurationSeconds = content.DurationSeconds + tracks[trackId].DurationSeconds,
                 Local = content.Local + (state == DownloadEntryState.Local ? 1 : 0),
                 Pending = content.Pending + (state is DownloadEntryState.Downloading
-                    or DownloadEntryState.Stalled or DownloadEntryState.Uncertain ? 1 : 0),
+                    or DownloadEntryState.Waiting ? 1 : 0),
                 Failed = content.Failed + (state == DownloadEntryState.Failed ? 1 : 0),
             };
         }

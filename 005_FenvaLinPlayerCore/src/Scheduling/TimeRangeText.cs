@@ -1,5 +1,5 @@
 using System.Globalization;
-using FenvaLin.Player.Localization.PlayerScope.Player_ScheduleScope;
+using static FenvaLin.Player.Localization.PlayerScope.Player_ScheduleScope;
 
 namespace FenvaLin.Player.Core.Scheduling;
 

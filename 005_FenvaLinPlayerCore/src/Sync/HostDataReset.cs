@@ -35,19 +35,19 @@ public sealed class HostDataReset(
         return await DataReset.RunAsync(
             kind,
             new DataResetSteps(
-                stopActivity: async () =>
+                StopPlayback: async () =>
                 {
                     // The schedule stops before audio, so it is no longer driving playback when
                     // the players are stopped.
                     await scheduleEngine.StopAsync();
                     await audio.StopAllAsync();
                 },
-                wipeDownloadsAndCache: async () =>
+                ForgetDownloadedFiles: async () =>
                 {
                     await DataReset.ForgetDownloadedFilesAsync(scope.ServiceProvider.GetRequiredService<PlayerDbContext>(), logger);
                     await sync.ResetTrackingAsync();
                 },
-                reregisterAndRefresh: async () =>
+                ReloadFromServer: async () =>
                 {
                     try
                     {
@@ -69,7 +69,7 @@ public sealed class HostDataReset(
                         await controlSync.RestoreZoneStatesAsync();
                     }
                 },
-                restartActivity: async () =>
+                ResumePlayback: async () =>
                 {
                     // Queue rebuilds are only signalled, not awaited. Only the schedule rebuild is
                     // awaited.

@@ -141,7 +141,7 @@ public sealed class HostSyncSignals
         }
 
         var applied = await _runner.RunAsync($"data reset ({kind})", () => _dataReset.RunAsync(kind), ct);
-        return applied ? DataResetOutcome.Accepted : DataResetOutcome.Failed;
+        return applied ? DataResetOutcome.Done : DataResetOutcome.StepFailed;
     }
 }
 

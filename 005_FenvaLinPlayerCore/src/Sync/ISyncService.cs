@@ -29,7 +29,7 @@ public interface ISyncService
     Task SyncPrayerTimesAsync(CancellationToken ct = default);
 
     /// <summary>Persist a zone-list snapshot already fetched and filtered by the caller.</summary>
-    Task PersistZonesAsync(List<CachedZone> zones, CancellationToken ct);
+    Task PersistZonesAsync(List<CachedZone> zones, CancellationToken ct = default);
 
     /// <summary>Reset sync tracking (used after sending state updates to reset server's MinutesSinceSync).</summary>
     Task ResetTrackingAsync(CancellationToken ct = default);

@@ -5,7 +5,7 @@ namespace FenvaLin.Player.Core.Sync;
 /// zone's playlists in rotation order. Only a zone with more than one
 /// playlist in its loop gets marks: for each playlist covering now, its
 /// earliest block is marked as playing now when it is the playlist that
-/// plays, otherwise as missed.
+/// plays, otherwise as waiting its turn.
 /// </summary>
 public static class InTurnMarks
 {
@@ -23,14 +23,14 @@ public static class InTurnMarks
         // each playlist marks only its first such block.
         var current = new HashSet<Guid>();
         // OrderBy is stable, so blocks with the same StartMinute keep their input order. When
-        // playing is null, every marked block becomes MissedSuspended.
+        // playing is null, every marked block becomes InTurn.
         foreach (var i in Enumerable.Range(0, blocks.Count)
                      .Where(i => blocks[i].CoversNow && loop.Contains(blocks[i].PlaylistId))
                      .OrderBy(i => blocks[i].StartMinute))
             if (current.Add(blocks[i].PlaylistId))
                 turns[i] = blocks[i].PlaylistId == playing
-                    ? InTurnMark.PlayingNow
-                    : InTurnMark.MissedSuspended;
+                    ? InTurnMark.Playing
+                    : InTurnMark.InTurn;
         return turns;
     }
 }

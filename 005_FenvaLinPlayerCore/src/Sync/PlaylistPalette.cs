@@ -50,7 +50,7 @@ public static class PlaylistPalette
     /// sync state yields the empty mapping.
     /// </summary>
     public static Dictionary<Guid, string> Of(SyncState? sync)
-        => Assign((sync?.Schedules?.Values ?? [])
+        => Assign(((IEnumerable<List<ScheduleBlockDto>>?)sync?.Schedules?.Values ?? [])
             .Where(blocks => blocks is not null)
             .SelectMany(blocks => blocks!)
             .Select(b => KeyOf(b.PlaylistId, b.Id)));

@@ -10,7 +10,8 @@ namespace FenvaLin.Player.Core.Update;
 /// </summary>
 public interface IUpdateProvider
 {
-    Task<UpdateCheckResult> CheckAsync(CancellationToken ct = default);
+    /// <summary>The newer version on offer, or null when there is none.</summary>
+    Task<UpdateCheckResult?> CheckAsync(CancellationToken ct = default);
 
     /// <summary>
     /// True on platforms that can replace and relaunch the running binary themselves.

@@ -13,21 +13,11 @@ using FenvaLin.Player.UI.Avalonia.ViewModels;
 
 namespace FenvaLin.Player.UI.Avalonia.Controls.Downloads
 {
-    public class DownloadsSyncSection : global::Avalonia.Controls.UserControl
+    public partial class DownloadsSyncSection : global::Avalonia.Controls.UserControl
     {
         public DownloadsSyncSection()
         {
             InitializeComponent();
-        }
-
-        [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-        [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.0.3.0")]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                AvaloniaXamlLoader.Load(this);
-            }
         }
     }
 }

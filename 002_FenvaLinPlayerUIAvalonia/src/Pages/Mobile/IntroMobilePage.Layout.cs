@@ -13,6 +13,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
 using Avalonia.Layout;
 using Avalonia.Media;
+using Path = Avalonia.Controls.Shapes.Path;
 
 namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
 {

@@ -8,7 +8,6 @@ using Avalonia.Styling;
 using FenvaLin.Player.Core.Configuration;
 using FenvaLin.Player.Localization;
 using FenvaLin.Player.UI.Avalonia.Controls;
-using FenvaLin.Player.UI.Avalonia.Navigation;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using FenvaLin.Player.UI.Avalonia.ViewModels;
+using Avalonia;
 using Avalonia.Interactivity;
 
 namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile;

@@ -10,14 +10,14 @@ namespace FenvaLin.Player.Core.Data.Entities;
 /// </summary>
 public interface IDownloadRecord
 {
-    string FileUrl { get; set; }
+    string? FileUrl { get; set; }
     /// <summary>
     /// Nullable, so a remote size that is not known is recorded as null.
     /// </summary>
     long? FileSizeBytes { get; set; }
 
-    string LocalPath { get; set; }
-    string LocalFileUrl { get; set; }
+    string? LocalPath { get; set; }
+    string? LocalFileUrl { get; set; }
     long? LocalFileSizeBytes { get; set; }
     DownloadStatus DownloadStatus { get; set; }
     string? DownloadError { get; set; }
