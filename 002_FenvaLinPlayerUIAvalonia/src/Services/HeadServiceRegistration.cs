@@ -60,6 +60,7 @@ public static class HeadServiceRegistration
 
         services.AddSingleton<DownloadProgressBridge>();
         services.AddSingleton<IDownloadProgressSink>(sp => sp.GetRequiredService<DownloadProgressBridge>());
+        services.TryAddSingleton<IDownloader, HttpDownloader>();
         services.AddSingleton<MusicDownloadManager>();
         services.AddSingleton<AnnouncementDownloadManager>();
         services.AddHostedService(sp => sp.GetRequiredService<MusicDownloadManager>());

@@ -294,7 +294,9 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
 
         foreach (var row in Zones)
         {
-            var info = _audio.GetPlaybackInfo(row.ZoneId);
+            // A zone the engine has not loaded reads as idle.
+            var info = _audio.GetPlaybackInfo(row.ZoneId) ?? new ZonePlaybackInfo(row.ZoneId, null, null, null, null,
+                null, null, null, null, null, row.Volume, 0, 0, 0, 0, false);
             var isPlaying = _audio.IsZonePlaying(row.ZoneId);
             var hasTrack = info.TrackId is not null;
 

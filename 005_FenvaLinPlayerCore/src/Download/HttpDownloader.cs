@@ -130,13 +130,15 @@ public sealed class HttpDownloader : IDownloader
 
                     await file.WriteAsync(buffer.AsMemory(0, read), ct);
                     written += read;
+                    // Past the expected size the file can no longer match: stop reading.
+                    if (expectedSize > 0 && written > expectedSize) break;
                     onProgress(written, total);
                     await ThrottleAsync(written - offset, clock, ct);
                 }
             }
 
             // The body ended before the length it announced: the partial file stays for a resume.
-            if (length is { } announced && written < offset + announced)
+            if (length is { } announced && written < offset + announced && (expectedSize <= 0 || written <= expectedSize))
                 return new DownloadResult(false, $"{DownloadRules.ConnectionLostError}: ended at {written} of {offset + announced} bytes", written);
 
             if (expectedSize > 0 && written != expectedSize)

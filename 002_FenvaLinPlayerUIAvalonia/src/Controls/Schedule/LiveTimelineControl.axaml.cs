@@ -31,8 +31,10 @@ public partial class LiveTimelineControl : UserControl
         UpdateAxisDensity();
     }
 
+    // Posted: swapping ItemsSource inside the collection's own change notification would
+    // reach the axis before it has seen that change.
     private void OnHoursChanged(object? sender, NotifyCollectionChangedEventArgs e) =>
-        UpdateAxisDensity();
+        global::Avalonia.Threading.Dispatcher.UIThread.Post(UpdateAxisDensity);
 
     /// <summary>
     /// Show every hour label only when each one gets enough width;
