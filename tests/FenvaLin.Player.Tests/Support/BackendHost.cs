@@ -1,0 +1,111 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using FenvaLin.Backend.Stub;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace FenvaLin.Player.Tests.Support;
+
+/// <summary>
+/// The backend stand-in (stubs/Backend) run in this process on free loopback ports, with a copy
+/// of its data file and a work folder of its own. <c>paid: true</c> swaps its unpaid check-in
+/// answer for a paid one — in test code only.
+/// </summary>
+public sealed class BackendHost : IAsyncDisposable
+{
+    private readonly WebApplicationFactory<Program> _factory;
+
+    public string Url { get; }
+    public int MqttPort { get; }
+    public string DataFile { get; }
+    public HttpClient Admin { get; }
+
+    private BackendHost(WebApplicationFactory<Program> factory, string url, int mqttPort, string dataFile)
+    {
+        _factory = factory;
+        Url = url;
+        MqttPort = mqttPort;
+        DataFile = dataFile;
+        Admin = new HttpClient { BaseAddress = new Uri(url) };
+    }
+
+    /// <param name="editData">Changes the copy of the data file before the stand-in reads it.</param>
+    public static Task<BackendHost> StartAsync(bool paid = false, Action<JsonObject>? editData = null)
+    {
+        var folder = TestEnvironment.NewFolder("backend");
+        var source = Path.Combine(AppContext.BaseDirectory, "backend-data.json");
+        var data = JsonNode.Parse(File.ReadAllText(File.Exists(source) ? source : FindRepoFile("stubs/Backend/backend-data.json")))!.AsObject();
+        editData?.Invoke(data);
+        var dataFile = Path.Combine(folder, "backend-data.json");
+        File.WriteAllText(dataFile, data.ToJsonString());
+
+        int httpPort = FreePort(), mqttPort = FreePort();
+        var url = $"http://127.0.0.1:{httpPort}";
+        // The stand-in reads its options from the command line or these variables; tests run one
+        // at a time, so setting them here is safe.
+        Environment.SetEnvironmentVariable("FENVALIN_BACKEND_DATA", dataFile);
+        Environment.SetEnvironmentVariable("FENVALIN_BACKEND_WORK_DIR", Path.Combine(folder, "work"));
+        Environment.SetEnvironmentVariable("FENVALIN_BACKEND_MQTT_PORT", mqttPort.ToString());
+        var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b =>
+        {
+            b.UseSetting("urls", url);
+            if (paid) b.ConfigureTestServices(s => s.AddSingleton<CheckinAnswers, PaidAnswers>());
+        });
+        factory.UseKestrel(httpPort);
+        factory.StartServer();
+        return Task.FromResult(new BackendHost(factory, url, mqttPort, dataFile));
+    }
+
+    /// <summary>Pairs the code as the operator would in the dashboard.</summary>
+    public async Task PairAsync(string code)
+    {
+        using var response = await Admin.PostAsJsonAsync("/admin/pair", new { code });
+        response.EnsureSuccessStatusCode();
+    }
+
+    /// <summary>What the player sent, of one kind (check-in, play-logs, delivery-reports, …).</summary>
+    public async Task<JsonArray> RecordsAsync(string? kind = null) =>
+        (await Admin.GetFromJsonAsync<JsonArray>(kind is null ? "/admin/records" : $"/admin/records?kind={kind}"))!;
+
+    public async Task<JsonNode?> PostAsync(string path, object? body = null)
+    {
+        using var response = await Admin.PostAsJsonAsync(path, body ?? new { });
+        response.EnsureSuccessStatusCode();
+        var text = await response.Content.ReadAsStringAsync();
+        return text.Length == 0 ? null : JsonNode.Parse(text);
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        Admin.Dispose();
+        await _factory.DisposeAsync();
+    }
+
+    private static int FreePort()
+    {
+        using var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        return ((IPEndPoint)l.LocalEndpoint).Port;
+    }
+
+    internal static string FindRepoFile(string relative)
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir is not null; dir = dir.Parent)
+        {
+            var candidate = Path.Combine(dir.FullName, relative);
+            if (File.Exists(candidate)) return candidate;
+        }
+        throw new FileNotFoundException(relative);
+    }
+
+    /// <summary>The paid answer, for tests of playback only.</summary>
+    private sealed class PaidAnswers(Store store) : CheckinAnswers(store)
+    {
+        public override string SubscriptionStatus => "active";
+        public override bool LocationQuotaClosed => false;
+    }
+}
