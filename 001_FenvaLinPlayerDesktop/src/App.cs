@@ -216,6 +216,10 @@ public class App : Application
             // player's window has been shown in the meantime, the restart comes back with the
             // window.
             updateVm.RestartInBackground = () => _startedInBackground && _mainWindow?.IsVisible != true;
+            // An in-place apply ends the process without the desktop's Exit, so it checks the
+            // player out first, within the same bound as OnDesktopExit.
+            Services.GetRequiredService<FenvaLin.Player.Core.Update.UpdateCoordinator>().BeforeRestart = () =>
+                Services.GetRequiredService<PlayerLifecycleService>().ShutdownAsync().WaitAsync(ShutdownWait);
         });
     }
 
@@ -301,6 +305,8 @@ public class App : Application
         // Minimize to tray on close: hide instead of destroying so
         // audio + sync state are preserved across visibility transitions.
         e.Cancel = true;
+        // A hidden window leaves the on-site controls locked.
+        Services.GetService<OnSiteControlViewModel>()?.Lock();
         window.Hide();
     }
 }

@@ -58,6 +58,9 @@ internal static class Program
     private static void TerminateOthers()
     {
         using var self = Process.GetCurrentProcess();
+        // Started as "dotnet FenvaLin.Player.Desktop.dll" the name is the shared host's, which
+        // every other .NET program of the machine has too: nothing is ended then.
+        if (string.Equals(self.ProcessName, "dotnet", StringComparison.OrdinalIgnoreCase)) return;
         foreach (var other in Process.GetProcessesByName(self.ProcessName))
         {
             using (other)

@@ -24,8 +24,8 @@ public static class AppHost
     public static void Initialize(IServiceProvider services) => s_services = services;
 
     /// <summary>
-    /// Applies the saved UI language before any window opens. It reads only the head's preferences,
-    /// never the database, which does not exist yet.
+    /// Applies the saved UI language before any window opens, or else the OS language when the
+    /// player has it. It reads only the head's preferences, never the database, which does not exist yet.
     /// </summary>
     public static void InitializeLanguage(IServiceProvider provider)
     {
@@ -33,6 +33,8 @@ public static class AppHost
         var saved = provider.GetService<IUiPreferences>()?.Get(LanguagePreferenceKey);
         if (!string.IsNullOrWhiteSpace(saved) && loc.IsLanguageAvailable(saved))
             loc.SetLanguage(saved);
+        else if (loc.IsLanguageAvailable(System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName))
+            loc.SetLanguage(System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
     }
 
     /// <summary>Starts the activity feed (and the device-event recorder behind it).</summary>

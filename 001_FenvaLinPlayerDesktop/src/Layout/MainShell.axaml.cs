@@ -71,6 +71,8 @@ public partial class MainShell : UserControl
         _names.Changed += OnNamesChanged;
         _bus.AnnouncementStarted += OnAnnouncementStarted;
         _bus.AnnouncementEnded += OnAnnouncementEnded;
+        _bus.PrayerStarted += OnPrayerStarted;
+        _bus.PrayerEnded += OnPrayerEnded;
         _bus.TabRequested += OnTabRequested;
         _events.Changed += OnDeviceEventsChanged;
         // Paints the current open count, since Changed only reports later changes.
@@ -81,6 +83,8 @@ public partial class MainShell : UserControl
         _heartbeatTimer = new Avalonia.Threading.DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         // DispatcherTimer ticks on the UI thread, so no Post is needed here.
         _heartbeatTimer.Tick += (_, _) => RefreshConnectionBadge();
+        // The same clock drives the on-site control's second: idle relock and lockout end.
+        if (_control is not null) _heartbeatTimer.Tick += (_, _) => _control.Tick();
         _heartbeatTimer.Start();
         DetachedFromVisualTree += (_, _) =>
         {

@@ -3,6 +3,7 @@ using FenvaLin.Player.Core.Control;
 using FenvaLin.Player.Core.Data;
 using FenvaLin.Player.Core.Device;
 using FenvaLin.Player.Core.Download;
+using FenvaLin.Player.Core.Mqtt;
 using FenvaLin.Player.Core.PlayHistory;
 using FenvaLin.Player.Core.Scheduling;
 using FenvaLin.Player.Core.Services;
@@ -57,6 +58,8 @@ public static class HeadServiceRegistration
         services.AddSingleton<IAudioEngine>(sp => ActivatorUtilities.CreateInstance<PlaybackGatedAudioEngine>(
             sp, sp.GetRequiredService<BassAudioEngine>()));
         services.AddSingleton<IScheduleEngine>(ReconcilingScheduleEngine.Create);
+        // What the broker session publishes as each zone's status.
+        services.AddSingleton<IZoneStatusSource, EngineZoneStatusSource>();
 
         services.AddSingleton<DownloadProgressBridge>();
         services.AddSingleton<IDownloadProgressSink>(sp => sp.GetRequiredService<DownloadProgressBridge>());

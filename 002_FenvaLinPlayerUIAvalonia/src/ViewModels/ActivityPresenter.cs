@@ -380,11 +380,15 @@ public sealed class ActivityPresenter
     /// </summary>
     private static bool Matches(ActivityFeedEvent e, ActivityFilter filter) => filter switch
     {
-        ActivityFilter.Playback => e.Kind is ActivityKind.Music,
+        ActivityFilter.Playback => e.Kind is ActivityKind.Music || IsAnnouncement(e),
         ActivityFilter.Problems => e.Kind == ActivityKind.Warning,
-        ActivityFilter.Device => e.Kind == ActivityKind.System,
+        ActivityFilter.Device => e.Kind == ActivityKind.System && !IsAnnouncement(e),
         _ => true,
     };
+
+    /// <summary>An announcement that played, or was skipped by its zone's own settings (not a warning).</summary>
+    private static bool IsAnnouncement(ActivityFeedEvent e) => e.Type is ActivityEventType.AnnouncementPlayed
+        or ActivityEventType.AnnouncementZoneMuted or ActivityEventType.AnnouncementZonePaused;
 
     private (string Icon, bool IsProblems, string Title, string Body) Empty(ActivityFilter filter)
     {

@@ -55,7 +55,6 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
         _sync.OnSyncDataChanged += OnSyncDataChanged;
         _loc.LanguageChanged += OnLanguageChanged;
         if (_block is not null) _block.Changed += OnBlockChanged;
-        if (Control is not null) Control.Zones.CollectionChanged += OnControlZonesChanged;
 
         RebuildZones();
         _timer = new DispatcherTimer { Interval = TickInterval };
@@ -212,9 +211,6 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
 
     private void OnBlockChanged() => Dispatcher.UIThread.Post(Tick);
 
-    private void OnControlZonesChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) =>
-        Dispatcher.UIThread.Post(RebuildZones);
-
     private void OnLanguageChanged(object? sender, LanguageChangedEventArgs e) => Dispatcher.UIThread.Post(() =>
     {
         foreach (var row in Zones) ApplyTexts(row);
@@ -238,8 +234,10 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
             .OrderBy(z => z.Value.Name, StringComparer.CurrentCultureIgnoreCase)
             .ToList();
         var old = Zones.ToDictionary(r => r.ZoneId);
+        // The control rows follow the same zone list, so each zone row gets its command row.
+        Control?.RefreshZones();
 
-        Zones.Clear();
+        var rows = new List<ZoneRowViewModel>(zones.Count);
         foreach (var (id, info) in zones)
         {
             var controls = Control?.RowFor(id);
@@ -250,7 +248,14 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
             row.AudioDeviceName = info.AudioDevice;
             row.AudioOutput = info.AudioOutput;
             ApplyTexts(row);
-            Zones.Add(row);
+            rows.Add(row);
+        }
+        // The same rows in the same order leave the collection alone, so the cards are not rebuilt
+        // on every sync notice.
+        if (!rows.SequenceEqual(Zones))
+        {
+            Zones.Clear();
+            foreach (var row in rows) Zones.Add(row);
         }
 
         if (_selected is not null && !Zones.Contains(_selected)) Selected = _isListView ? Zones.FirstOrDefault() : null;
@@ -364,7 +369,6 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
         _sync.OnSyncDataChanged -= OnSyncDataChanged;
         _loc.LanguageChanged -= OnLanguageChanged;
         if (_block is not null) _block.Changed -= OnBlockChanged;
-        if (Control is not null) Control.Zones.CollectionChanged -= OnControlZonesChanged;
         Timeline.Dispose();
     }
 }

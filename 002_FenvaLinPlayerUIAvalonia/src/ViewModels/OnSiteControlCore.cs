@@ -472,6 +472,7 @@ internal sealed class OnSiteControlCore : IDisposable
             case DeviceConfirmKind.LowerMode:
                 // Applied at once on the device; the control sync sends it to the server.
                 _policy.Enqueue(new LowerModeOp(Policy.Version ?? ""));
+                RequestFlush();
                 return (null, false);
             case DeviceConfirmKind.Unpair:
                 return await _actions.UnpairFromDeviceAsync().ConfigureAwait(false) switch
@@ -574,6 +575,7 @@ internal sealed class OnSiteControlCore : IDisposable
         if (mode == PinFormMode.Remove)
         {
             _policy.Enqueue(new RemovePinOp(current!));
+            RequestFlush();
             ClosePinForm();
             PinMessage = L.PinRemoved;
             Raise();
@@ -592,6 +594,7 @@ internal sealed class OnSiteControlCore : IDisposable
         {
             var pin = NewPinEntry;
             _policy.Enqueue(new SetPinOp(current, pin, HashPin(pin)));
+            RequestFlush();
             // The one who set the PIN stays in; the next lock asks for the new one.
             _unlocked = true;
             _pinRevision = _policy.PinRevision;
@@ -619,6 +622,9 @@ internal sealed class OnSiteControlCore : IDisposable
         PinFormError = "";
     }
 
+    /// <summary>A queued policy change goes to the server at once, not at the next check-in.</summary>
+    private static void RequestFlush() => AppHost.Services.GetService<ControlSyncService>()?.RequestFlush();
+
     // ── PIN check ───────────────────────────────────────────────────────────────────────────────
     /// <summary>4 to 8 digits.</summary>
     private static bool IsValidPin(string pin) => pin.Length is >= 4 and <= 8 && pin.All(char.IsAsciiDigit);
@@ -645,9 +651,10 @@ internal sealed class OnSiteControlCore : IDisposable
         if (_lockout.LockedUntil is not { } until) return null;
         var left = until - _clock.GetUtcNow();
         if (left <= TimeSpan.Zero) return null;
-        var text = left.TotalMinutes >= 1
-            ? Math.Ceiling(left.TotalMinutes).ToString(CultureInfo.CurrentCulture) + " min"
-            : Math.Ceiling(left.TotalSeconds).ToString(CultureInfo.CurrentCulture) + " s";
+        var seconds = Math.Ceiling(left.TotalSeconds);
+        var text = seconds >= 60
+            ? Math.Ceiling(seconds / 60).ToString(CultureInfo.CurrentCulture) + " min"
+            : seconds.ToString(CultureInfo.CurrentCulture) + " s";
         return string.Format(CultureInfo.CurrentCulture, L.PinLockedFormat, text);
     }
 

@@ -292,7 +292,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
                 IsRequesting = false;
                 break;
             case PairingCodeChange.CodeArrived:
-                // A CodeAvailable event with no code leaves the screen unchanged.
+                // A CodeArrived event with no code leaves the screen unchanged.
                 if (_flow.Code is not { } info)
                 {
                     break;

@@ -16,6 +16,7 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
 {
     private readonly UpdateStateService _state;
     private readonly UpdateCoordinator _coordinator;
+    private readonly IUpdateProvider _provider;
     private readonly ILocalizationService _loc;
     private readonly ILogger<UpdateViewModel> _logger;
     private UpdateState _current;
@@ -26,11 +27,13 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
     public UpdateViewModel(
         UpdateStateService state,
         UpdateCoordinator coordinator,
+        IUpdateProvider provider,
         ILocalizationService loc,
         ILogger<UpdateViewModel> logger)
     {
         _state = state;
         _coordinator = coordinator;
+        _provider = provider;
         _loc = loc;
         _logger = logger;
         _current = state.Current;
@@ -91,7 +94,8 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
 
     public bool ShowDownloadIcon => IsAvailable;
 
-    public string PrimaryLabel => T.Banner.Update;
+    /// <summary>"Update" where the provider replaces the player itself; "Download" where the installer is offered.</summary>
+    public string PrimaryLabel => _provider.CanApplyInPlace ? T.Banner.Update : T.Download;
 
     public string PrimaryTooltip => T.Mac.Hint;
 
@@ -104,6 +108,23 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
     public string RetryLabel => T.Banner.Retry;
 
     public string ViewNotesLabel => T.Banner.ViewNotes;
+
+    // ── System row ──────────────────────────────────────────────────────────────────────────────
+    /// <summary>"New: {v}" beside the running version while an update is on offer.</summary>
+    public string SystemBadge => _current is UpdateState.Available a ? string.Format(T.System.BadgeFormat, a.Version) : "";
+
+    public bool HasSystemBadge => SystemBadge.Length > 0;
+
+    public string LastCheckedText => _state.LastCheckedAt is { } at
+        ? string.Format(T.System.LastCheckedFormat, at.ToLocalTime().ToString("g", CultureInfo.CurrentCulture))
+        : "";
+
+    public bool HasLastChecked => LastCheckedText.Length > 0;
+
+    /// <summary>A store-managed build takes its updates from the store and says so instead.</summary>
+    public bool IsStoreManaged => _provider is StoreManagedUpdateProvider;
+
+    public string StoreManagedText => T.System.StoreManaged;
 
     // ── Release notes dialog ────────────────────────────────────────────────────────────────────
     public bool IsNotesOpen

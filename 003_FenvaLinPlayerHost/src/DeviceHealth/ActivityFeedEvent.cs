@@ -22,13 +22,13 @@ public sealed record ActivityFeedEvent(
     public ActivityKind Kind => Type switch
     {
         ActivityEventType.TrackPlayed => ActivityKind.Music,
-        ActivityEventType.AnnouncementPlayed => ActivityKind.Music,
+        ActivityEventType.AnnouncementPlayed => ActivityKind.System,
         // A miss the device caused is a warning; one the zone's own settings caused is not.
         ActivityEventType.AnnouncementNoFile => ActivityKind.Warning,
         ActivityEventType.AnnouncementFailed => ActivityKind.Warning,
         ActivityEventType.AnnouncementLate => ActivityKind.Warning,
-        ActivityEventType.AnnouncementZoneMuted => ActivityKind.Music,
-        ActivityEventType.AnnouncementZonePaused => ActivityKind.Music,
+        ActivityEventType.AnnouncementZoneMuted => ActivityKind.System,
+        ActivityEventType.AnnouncementZonePaused => ActivityKind.System,
         ActivityEventType.ScheduleSync => ActivityKind.Sync,
         ActivityEventType.AnnouncementsSync => ActivityKind.Sync,
         ActivityEventType.HoursSync => ActivityKind.Sync,

@@ -1,4 +1,5 @@
 using System.Linq;
+using FenvaLin.Player.Core;
 using FenvaLin.Player.Core.Activity;
 using FenvaLin.Player.Core.Audio;
 using FenvaLin.Player.Core.Control;
@@ -176,10 +177,20 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
         await ReconcileAsync(ct, startTickLoop: true);
     }
 
+    // New prayer times or adhan settings: today's prayers are decided afresh on the next pass.
+    // The restores already owed are kept, so a duck in progress still gets its volume back.
     public async Task RebuildPrayerTimesAsync(CancellationToken ct = default)
     {
-        _logger.LogDebug("ReconcilingScheduleEngine: prayer times feature disabled, rebuild ignored");
-        await Task.CompletedTask;
+        if (!PlayerFeatures.PrayerTimesEnabled)
+        {
+            _logger.LogDebug("ReconcilingScheduleEngine: prayer times feature disabled, rebuild ignored");
+            return;
+        }
+        _logger.LogDebug("ReconcilingScheduleEngine: prayer times invalidated");
+        await _gate.WaitAsync(ct);
+        try { _prayers.ForgetFired(); }
+        finally { _gate.Release(); }
+        await ReconcileAsync(ct, startTickLoop: true);
     }
 
     public async Task ResolveCurrentStateAsync(CancellationToken ct = default)

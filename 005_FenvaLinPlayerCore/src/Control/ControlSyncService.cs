@@ -49,6 +49,8 @@ public class ControlSyncService
         // Without a queue from the caller, it uses the system clock and logs nothing.
         _trackChanges = trackChanges
             ?? new(TimeProvider.System, null, Microsoft.Extensions.Logging.Abstractions.NullLogger<TrackChangeQueue>.Instance);
+        // A change made on the device goes up at once, not at the next check-in.
+        _zones.PendingAdded += RequestFlush;
     }
 
     /// <summary>

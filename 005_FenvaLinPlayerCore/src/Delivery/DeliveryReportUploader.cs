@@ -198,7 +198,9 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
 
     public void Dispose()
     {
-        _stopping?.Cancel();
-        _stopping?.Dispose();
+        // The container disposes this instance twice (as itself and as a hosted service).
+        var stopping = Interlocked.Exchange(ref _stopping, null);
+        stopping?.Cancel();
+        stopping?.Dispose();
     }
 }

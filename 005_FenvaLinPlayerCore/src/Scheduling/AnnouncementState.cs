@@ -12,7 +12,7 @@ public enum AnnouncementState
     NotStarted,
     OutOfHours,
 
-    /// <summary>Its per-day quota is spent; resumes at the day roll.</summary>
+    /// <summary>No tick is left before its end date.</summary>
     NoTicksLeft,
 
     /// <summary>No firing falls inside the window.</summary>

@@ -25,6 +25,12 @@ public sealed class PrayerDuckTracker
         _firedDate = DateOnly.MinValue;
     }
 
+    /// <summary>
+    /// Forgets what has fired but keeps the restores still owed, so changed prayer times are
+    /// decided afresh while a duck already taken still gets its volume back.
+    /// </summary>
+    public void ForgetFired() => _fired.Clear();
+
     public readonly record struct Duck(string Name, TimeOnly PrayerTime, DateTime RestoreAt);
 
     public IReadOnlyList<Duck> TakeDue(

@@ -28,26 +28,26 @@ public static class RevisionCatchUp
         var kinds = behind.Select(e => e.Kind).ToHashSet(StringComparer.Ordinal);
         logger.LogInformation("Revision catch-up: behind on {Kinds}", string.Join(", ", kinds.Order()));
 
-        if (kinds.Contains("zones")) await StepAsync("zones", null, actions.ZoneList, logger);
-        if (kinds.Contains("timezone"))
-            await StepAsync("timezone", null, async () =>
+        if (kinds.Contains(SyncKinds.Zones)) await StepAsync(SyncKinds.Zones, null, actions.ZoneList, logger);
+        if (kinds.Contains(SyncKinds.TimeZone))
+            await StepAsync(SyncKinds.TimeZone, null, async () =>
             {
                 if (!await actions.Status()) logger.LogWarning("Revision catch-up: status did not reach the server");
             }, logger);
-        if (kinds.Contains("hours")) await StepAsync("hours", null, actions.Hours, logger);
-        if (kinds.Contains("prayer_times")) await StepAsync("prayer_times", null, actions.PrayerTimes, logger);
+        if (kinds.Contains(SyncKinds.Hours)) await StepAsync(SyncKinds.Hours, null, actions.Hours, logger);
+        if (kinds.Contains(SyncKinds.PrayerTimes)) await StepAsync(SyncKinds.PrayerTimes, null, actions.PrayerTimes, logger);
 
         foreach (var entry in behind.DistinctBy(e => (e.Kind, e.ScopeId)))
         {
             switch (entry.Kind)
             {
-                case "schedule":
+                case SyncKinds.Schedule:
                     await StepAsync(entry.Kind, entry.ScopeId, () => actions.Schedule(entry.ScopeId), logger);
                     break;
-                case "announcement":
+                case SyncKinds.Announcement:
                     await StepAsync(entry.Kind, entry.ScopeId, () => actions.Announcements(entry.ScopeId), logger);
                     break;
-                case "zones" or "timezone" or "hours" or "prayer_times":
+                case SyncKinds.Zones or SyncKinds.TimeZone or SyncKinds.Hours or SyncKinds.PrayerTimes:
                     break;
                 default:
                     logger.LogDebug("Revision catch-up: no sync for kind {Kind}", entry.Kind);

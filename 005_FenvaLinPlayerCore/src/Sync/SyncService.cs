@@ -1121,7 +1121,7 @@ public class SyncService : ISyncService
                         // permanent failure and an active download, whose status itself is left as
                         // it is.
                         existing.RetryCount = 0;
-                        if (existing.DownloadStatus is DownloadStatus.NotDownloaded)
+                        if (existing.DownloadStatus is DownloadStatus.Failed or DownloadStatus.NotDownloaded)
                         {
                             existing.DownloadStatus = DownloadStatus.NotDownloaded;
                             existing.DownloadError = null;

@@ -43,7 +43,7 @@ public sealed class PlayerHost : IDisposable
             ["Player:GatewayUrl"] = backend?.Url ?? "http://127.0.0.1:9",
             ["Player:MqttAllowPlaintext"] = "true",
             ["Player:Download:DataDirectory"] = Path.Combine(folder, "data"),
-            ["Player:DbPath"] = Path.Combine(folder, "data", "fenvalin-player.db"),
+            ["Player:DbPath"] = Path.Combine(folder, "data"),
         };
         foreach (var (key, value) in settings ?? new Dictionary<string, string?>()) values[key] = value;
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(values).Build();
@@ -59,6 +59,7 @@ public sealed class PlayerHost : IDisposable
         services.AddSingleton<IUpdatePreferenceStore, DesktopUpdatePreferenceStore>();
         services.AddSingleton<UpdateCoordinator>();
         services.AddSingleton<UpdateCheckService>();
+        services.AddHostedService(static sp => sp.GetRequiredService<UpdateCheckService>());
         services.AddSingleton<UpdateViewModel>();
         services.AddHeadPlayback();
         services.AddHeadShell();
@@ -96,5 +97,6 @@ public sealed class PlayerHost : IDisposable
         }
     }
 
-    public void Dispose() => (Services as IDisposable)?.Dispose();
+    /// <summary>The schedule engine disposes only asynchronously, so the provider must too.</summary>
+    public void Dispose() => (Services as IAsyncDisposable)?.DisposeAsync().AsTask().GetAwaiter().GetResult();
 }

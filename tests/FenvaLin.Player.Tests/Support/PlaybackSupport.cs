@@ -1,0 +1,41 @@
+using FenvaLin.Player.Core.Pairing;
+using FenvaLin.Player.Host.Shell;
+using Microsoft.Extensions.DependencyInjection;
+using Un4seen.Bass;
+
+namespace FenvaLin.Player.Tests.Support;
+
+/// <summary>
+/// Issue 10's steps shared by its tests: pair a fresh player as the pairing page does (register,
+/// the operator pairs the code, the status poll answers paired), then bring it up as the main
+/// window does; and read what the audio stand-in plays out of one player's data folder.
+/// </summary>
+internal static class PlaybackSupport
+{
+    public static async Task<PlayerHost> PairAndStartAsync(BackendHost backend, IDictionary<string, string?>? settings = null)
+    {
+        var player = PlayerHost.Create(backend, settings: settings);
+        using (var scope = player.Services.CreateScope())
+        {
+            var pairing = scope.ServiceProvider.GetRequiredService<IPairingService>();
+            var info = await pairing.RegisterDeviceAsync() ?? throw new InvalidOperationException("no pairing code");
+            await backend.PairAsync(info.Code);
+            Assert.True((await pairing.CheckPairingStatusAsync())?.IsPaired);
+        }
+        Assert.True(await player.Get<PlayerLifecycleService>().StartAsync(), "online start");
+        return player;
+    }
+
+    /// <summary>The streams playing a file out of this player's folder, as the stand-in sees them now.</summary>
+    public static IReadOnlyList<BassStandInChannel> Playing(PlayerHost player) =>
+        BassStandIn.Channels().Where(c => c.Kind == "stream" && c.File is not null
+            && c.File.StartsWith(player.Folder, StringComparison.Ordinal) && c.State == "playing").ToList();
+
+    /// <summary>Shuts the player down as the desktop's exit does, then frees its provider.</summary>
+    public static async Task StopAsync(PlayerHost player)
+    {
+        await player.Get<PlayerLifecycleService>().ShutdownAsync().WaitAsync(TimeSpan.FromSeconds(10));
+        // The schedule engine is only IAsyncDisposable, so the provider goes the async way.
+        await ((IAsyncDisposable)player.Services).DisposeAsync();
+    }
+}
