@@ -1,5 +1,5 @@
 /*
- * Resolves text by finding the language's table in Resources, then the key within that table.
+ * Resolves text by finding the language's table in Resources (then MobileResources), then the key within that table.
  */
 namespace FenvaLin.Player.Localization
 {

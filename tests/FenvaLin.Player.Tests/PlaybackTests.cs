@@ -8,6 +8,7 @@ using FenvaLin.Player.Core.Services;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Host.Sync;
 using FenvaLin.Player.Tests.Support;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace FenvaLin.Player.Tests;
 
@@ -152,6 +153,53 @@ public class PlaybackTests
             await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
             await Task.Delay(TimeSpan.FromSeconds(7));
             Assert.Empty(PlayingTracks(player));
+        }
+        finally
+        {
+            await PlaybackSupport.StopAsync(player);
+        }
+    }
+
+    [Fact]
+    public async Task When_the_broker_comes_back_the_player_reconnects_on_its_own()
+    {
+        await using var backend = await BackendHost.StartAsync();
+        var player = await PlaybackSupport.PairAndStartAsync(backend);
+        try
+        {
+            var mqtt = player.Get<IMqttService>();
+            await PlayerHost.WaitUntil(() => mqtt.IsConnected, TimeSpan.FromSeconds(20), "the broker link");
+            var broker = backend.Services.GetRequiredService<FenvaLin.Backend.Stub.Broker>();
+            await broker.StopAsync();
+            await PlayerHost.WaitUntil(() => !mqtt.IsConnected, TimeSpan.FromSeconds(10), "the link to drop");
+            var connects = (await backend.RecordsAsync("mqtt-connect")).Count;
+            await broker.StartAsync();
+            await PlayerHost.WaitUntil(async () => (await backend.RecordsAsync("mqtt-connect")).Count > connects && mqtt.IsConnected,
+                TimeSpan.FromSeconds(25), "the player to reconnect");
+        }
+        finally
+        {
+            await PlaybackSupport.StopAsync(player);
+        }
+    }
+
+    [Fact]
+    public async Task A_track_that_ends_is_followed_by_the_next_track_of_its_playlist()
+    {
+        // Morning Acoustic's tracks last 4 s here, so one ends within the test.
+        await using var backend = await BackendHost.StartAsync(paid: true, data =>
+        {
+            foreach (var track in data["playlists"]![0]!["tracks"]!.AsArray()) track!["durationSeconds"] = 4;
+        });
+        var player = await PlaybackSupport.PairAndStartAsync(backend);
+        try
+        {
+            var tracks = Path.Combine(player.Folder, "data", "tracks");
+            await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(MorningAcoustic.Contains), TimeSpan.FromSeconds(20), "Main Floor playing");
+            var first = PlayingTracks(player).First(MorningAcoustic.Contains);
+            await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(t => MorningAcoustic.Contains(t) && t != first),
+                TimeSpan.FromSeconds(15), "the next track once the first ends");
         }
         finally
         {

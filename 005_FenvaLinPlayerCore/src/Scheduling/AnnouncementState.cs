@@ -12,7 +12,7 @@ public enum AnnouncementState
     NotStarted,
     OutOfHours,
 
-    /// <summary>No tick is left before its end date.</summary>
+    /// <summary>Its per-day quota is spent; resumes at the day roll.</summary>
     NoTicksLeft,
 
     /// <summary>No firing falls inside the window.</summary>

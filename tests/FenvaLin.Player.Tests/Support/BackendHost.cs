@@ -24,6 +24,9 @@ public sealed class BackendHost : IAsyncDisposable
     public string DataFile { get; }
     public HttpClient Admin { get; }
 
+    /// <summary>The stand-in's own services (its broker, store).</summary>
+    public IServiceProvider Services => _factory.Services;
+
     private BackendHost(WebApplicationFactory<Program> factory, string url, int mqttPort, string dataFile)
     {
         _factory = factory;
