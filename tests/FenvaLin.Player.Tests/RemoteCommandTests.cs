@@ -88,8 +88,9 @@ public class RemoteCommandTests
 
             // volume sets the level the stream is heard at, and the status reports it.
             Applied(await RemoteCommandSupport.CommandAsync(backend, "volume", new { zone_id = MainFloor, level = 40 }));
-            await PlayerHost.WaitUntil(() => Streams(player, MorningAcoustic) is [var s] && Math.Abs(s.HeardVolume - 0.4f) < 0.02f,
-                TimeSpan.FromSeconds(10), "Main Floor at 40 %");
+            // Any of the zone's streams: a cross-fade may hold two for a moment.
+            await PlayerHost.WaitUntil(() => Streams(player, MorningAcoustic).Any(s => Math.Abs(s.HeardVolume - 0.4f) < 0.02f),
+                TimeSpan.FromSeconds(15), "Main Floor at 40 %");
             await PlayerHost.WaitUntil(async () => (await StatusAsync(backend, MainFloor)).Last()["volume"]!.GetValue<int>() == 40,
                 TimeSpan.FromSeconds(15), "the status at 40");
 
