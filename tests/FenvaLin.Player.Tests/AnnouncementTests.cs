@@ -130,6 +130,9 @@ public class AnnouncementTests
         await using var backend = await BackendHost.StartAsync(paid: true, data =>
         {
             data["adhan"]!["enabled"] = true;
+            // The other prayers far from now, so only Dhuhr's window is open whatever the hour.
+            foreach (var prayer in new[] { "fajr", "sunrise", "asr", "maghrib", "isha" })
+                data["prayerTimes"]![0]![prayer] = LocalNow.AddHours(-3).ToString("HH:mm");
             data["prayerTimes"]![0]!["dhuhr"] = LocalNow.AddMinutes(1).ToString("HH:mm");
         });
         var player = PlayerHost.Create(backend);
