@@ -62,7 +62,7 @@ public sealed class Broker
         lock (_store.Lock)
         {
             var player = PlayerOf(e.UserName) is { } id ? _store.Player(id) : null;
-            ok = player is { Paired: true, Token: not null } && player.Token == e.Password;
+            ok = player is { Paired: true, Token: not null } && player.Token == e.Password && player.TokenExpiresAt > DateTime.UtcNow;
         }
         if (!ok)
         {

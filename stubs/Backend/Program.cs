@@ -15,6 +15,8 @@ var dataPath = Path.GetFullPath(Opt("data", "FENVALIN_BACKEND_DATA",
     File.Exists("backend-data.json") ? "backend-data.json" : Path.Combine(projectDir, "backend-data.json")));
 var workDir = Path.GetFullPath(Opt("work-dir", "FENVALIN_BACKEND_WORK_DIR", Path.Combine(Path.GetTempPath(), "fenvalin-backend")));
 var mqttPort = int.Parse(Opt("mqtt-port", "FENVALIN_BACKEND_MQTT_PORT", "1883"));
+// How long an issued token is good for; the broker refuses it after that.
+var tokenLifetime = TimeSpan.Parse(Opt("token-lifetime", "FENVALIN_BACKEND_TOKEN_LIFETIME", "365.00:00:00"), System.Globalization.CultureInfo.InvariantCulture);
 if (cfg["urls"] is null) builder.WebHost.UseUrls("http://127.0.0.1:5080");
 builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 
@@ -94,12 +96,10 @@ app.MapPost("/api/players/{pid:guid}/authenticate", async (Guid pid, HttpRequest
     {
         if (store.Player(pid) is not { } p) return Error(404, "PLAYER_NOT_FOUND");
         if (!p.Paired) return Error(403, "PLAYER_NOT_PAIRED");
-        if (p.Token is null || p.TokenExpiresAt < DateTime.UtcNow.AddDays(1))
-        {
-            p.Token = Convert.ToHexStringLower(RandomNumberGenerator.GetBytes(32));
-            p.TokenExpiresAt = DateTime.UtcNow.AddYears(1);
-            store.Save();
-        }
+        // Each answer is good for a full lifetime from now.
+        p.Token ??= Convert.ToHexStringLower(RandomNumberGenerator.GetBytes(32));
+        p.TokenExpiresAt = DateTime.UtcNow + tokenLifetime;
+        store.Save();
         var d = store.Data;
         return Data(new
         {

@@ -16,11 +16,14 @@ public static class BassStandIn
 
     /// <summary>The simulated output devices, index 0 being "No sound".</summary>
     public static IReadOnlyList<BassStandInDevice> Devices() => StandIn.DeviceSnapshot();
+
+    /// <summary>Pulls a device out (<c>false</c>) or puts it back (<c>true</c>), as a USB output or HDMI screen comes and goes.</summary>
+    public static void SetPlugged(int device, bool plugged) => StandIn.SetPlugged(device, plugged);
 }
 
 /// <param name="Kind">"stream" or "mixer".</param>
 /// <param name="Mixer">The mixer the channel is plugged into, 0 when none.</param>
-/// <param name="State">"playing", "paused", "stopped", "stalled", "ended", or "idle" (a decoding channel nothing pulls).</param>
+/// <param name="State">"playing", "paused", "paused-device" (its device is pulled out), "stopped", "stalled", "ended", or "idle" (a decoding channel nothing pulls).</param>
 /// <param name="LengthSec">-1 for a mixer, which has no length.</param>
 /// <param name="HeardVolume">The volume times that of every mixer above it.</param>
 public sealed record BassStandInChannel(
@@ -36,7 +39,7 @@ internal static class StandIn
         public readonly string Name = name, Driver = driver;
         public readonly bool IsDefault = isDefault;
         public readonly int Speakers = speakers, Freq = freq;
-        public bool Initialized;
+        public bool Initialized, Plugged = true;
     }
 
     private sealed class Slide
@@ -146,7 +149,7 @@ internal static class StandIn
         {
             if (index < 0 || index >= Devices.Length) return Fail<BASS_DEVICEINFO?>(BASSError.BASS_ERROR_DEVICE, null);
             var d = Devices[index];
-            var status = BASSDeviceInfo.BASS_DEVICE_ENABLED
+            var status = (d.Plugged ? BASSDeviceInfo.BASS_DEVICE_ENABLED : 0)
                 | (d.IsDefault ? BASSDeviceInfo.BASS_DEVICE_DEFAULT : 0)
                 | (d.Initialized ? BASSDeviceInfo.BASS_DEVICE_INIT : 0);
             return Ok<BASS_DEVICEINFO?>(new BASS_DEVICEINFO { name = d.Name, driver = d.Driver, status = status });
@@ -168,7 +171,7 @@ internal static class StandIn
         lock (Gate)
         {
             if (device == -1) device = Array.FindIndex(Devices, d => d.IsDefault);
-            if (device < 0 || device >= Devices.Length) return Fail(BASSError.BASS_ERROR_DEVICE);
+            if (device < 0 || device >= Devices.Length || !Devices[device].Plugged) return Fail(BASSError.BASS_ERROR_DEVICE);
             if (Devices[device].Initialized) return Fail(BASSError.BASS_ERROR_ALREADY);
             Devices[device].Initialized = true;
             _lastInit = device;
@@ -190,6 +193,15 @@ internal static class StandIn
             Devices[device].Initialized = false;
             if (_lastInit == device) _lastInit = Array.FindLastIndex(Devices, d => d.Initialized);
             return Ok();
+        }
+    }
+
+    internal static void SetPlugged(int device, bool plugged)
+    {
+        lock (Gate)
+        {
+            Advance();
+            Devices[device].Plugged = plugged;
         }
     }
 
@@ -396,6 +408,7 @@ internal static class StandIn
             if (!Channels.TryGetValue(handle, out var c)) return Fail(BASSError.BASS_ERROR_HANDLE, BASSActive.BASS_ACTIVE_STOPPED);
             // A decoding channel is active while it has data left.
             if (c.Decode) return Ok(!c.IsMixer && c.Ended ? BASSActive.BASS_ACTIVE_STOPPED : BASSActive.BASS_ACTIVE_PLAYING);
+            if (c.State == BASSActive.BASS_ACTIVE_PLAYING && !Devices[c.Device].Plugged) return Ok(BASSActive.BASS_ACTIVE_PAUSED_DEVICE);
             return Ok(c.State == BASSActive.BASS_ACTIVE_PLAYING && c.Stalled ? BASSActive.BASS_ACTIVE_STALLED : c.State);
         }
     }
@@ -548,7 +561,8 @@ internal static class StandIn
         if (dt <= 0) return;
         foreach (var c in Channels.Values)
         {
-            if (!c.Decode && c.State == BASSActive.BASS_ACTIVE_PLAYING) Step(c, dt);
+            // An output whose device is pulled out stands still.
+            if (!c.Decode && c.State == BASSActive.BASS_ACTIVE_PLAYING && Devices[c.Device].Plugged) Step(c, dt);
         }
     }
 
@@ -650,6 +664,7 @@ internal static class StandIn
         var root = c;
         while (root.Decode && root.Mixer is not null) root = root.Mixer;
         if (root.Decode) return "idle";
+        if (root.State == BASSActive.BASS_ACTIVE_PLAYING && !Devices[root.Device].Plugged) return "paused-device";
         if (root.State == BASSActive.BASS_ACTIVE_PLAYING && (root.Stalled || c.Stalled)) return "stalled";
         return root.State switch
         {

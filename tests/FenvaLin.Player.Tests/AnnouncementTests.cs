@@ -11,8 +11,6 @@ using FenvaLin.Player.Core.Scheduling;
 using FenvaLin.Player.Desktop;
 using FenvaLin.Player.Desktop.Layout;
 using FenvaLin.Player.Host.DeviceHealth;
-using FenvaLin.Player.Core.Pairing;
-using Microsoft.Extensions.Logging.Abstractions;
 using Un4seen.Bass;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Tests.Support;
@@ -140,13 +138,7 @@ public class AnnouncementTests
         {
             (string Name, int ResumeAfter)? prayer = null;
             player.Get<PlayerEventBus>().PrayerStarted += (name, resumeAfter) => prayer = (name, resumeAfter);
-            using var flow = new PairingCodeFlow(player.Get<IServiceScopeFactory>(), NullLogger.Instance,
-                pollInterval: TimeSpan.FromMilliseconds(250));
-            flow.Start();
-            await PlayerHost.WaitUntil(() => flow.Code is not null, what: "a pairing code");
-            await backend.PairAsync(flow.Code!.Code);
-            await flow.Paired.WaitAsync(TimeSpan.FromSeconds(20));
-            Assert.True(await player.Get<PlayerLifecycleService>().StartAsync());
+            await AnnouncementRun.PairThroughCodeFlowAndStartAsync(backend, player);
 
             await PlayerHost.WaitUntil(() => prayer is not null, TimeSpan.FromSeconds(30), "the prayer to start");
             Assert.Equal(("Dhuhr", 5), prayer!.Value);

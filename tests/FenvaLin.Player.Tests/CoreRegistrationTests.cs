@@ -1,6 +1,6 @@
 using FenvaLin.Player.Core.Audio;
 using FenvaLin.Player.Core.Services;
-using Microsoft.Extensions.Configuration;
+using FenvaLin.Player.Tests.Support;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 
@@ -14,12 +14,7 @@ public class CoreRegistrationTests
         var dir = Path.Combine(Path.GetTempPath(), "fenvalin-core-di-" + Guid.NewGuid().ToString("N"));
         try
         {
-            var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-            {
-                ["Player:GatewayUrl"] = "http://127.0.0.1:5999",
-                ["Player:DbPath"] = Path.Combine(dir, "db"),
-                ["Player:Download:DataDirectory"] = Path.Combine(dir, "downloads"),
-            }).Build();
+            var config = TestEnvironment.CoreSettings(dir);
 
             var services = new ServiceCollection();
             services.AddLogging();

@@ -11,7 +11,7 @@ using FenvaLin.Player.Host.DeviceHealth;
 using FenvaLin.Player.Host.Schedule;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Host.Sync;
-using Microsoft.Extensions.Configuration;
+using FenvaLin.Player.Tests.Support;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace FenvaLin.Player.Tests;
@@ -24,12 +24,7 @@ public class HostLifecycleTests
         var dir = Path.Combine(Path.GetTempPath(), "fenvalin-host-" + Guid.NewGuid().ToString("N"));
         try
         {
-            var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-            {
-                ["Player:GatewayUrl"] = "http://127.0.0.1:5999",
-                ["Player:DbPath"] = Path.Combine(dir, "db"),
-                ["Player:Download:DataDirectory"] = Path.Combine(dir, "downloads"),
-            }).Build();
+            var config = TestEnvironment.CoreSettings(dir);
 
             var services = new ServiceCollection();
             services.AddLogging();

@@ -190,7 +190,7 @@ public class PairingTests
         await using (Released(first))
         {
             deviceId = await DeviceIdAsync(first);
-            playerId = await PairAsync(first, backend);
+            playerId = await first.PairAsync(backend);
         }
 
         var restarted = PlayerHost.Create(backend, folder: folder);
@@ -337,20 +337,12 @@ public class PairingTests
         await using var backend = await BackendHost.StartAsync();
         var host = PlayerHost.Create(backend);
         await using var _ = Released(host);
-        var playerId = await PairAsync(host, backend);
-        var lifecycle = host.Get<PlayerLifecycleService>();
-        var unpaired = new TaskCompletionSource();
-        lifecycle.UnpairRequested += () => unpaired.TrySetResult();
-        Assert.True(await lifecycle.StartAsync());
+        await EndedByServerAsync(host, backend, playerId => backend.PostAsync($"/admin/players/{playerId}/unpair"));
 
-        await backend.PostAsync($"/admin/players/{playerId}/unpair");
-
-        await unpaired.Task.WaitAsync(TimeSpan.FromSeconds(15));
-        Assert.False(await IsPairedAsync(host));
         using var vm = ActivatorUtilities.CreateInstance<PairingViewModel>(host.Services);
         await PlayerHost.WaitUntil(() => vm.HasCode, TimeSpan.FromSeconds(15), "a new pairing code");
         Assert.Equal(await IssuedCodeAsync(backend), vm.Code);
-        await lifecycle.ShutdownAsync();
+        await host.Get<PlayerLifecycleService>().ShutdownAsync();
     }
 
     [Fact]
@@ -359,18 +351,24 @@ public class PairingTests
         await using var backend = await BackendHost.StartAsync();
         var host = PlayerHost.Create(backend);
         await using var _ = Released(host);
-        var playerId = await PairAsync(host, backend);
+        await EndedByServerAsync(host, backend, playerId => backend.PostAsync($"/admin/players/{playerId}/signal/config",
+            new { @event = "location_deleted", location_id = Guid.NewGuid().ToString() }));
+        await host.Get<PlayerLifecycleService>().ShutdownAsync();
+    }
+
+    /// <summary>Pairs, goes online, has the server end the pairing, and sees the player unpaired.</summary>
+    private static async Task EndedByServerAsync(PlayerHost host, BackendHost backend, Func<Guid, Task> end)
+    {
+        var playerId = await host.PairAsync(backend);
         var lifecycle = host.Get<PlayerLifecycleService>();
         var unpaired = new TaskCompletionSource();
         lifecycle.UnpairRequested += () => unpaired.TrySetResult();
         Assert.True(await lifecycle.StartAsync());
 
-        await backend.PostAsync($"/admin/players/{playerId}/signal/config",
-            new { @event = "location_deleted", location_id = Guid.NewGuid().ToString() });
+        await end(playerId);
 
         await unpaired.Task.WaitAsync(TimeSpan.FromSeconds(15));
         Assert.False(await IsPairedAsync(host));
-        await lifecycle.ShutdownAsync();
     }
 
     [Fact]
@@ -379,7 +377,7 @@ public class PairingTests
         await using var backend = await BackendHost.StartAsync();
         var host = PlayerHost.Create(backend);
         await using var _ = Released(host);
-        var playerId = await PairAsync(host, backend);
+        var playerId = await host.PairAsync(backend);
         // Unpaired on the server while the player was not running.
         await backend.PostAsync($"/admin/players/{playerId}/unpair");
         var lifecycle = host.Get<PlayerLifecycleService>();
@@ -402,7 +400,7 @@ public class PairingTests
         await using var backend = await BackendHost.StartAsync();
         var host = PlayerHost.Create(backend);
         await using var _ = Released(host);
-        await PairAsync(host, backend);
+        await host.PairAsync(backend);
         var deviceId = await DeviceIdAsync(host);
         // Online once, so a token and the server's names are stored.
         var lifecycle = host.Get<PlayerLifecycleService>();
@@ -462,14 +460,6 @@ public class PairingTests
     }
 
     /// <summary>Registers, pairs by the code as the operator would, and takes the answer.</summary>
-    private static async Task<Guid> PairAsync(PlayerHost host, BackendHost backend)
-    {
-        var info = await WithPairing(host, p => p.RegisterDeviceAsync());
-        await backend.PairAsync(info!.Code);
-        Assert.True((await WithPairing(host, p => p.CheckPairingStatusAsync()))!.IsPaired);
-        return info.PlayerId;
-    }
-
     private static async Task<T> WithPairing<T>(PlayerHost host, Func<IPairingService, Task<T>> call)
     {
         using var scope = host.Services.CreateScope();

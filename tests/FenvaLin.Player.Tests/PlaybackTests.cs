@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using FenvaLin.Player.Core.Activity;
+using FenvaLin.Player.Core.Audio;
 using FenvaLin.Player.Core.Device;
 using FenvaLin.Player.Core.Mqtt;
 using FenvaLin.Player.Core.Scheduling;
@@ -9,6 +10,7 @@ using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Host.Sync;
 using FenvaLin.Player.Tests.Support;
 using Microsoft.Extensions.DependencyInjection;
+using Un4seen.Bass;
 
 namespace FenvaLin.Player.Tests;
 
@@ -161,24 +163,65 @@ public class PlaybackTests
     }
 
     [Fact]
-    public async Task When_the_broker_comes_back_the_player_reconnects_on_its_own()
+    public async Task When_the_broker_comes_back_the_player_reconnects_on_its_own_renewing_a_token_near_its_expiry_first()
     {
-        await using var backend = await BackendHost.StartAsync();
+        // Tokens good for 45 s are within the minute before expiry from the start, so every
+        // connect re-authenticates first; the broker refuses a token once it has expired.
+        await using var backend = await BackendHost.StartAsync(tokenLifetime: TimeSpan.FromSeconds(45));
         var player = await PlaybackSupport.PairAndStartAsync(backend);
         try
         {
             var mqtt = player.Get<IMqttService>();
             await PlayerHost.WaitUntil(() => mqtt.IsConnected, TimeSpan.FromSeconds(20), "the broker link");
+            // The start's authentication, then the renewal before connecting.
+            Assert.True((await backend.RecordsAsync("authenticate")).Count >= 2);
             var broker = backend.Services.GetRequiredService<FenvaLin.Backend.Stub.Broker>();
             await broker.StopAsync();
             await PlayerHost.WaitUntil(() => !mqtt.IsConnected, TimeSpan.FromSeconds(10), "the link to drop");
             var connects = (await backend.RecordsAsync("mqtt-connect")).Count;
+            var renewals = (await backend.RecordsAsync("authenticate")).Count;
             await broker.StartAsync();
             await PlayerHost.WaitUntil(async () => (await backend.RecordsAsync("mqtt-connect")).Count > connects && mqtt.IsConnected,
                 TimeSpan.FromSeconds(25), "the player to reconnect");
+            Assert.True((await backend.RecordsAsync("authenticate")).Count > renewals, "the token renewed before the reconnect");
         }
         finally
         {
+            await PlaybackSupport.StopAsync(player);
+        }
+    }
+
+    [Fact]
+    public async Task A_zone_whose_output_is_pulled_out_is_held_and_plays_again_when_it_returns()
+    {
+        await using var backend = await BackendHost.StartAsync(paid: true);
+        var player = await PlaybackSupport.PairAndStartAsync(backend);
+        var device = -1;
+        try
+        {
+            var audio = player.Get<IAudioEngine>();
+            await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(MorningAcoustic.Contains), TimeSpan.FromSeconds(20), "Main Floor playing");
+            var channels = BassStandIn.Channels();
+            var output = PlaybackSupport.Playing(player).First(c => MorningAcoustic.Contains(Path.GetFileName(c.File!)));
+            while (output.Mixer != 0) output = channels.First(c => c.Handle == output.Mixer);
+            device = output.Device;
+
+            BassStandIn.SetPlugged(device, false);
+            // The health check holds the zone, its card reads "device disconnected" and the loss is logged.
+            await PlayerHost.WaitUntil(() => audio.IsZoneDeviceDisconnected(MainFloor)
+                && player.Get<DeviceEventLog>().Snapshot().Any(e => e is { Type: ActivityEventType.AudioDeviceLost, IsOpen: true } && e.ZoneId == MainFloor),
+                TimeSpan.FromSeconds(15), "the zone held on its lost output");
+            Assert.DoesNotContain(PlayingTracks(player), MorningAcoustic.Contains);
+
+            BassStandIn.SetPlugged(device, true);
+            device = -1;
+            await PlayerHost.WaitUntil(() => !audio.IsZoneDeviceDisconnected(MainFloor) && PlayingTracks(player).Any(MorningAcoustic.Contains)
+                && !player.Get<DeviceEventLog>().Snapshot().Any(e => e is { Type: ActivityEventType.AudioDeviceLost, IsOpen: true }),
+                TimeSpan.FromSeconds(20), "Main Floor playing again on its returned output");
+        }
+        finally
+        {
+            if (device >= 0) BassStandIn.SetPlugged(device, true);
             await PlaybackSupport.StopAsync(player);
         }
     }

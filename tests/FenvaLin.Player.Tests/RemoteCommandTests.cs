@@ -50,11 +50,7 @@ public class RemoteCommandTests
     private static async Task<PlayerHost> PairAsync(BackendHost backend)
     {
         var player = PlayerHost.Create(backend);
-        using var scope = player.Services.CreateScope();
-        var pairing = scope.ServiceProvider.GetRequiredService<IPairingService>();
-        var info = await pairing.RegisterDeviceAsync() ?? throw new InvalidOperationException("no pairing code");
-        await backend.PairAsync(info.Code);
-        Assert.True((await pairing.CheckPairingStatusAsync())?.IsPaired);
+        await player.PairAsync(backend);
         return player;
     }
 

@@ -37,28 +37,8 @@ internal sealed class AnnouncementPlayer : IDisposable
     {
         if (masterMixer == 0) return false;
 
-        // Mixer creation is device-bound: the sub-mixer lives on the zone's device.
-        Bass.BASS_SetDevice(deviceIndex);
-        // A decoding stream feeds the master mixer; NONSTOP keeps it producing silence between files.
-        _subMixer = BassMix.BASS_Mixer_StreamCreate(44100, 2, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_NONSTOP);
-        if (_subMixer == 0)
-        {
-            _logger.LogError("[Announcement] Zone {Zone}: Sub-mixer create failed: {Error}", S(_zoneId), Bass.BASS_ErrorGetCode());
-            return false;
-        }
-
-        // The MATRIX flag is required for the later BASS_Mixer_ChannelSetMatrix calls to apply.
-        if (!BassMix.BASS_Mixer_StreamAddChannel(masterMixer, _subMixer, BASSFlag.BASS_MIXER_MATRIX))
-        {
-            _logger.LogError("[Announcement] Zone {Zone}: Failed to add to master: {Error}", S(_zoneId), Bass.BASS_ErrorGetCode());
-            Bass.BASS_StreamFree(_subMixer);
-            _subMixer = 0;
-            return false;
-        }
-
-        if (outputMatrix is not null)
-            BassMix.BASS_Mixer_ChannelSetMatrix(_subMixer, outputMatrix);
-        return true;
+        _subMixer = SchedulePlayer.CreateSubMixer(masterMixer, deviceIndex, outputMatrix, _logger, "Announcement", _zoneId);
+        return _subMixer != 0;
     }
 
     /// <summary>Reapplies the zone's output mapping. Null leaves the current mapping as it is.</summary>

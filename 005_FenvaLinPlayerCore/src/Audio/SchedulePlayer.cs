@@ -1277,32 +1277,41 @@ public partial class SchedulePlayer : IDisposable
     {
         if (masterMixer == 0) return false;
 
+        _subMixer = CreateSubMixer(masterMixer, deviceIndex, outputMatrix, _logger, "Schedule", _zoneId);
+        return _subMixer != 0;
+    }
+
+    /// <summary>
+    /// The sub-mixer a zone's player feeds into its master mixer (the announcement player's too):
+    /// its handle, or 0 when it cannot be created or cannot attach.
+    /// </summary>
+    internal static int CreateSubMixer(int masterMixer, int deviceIndex, float[,]? outputMatrix, ILogger logger, string tag, Guid zoneId)
+    {
         // Mixer creation is device-bound: the current device must be the one the sub-mixer lives on.
         Bass.BASS_SetDevice(deviceIndex);
         // A decoding stream is needed to feed the master mixer. NONSTOP keeps it producing silence
         // between tracks instead of stalling.
-        _subMixer = BassMix.BASS_Mixer_StreamCreate(44100, 2, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_NONSTOP);
-        if (_subMixer == 0)
+        var subMixer = BassMix.BASS_Mixer_StreamCreate(44100, 2, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_NONSTOP);
+        if (subMixer == 0)
         {
-            _logger.LogError("[Schedule] Zone {Zone}: Sub-mixer create failed: {Error}", S(_zoneId), Bass.BASS_ErrorGetCode());
-            return false;
+            logger.LogError("[{Tag}] Zone {Zone}: Sub-mixer create failed: {Error}", tag, S(zoneId), Bass.BASS_ErrorGetCode());
+            return 0;
         }
 
         // The MATRIX flag is required for the later BASS_Mixer_ChannelSetMatrix calls to apply.
-        if (!BassMix.BASS_Mixer_StreamAddChannel(masterMixer, _subMixer, BASSFlag.BASS_MIXER_MATRIX))
+        if (!BassMix.BASS_Mixer_StreamAddChannel(masterMixer, subMixer, BASSFlag.BASS_MIXER_MATRIX))
         {
-            _logger.LogError("[Schedule] Zone {Zone}: Failed to add to master: {Error}", S(_zoneId), Bass.BASS_ErrorGetCode());
-            Bass.BASS_StreamFree(_subMixer);
-            _subMixer = 0;
-            return false;
+            logger.LogError("[{Tag}] Zone {Zone}: Failed to add to master: {Error}", tag, S(zoneId), Bass.BASS_ErrorGetCode());
+            Bass.BASS_StreamFree(subMixer);
+            return 0;
         }
 
         if (outputMatrix is not null)
         {
-            BassMix.BASS_Mixer_ChannelSetMatrix(_subMixer, outputMatrix);
+            BassMix.BASS_Mixer_ChannelSetMatrix(subMixer, outputMatrix);
         }
         
-        return true;
+        return subMixer;
     }
 
     /// <summary>

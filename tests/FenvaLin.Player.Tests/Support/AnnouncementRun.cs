@@ -27,6 +27,14 @@ internal static class AnnouncementRun
     public static async Task OnlineWithMusicAsync(BackendHost backend, PlayerHost player, int zones)
     {
         s_folder = player.Folder;
+        await PairThroughCodeFlowAndStartAsync(backend, player);
+        await PlayerHost.WaitUntil(() => Music().Select(c => c.Mixer).Distinct().Count() >= zones
+            && Music().All(c => c.HeardVolume > 0.5f), TimeSpan.FromSeconds(25), "music on every zone");
+    }
+
+    /// <summary>Pairs through the code flow the pairing page runs, and starts the lifecycle.</summary>
+    public static async Task PairThroughCodeFlowAndStartAsync(BackendHost backend, PlayerHost player)
+    {
         using var flow = new PairingCodeFlow(player.Get<IServiceScopeFactory>(), NullLogger.Instance,
             pollInterval: TimeSpan.FromMilliseconds(250));
         flow.Start();
@@ -34,8 +42,6 @@ internal static class AnnouncementRun
         await backend.PairAsync(flow.Code!.Code);
         await flow.Paired.WaitAsync(TimeSpan.FromSeconds(20));
         Assert.True(await player.Get<PlayerLifecycleService>().StartAsync());
-        await PlayerHost.WaitUntil(() => Music().Select(c => c.Mixer).Distinct().Count() >= zones
-            && Music().All(c => c.HeardVolume > 0.5f), TimeSpan.FromSeconds(25), "music on every zone");
     }
 
     /// <summary>

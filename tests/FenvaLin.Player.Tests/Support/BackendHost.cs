@@ -37,7 +37,8 @@ public sealed class BackendHost : IAsyncDisposable
     }
 
     /// <param name="editData">Changes the copy of the data file before the stand-in reads it.</param>
-    public static Task<BackendHost> StartAsync(bool paid = false, Action<JsonObject>? editData = null)
+    /// <param name="tokenLifetime">How long the tokens it issues are good for; a year when not given.</param>
+    public static Task<BackendHost> StartAsync(bool paid = false, Action<JsonObject>? editData = null, TimeSpan? tokenLifetime = null)
     {
         var folder = TestEnvironment.NewFolder("backend");
         var source = Path.Combine(AppContext.BaseDirectory, "backend-data.json");
@@ -53,6 +54,7 @@ public sealed class BackendHost : IAsyncDisposable
         Environment.SetEnvironmentVariable("FENVALIN_BACKEND_DATA", dataFile);
         Environment.SetEnvironmentVariable("FENVALIN_BACKEND_WORK_DIR", Path.Combine(folder, "work"));
         Environment.SetEnvironmentVariable("FENVALIN_BACKEND_MQTT_PORT", mqttPort.ToString());
+        Environment.SetEnvironmentVariable("FENVALIN_BACKEND_TOKEN_LIFETIME", tokenLifetime?.ToString("c"));
         var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b =>
         {
             b.UseSetting("urls", url);

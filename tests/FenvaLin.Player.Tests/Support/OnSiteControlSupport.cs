@@ -1,7 +1,6 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using FenvaLin.Player.Core.Mqtt;
-using FenvaLin.Player.Core.Pairing;
 using FenvaLin.Player.Core.Sync;
 using FenvaLin.Player.Host.Shell;
 
@@ -27,11 +26,7 @@ internal static class OnSiteControlSupport
     public static async Task<PairedPlayer> PairedPlayerAsync(BackendHost backend)
     {
         var player = PlayerHost.Create(backend);
-        var pairing = player.Get<IPairingService>();
-        var info = await pairing.RegisterDeviceAsync();
-        Assert.NotNull(info);
-        await backend.PairAsync(info.Code);
-        Assert.True((await pairing.CheckPairingStatusAsync())?.IsPaired);
+        await player.PairAsync(backend);
         await player.Get<PlayerLifecycleService>().StartAsync();
         var mqtt = player.Get<IMqttService>();
         var sync = player.Get<ISyncService>();

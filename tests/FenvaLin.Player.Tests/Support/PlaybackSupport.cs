@@ -1,6 +1,4 @@
-using FenvaLin.Player.Core.Pairing;
 using FenvaLin.Player.Host.Shell;
-using Microsoft.Extensions.DependencyInjection;
 using Un4seen.Bass;
 
 namespace FenvaLin.Player.Tests.Support;
@@ -15,13 +13,7 @@ internal static class PlaybackSupport
     public static async Task<PlayerHost> PairAndStartAsync(BackendHost backend, IDictionary<string, string?>? settings = null)
     {
         var player = PlayerHost.Create(backend, settings: settings);
-        using (var scope = player.Services.CreateScope())
-        {
-            var pairing = scope.ServiceProvider.GetRequiredService<IPairingService>();
-            var info = await pairing.RegisterDeviceAsync() ?? throw new InvalidOperationException("no pairing code");
-            await backend.PairAsync(info.Code);
-            Assert.True((await pairing.CheckPairingStatusAsync())?.IsPaired);
-        }
+        await player.PairAsync(backend);
         Assert.True(await player.Get<PlayerLifecycleService>().StartAsync(), "online start");
         return player;
     }

@@ -1,5 +1,6 @@
 using FenvaLin.Player.Core.Audio;
 using FenvaLin.Player.Core.Data;
+using FenvaLin.Player.Core.Pairing;
 using FenvaLin.Player.Core.Update;
 using FenvaLin.Player.Desktop.Services;
 using FenvaLin.Player.UI.Avalonia;
@@ -29,6 +30,20 @@ public sealed class PlayerHost : IDisposable
     }
 
     public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
+
+    /// <summary>
+    /// Pairs as the pairing page does: registers, has the operator pair the code, and the status
+    /// poll answers paired. Gives the player id.
+    /// </summary>
+    public async Task<Guid> PairAsync(BackendHost backend)
+    {
+        using var scope = Services.CreateScope();
+        var pairing = scope.ServiceProvider.GetRequiredService<IPairingService>();
+        var info = await pairing.RegisterDeviceAsync() ?? throw new InvalidOperationException("no pairing code");
+        await backend.PairAsync(info.Code);
+        Assert.True((await pairing.CheckPairingStatusAsync())?.IsPaired);
+        return info.PlayerId;
+    }
 
     /// <param name="start">Also runs the start steps after the build (schema, activity feed,
     /// hosted services), as Bootstrap.Build does.</param>

@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using Microsoft.Extensions.Configuration;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -27,4 +28,12 @@ internal static class TestEnvironment
         Directory.CreateDirectory(path);
         return path;
     }
+
+    /// <summary>The settings the core needs, over <paramref name="dir"/>, with the gateway on a closed port.</summary>
+    public static IConfiguration CoreSettings(string dir) => new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+    {
+        ["Player:GatewayUrl"] = "http://127.0.0.1:5999",
+        ["Player:DbPath"] = Path.Combine(dir, "db"),
+        ["Player:Download:DataDirectory"] = Path.Combine(dir, "downloads"),
+    }).Build();
 }
