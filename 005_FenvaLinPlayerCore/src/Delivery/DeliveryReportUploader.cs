@@ -11,7 +11,7 @@ namespace FenvaLin.Player.Core.Delivery;
 /// <see cref="RetryInterval"/>, so reports held back by an outage go out once the server answers
 /// again. On start it settles the commands the previous run left unfinished and trims the store.
 /// </summary>
-public sealed class DeliveryReportUploader : IHostedService, IDisposable
+public sealed class DeliveryReportUploader : BackgroundService
 {
     /// <summary>How long the queue waits for the next round when nothing asks for one sooner.</summary>
     internal static readonly TimeSpan RetryInterval = TimeSpan.FromMinutes(1);
@@ -25,8 +25,6 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
     // One upload at a time: a flush and a queued round must not send the same rows twice.
     private readonly SemaphoreSlim _gate = new(1, 1);
     private readonly SemaphoreSlim _nudge = new(0, 1);
-    private CancellationTokenSource? _stopping;
-    private Task _loop = Task.CompletedTask;
 
     public DeliveryReportUploader(
         DeliveryStore store,
@@ -42,9 +40,8 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
         _mqtt = mqtt;
     }
 
-    public Task StartAsync(CancellationToken cancellationToken)
+    public override Task StartAsync(CancellationToken cancellationToken)
     {
-        _stopping = new CancellationTokenSource();
         _tracker.AttachUploader(UploadAsync);
         _tracker.ReportsQueued += Nudge;
         if (_mqtt is not null)
@@ -52,11 +49,10 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
             _mqtt.ConnectionStateChanged += OnConnectionStateChanged;
         }
 
-        _loop = Task.Run(() => RunAsync(_stopping.Token));
-        return Task.CompletedTask;
+        return base.StartAsync(cancellationToken);
     }
 
-    public async Task StopAsync(CancellationToken cancellationToken)
+    public override Task StopAsync(CancellationToken cancellationToken)
     {
         _tracker.ReportsQueued -= Nudge;
         if (_mqtt is not null)
@@ -64,14 +60,8 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
             _mqtt.ConnectionStateChanged -= OnConnectionStateChanged;
         }
 
-        if (_stopping is null)
-        {
-            return;
-        }
-
-        await _stopping.CancelAsync();
         // Waits for the round in flight, up to the host's own shutdown budget.
-        await Task.WhenAny(_loop, Task.Delay(Timeout.Infinite, cancellationToken));
+        return base.StopAsync(cancellationToken);
     }
 
     private void OnConnectionStateChanged(object? sender, bool connected)
@@ -94,7 +84,7 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
         }
     }
 
-    private async Task RunAsync(CancellationToken ct)
+    protected override async Task ExecuteAsync(CancellationToken ct)
     {
         try
         {
@@ -195,12 +185,4 @@ public sealed class DeliveryReportUploader : IHostedService, IDisposable
     }
 
     private static List<long> Ids(List<DeliveryReport> batch) => batch.ConvertAll(r => r.Id);
-
-    public void Dispose()
-    {
-        // The container disposes this instance twice (as itself and as a hosted service).
-        var stopping = Interlocked.Exchange(ref _stopping, null);
-        stopping?.Cancel();
-        stopping?.Dispose();
-    }
 }
