@@ -19,7 +19,8 @@ namespace FenvaLin.Player.UI.Avalonia.Layout;
 public sealed class MobileShell : UserControl
 {
     private readonly ContentControl _page = new();
-    private readonly StackPanel _bar = new() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Stretch };
+    // One row of equal cells: the tabs share the bar's width evenly.
+    private readonly UniformGrid _bar = new() { Rows = 1 };
     private readonly Border _barHost;
     private readonly List<(ToggleButton Button, Func<Control> Create)> _tabs = new();
     private readonly SafeAreaWatcher _safeArea;
@@ -63,6 +64,7 @@ public sealed class MobileShell : UserControl
             MinHeight = _chrome.TabMinHeight,
             Background = global::Avalonia.Media.Brushes.Transparent,
             BorderThickness = default,
+            HorizontalAlignment = HorizontalAlignment.Stretch,
             HorizontalContentAlignment = HorizontalAlignment.Center,
         };
         button.Classes.Add("mobile-tab");
@@ -83,16 +85,5 @@ public sealed class MobileShell : UserControl
     {
         Padding = new Thickness(safe.Left, safe.Top, safe.Right, 0);
         _barHost.Padding = new Thickness(0, _chrome.TabBarTopPadding, 0, _chrome.TabBarBottomPadding + safe.Bottom);
-        // The tabs share the bar's width evenly.
-        var width = Bounds.Width - safe.Left - safe.Right;
-        if (width > 0)
-            foreach (var (button, _) in _tabs) button.Width = width / _tabs.Count;
-    }
-
-    protected override void OnSizeChanged(SizeChangedEventArgs e)
-    {
-        base.OnSizeChanged(e);
-        var width = e.NewSize.Width - Padding.Left - Padding.Right;
-        foreach (var (button, _) in _tabs) button.Width = width / _tabs.Count;
     }
 }

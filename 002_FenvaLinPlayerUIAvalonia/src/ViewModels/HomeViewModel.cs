@@ -356,10 +356,8 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
 
     /// <summary>The zone's block on air now, if any.</summary>
     private static ScheduleBlockDto? CurrentBlock(SyncState state, Guid zoneId, DateTimeOffset now, TimeZoneInfo zone) =>
-        state.Schedules.TryGetValue(zoneId, out var blocks) && blocks is not null
-            ? blocks.FirstOrDefault(b => b.IsActive && ScheduleResolver.IsBlockActiveAt(
-                b.StartTime, b.EndTime, b.DaysActive, b.DateFrom, b.DateUntil, now, zone))
-            : null;
+        ZoneListNames.ZoneBlocks(state, zoneId).FirstOrDefault(b => b.IsActive && ScheduleResolver.IsBlockActiveAt(
+            b.StartTime, b.EndTime, b.DaysActive, b.DateFrom, b.DateUntil, now, zone));
 
     public void Dispose()
     {

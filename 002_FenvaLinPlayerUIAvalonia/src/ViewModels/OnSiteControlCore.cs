@@ -39,6 +39,7 @@ internal sealed class OnSiteControlCore : IDisposable
     private bool _gateOpen;
     private long _pinRevision;
     private DateTimeOffset _lastTouch;
+    private bool _pinEntryLockedAtTick;
     private bool _disposed;
 
     public OnSiteControlCore(
@@ -204,9 +205,16 @@ internal sealed class OnSiteControlCore : IDisposable
             ZoneChanged?.Invoke(zoneId);
         }
 
-        if (_gateOpen && !IsPinEntryLocked && PinGateError.Length > 0 && LockoutText() is null && _lockout.AttemptsLeft == PinLockout.AttemptsPerLock)
+        // Only a lockout running out or its message going changes what the screen shows.
+        var pinEntryLocked = IsPinEntryLocked;
+        var changed = pinEntryLocked != _pinEntryLockedAtTick;
+        _pinEntryLockedAtTick = pinEntryLocked;
+        if (_gateOpen && !pinEntryLocked && PinGateError.Length > 0 && _lockout.AttemptsLeft == PinLockout.AttemptsPerLock)
+        {
             PinGateError = "";
-        Raise();
+            changed = true;
+        }
+        if (changed) Raise();
     }
 
     /// <summary>Leaving the screen locks the controls and closes any open confirm.</summary>

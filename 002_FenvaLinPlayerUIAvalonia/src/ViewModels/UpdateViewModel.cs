@@ -75,7 +75,7 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
 
     public string Description => _current switch
     {
-        UpdateState.Available { SizeBytes: { } size } => T.Banner.Desc + " " + string.Format(T.Banner.SizeFormat, SizeText(size)),
+        UpdateState.Available { SizeBytes: { } size } => T.Banner.Desc + " " + string.Format(T.Banner.SizeFormat, DownloadsPresenter.FormatSize(size)),
         UpdateState.Available => T.Banner.Desc,
         UpdateState.ReadyToRestart or UpdateState.Applying => string.Format(T.Banner.RestartingDescFormat, _version),
         UpdateState.Failed => T.Banner.ErrorDesc,
@@ -135,8 +135,7 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
 
     public string NotesTitle => string.Format(T.Notes.TitleFormat, _version);
 
-    public IReadOnlyList<MarkdownLiteBlock> NotesBlocks =>
-        MarkdownLiteParser.Parse(_current is UpdateState.Available a ? a.NotesMarkdown : "");
+    public IReadOnlyList<MarkdownLiteBlock> NotesBlocks { get; private set; } = [];
 
     public bool HasNotes => NotesBlocks.Count > 0;
 
@@ -229,6 +228,8 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
     {
         if (state is UpdateState.Available a) _version = a.Version;
         else if (state is UpdateState.Snoozed s) _version = s.Version;
+        // Parsed once a state, not on every read of the dialog's bindings.
+        NotesBlocks = MarkdownLiteParser.Parse(state is UpdateState.Available available ? available.NotesMarkdown : "");
     }
 
     private void RaiseAll()
@@ -236,10 +237,6 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
         // An empty name tells bindings that every property may have changed.
         RaisePropertyChanged(string.Empty);
     }
-
-    private static string SizeText(long bytes) => bytes >= 1024 * 1024
-        ? (bytes / (1024d * 1024d)).ToString("0.#", CultureInfo.CurrentCulture) + " MB"
-        : Math.Max(1, bytes / 1024).ToString(CultureInfo.CurrentCulture) + " KB";
 
     public void Dispose()
     {

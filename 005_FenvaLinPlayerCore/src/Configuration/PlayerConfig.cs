@@ -50,7 +50,7 @@ public class PlayerConfig
     public string GetDbPath() =>
         string.IsNullOrWhiteSpace(DbPath) ? GetDownloadDirectory() : Path.GetFullPath(DbPath, GetDataPath());
 
-    private static string DefaultAppVersion()
+    internal static string DefaultAppVersion()
     {
         var assembly = Assembly.GetEntryAssembly() ?? typeof(PlayerConfig).Assembly;
         var version = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion

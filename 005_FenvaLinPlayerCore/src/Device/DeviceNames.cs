@@ -85,18 +85,7 @@ public sealed class DeviceNames
     }
 
     /// <summary>Forgets every server name, as on unpairing.</summary>
-    public void Clear()
-    {
-        lock (_lock)
-        {
-            if (_names == Stored.Empty)
-                return;
-            _names = Stored.Empty;
-            Save(Stored.Empty);
-        }
-
-        Changed?.Invoke();
-    }
+    public void Clear() => Apply(null, null, null);
 
     private static string? Clean(string? name) => string.IsNullOrWhiteSpace(name) ? null : name.Trim();
 

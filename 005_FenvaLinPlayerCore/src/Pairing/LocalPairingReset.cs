@@ -31,7 +31,8 @@ public static class LocalPairingReset
         {
             using var scope = services.CreateScope();
             var db = scope.ServiceProvider.GetRequiredService<PlayerDbContext>();
-            var config = db.DeviceConfig.OrderBy(c => c.Id).FirstOrDefault();
+            // Start-up has no synchronization context yet, so waiting here cannot deadlock.
+            var config = db.GetConfigAsync(track: true).GetAwaiter().GetResult();
             // No config row means there is no pairing to clear.
             if (config is not null)
             {

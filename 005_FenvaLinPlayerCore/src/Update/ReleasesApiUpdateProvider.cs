@@ -177,9 +177,7 @@ public sealed class ReleasesApiUpdateProvider : IUpdateProvider
     private string RunningVersion()
     {
         var configured = _config.Value.AppVersion;
-        if (!string.IsNullOrWhiteSpace(configured)) return configured;
-        var assembly = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(ReleasesApiUpdateProvider).Assembly;
-        return assembly.GetName().Version?.ToString() ?? "0.0.0";
+        return string.IsNullOrWhiteSpace(configured) ? PlayerConfig.DefaultAppVersion() : configured;
     }
 
     /// <summary>
