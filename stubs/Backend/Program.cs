@@ -550,9 +550,10 @@ JsonNode SignalPayload(PlayerRecord p, string topic)
                     ["announcement_mute_visible"] = policy.AnnouncementMuteVisible, ["pin_hash"] = policy.PinHash, ["timestamp"] = now,
                 };
             case "config":
+                var own = store.ZonesOf(p);
                 return new JsonObject
                 {
-                    ["zones"] = new JsonArray(d.Zones.Where(z => store.ZonesOf(p).Contains(z.Id)).Select(z => (JsonNode)new JsonObject
+                    ["zones"] = new JsonArray(d.Zones.Where(z => own.Contains(z.Id)).Select(z => (JsonNode)new JsonObject
                     {
                         ["id"] = z.Id.ToString(), ["name"] = z.Name, ["volume"] = z.Volume, ["is_active"] = z.IsActive,
                         ["audio_device"] = z.AudioDevice, ["audio_output"] = z.AudioOutput, ["agc_preset"] = z.AgcPreset,

@@ -11,7 +11,6 @@ using FenvaLin.Player.Core.Scheduling;
 using FenvaLin.Player.Desktop;
 using FenvaLin.Player.Desktop.Layout;
 using FenvaLin.Player.Host.DeviceHealth;
-using Un4seen.Bass;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Tests.Support;
 using FenvaLin.Player.UI.Avalonia;
@@ -142,9 +141,7 @@ public class AnnouncementTests
 
             await PlayerHost.WaitUntil(() => prayer is not null, TimeSpan.FromSeconds(30), "the prayer to start");
             Assert.Equal(("Dhuhr", 5), prayer!.Value);
-            await PlayerHost.WaitUntil(() => BassStandIn.Channels().Where(c => c.Kind == "stream" && c.File is { } f
-                    && f.StartsWith(player.Folder) && c.State == "playing").ToList() is { Count: > 0 } m
-                && m.All(c => c.HeardVolume < 0.01f), TimeSpan.FromSeconds(15), "the music to be silent");
+            await PlayerHost.WaitUntil(() => PlaybackSupport.Playing(player) is { Count: > 0 } m && m.All(c => c.HeardVolume < 0.01f), TimeSpan.FromSeconds(15), "the music to be silent");
         }
         finally
         {

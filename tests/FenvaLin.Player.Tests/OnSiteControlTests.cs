@@ -34,8 +34,7 @@ public class OnSiteControlTests
             : null;
 
     /// <summary>How many of this player's streams are playing now.</summary>
-    private static int Playing(PairedPlayer player) => BassStandIn.Channels().Count(c => c.Kind == "stream" && c.State == "playing"
-        && c.File is { } f && f.StartsWith(player.Folder, StringComparison.Ordinal));
+    private static int Playing(PairedPlayer player) => PlaybackSupport.Playing(player.Host).Count;
 
     /// <summary>The shell's view model over the player's zones, opened with the PIN when one is given.</summary>
     private static async Task<OnSiteControlViewModel> OpenControlsAsync(PairedPlayer player, string? pin = null)

@@ -28,6 +28,14 @@ public class PlaybackTests
         PlaybackSupport.Playing(player).Where(c => except is null || !except.Contains(c.Handle))
             .Select(c => Path.GetFileName(c.File!)).ToList();
 
+    /// <summary>Waits until each of <paramref name="names"/> is in the tracks folder under <paramref name="folder"/>, and gives that folder.</summary>
+    private static async Task<string> DownloadedAsync(string folder, IEnumerable<string> names, string what = "downloads")
+    {
+        var tracks = Path.Combine(folder, "data", "tracks");
+        await PlayerHost.WaitUntil(() => names.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), what);
+        return tracks;
+    }
+
     /// <summary>"HH:mm" on the site's clock, <paramref name="minutes"/> from now.</summary>
     private static string SiteTime(int minutes, string zone = "Europe/Athens") =>
         TimeZoneInfo.ConvertTime(DateTimeOffset.UtcNow.AddMinutes(minutes), TimeZoneInfo.FindSystemTimeZoneById(zone)).ToString("HH:mm");
@@ -50,9 +58,7 @@ public class PlaybackTests
                 var files = PlayingTracks(player);
                 return files.Any(MorningAcoustic.Contains) && files.Any(EveningLounge.Contains);
             }, TimeSpan.FromSeconds(20), "both zones playing");
-            var tracks = Path.Combine(player.Folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => MorningAcoustic.Concat(EveningLounge).All(t => File.Exists(Path.Combine(tracks, t))),
-                TimeSpan.FromSeconds(20), "every scheduled track downloaded");
+            await DownloadedAsync(player.Folder, MorningAcoustic.Concat(EveningLounge), "every scheduled track downloaded");
             await PlayerHost.WaitUntil(() => Directory.Exists(Path.Combine(player.Folder, "data", "announcements"))
                 && Directory.EnumerateFiles(Path.Combine(player.Folder, "data", "announcements"), "*", SearchOption.AllDirectories).Any(),
                 TimeSpan.FromSeconds(20), "the announcement audio downloaded");
@@ -97,7 +103,7 @@ public class PlaybackTests
             // The location moves two hours east: on its clock the first block is over.
             var location = (await backend.Admin.GetFromJsonAsync<JsonObject>("/admin/data"))!["location"]!.DeepClone();
             location["timeZone"] = "Asia/Dubai";
-            (await backend.Admin.PutAsJsonAsync("/admin/data/location", location)).EnsureSuccessStatusCode();
+            await backend.PutDataAsync("location", location);
 
             await PlayerHost.WaitUntil(() => player.Get<LocationClock>().TimeZoneId == "Asia/Dubai", TimeSpan.FromSeconds(10), "the new time zone");
             await PlayerHost.WaitUntil(() =>
@@ -128,8 +134,7 @@ public class PlaybackTests
         {
             var engine = player.Get<IScheduleEngine>();
             await PlayerHost.WaitUntil(() => engine.IsStandby, TimeSpan.FromSeconds(20), "standby");
-            var tracks = Path.Combine(player.Folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            await DownloadedAsync(player.Folder, MorningAcoustic);
             // Two schedule ticks with everything on disk: still silent.
             await Task.Delay(TimeSpan.FromSeconds(7));
             Assert.True(engine.IsStandby);
@@ -151,8 +156,7 @@ public class PlaybackTests
             var block = player.Get<PlaybackBlockState>();
             await PlayerHost.WaitUntil(() => block.IsBlocked, TimeSpan.FromSeconds(20), "the block");
             Assert.Equal(PlaybackBlockReason.SubscriptionExpired, block.Reason);
-            var tracks = Path.Combine(player.Folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            await DownloadedAsync(player.Folder, MorningAcoustic);
             await Task.Delay(TimeSpan.FromSeconds(7));
             Assert.Empty(PlayingTracks(player));
         }
@@ -237,8 +241,7 @@ public class PlaybackTests
         var player = await PlaybackSupport.PairAndStartAsync(backend);
         try
         {
-            var tracks = Path.Combine(player.Folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            await DownloadedAsync(player.Folder, MorningAcoustic);
             await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(MorningAcoustic.Contains), TimeSpan.FromSeconds(20), "Main Floor playing");
             var first = PlayingTracks(player).First(MorningAcoustic.Contains);
             await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(t => MorningAcoustic.Contains(t) && t != first),
@@ -259,8 +262,7 @@ public class PlaybackTests
         string first, second;
         try
         {
-            var tracks = Path.Combine(folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            await DownloadedAsync(folder, MorningAcoustic);
             await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(MorningAcoustic.Contains), TimeSpan.FromSeconds(20), "Main Floor playing");
             first = PlayingTracks(player).First(MorningAcoustic.Contains);
             // The panel's skip moves on and logs the cut play.
@@ -321,14 +323,13 @@ public class PlaybackTests
         try
         {
             await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(EveningLounge.Contains), TimeSpan.FromSeconds(20), "Terrace playing");
-            var tracks = Path.Combine(player.Folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => EveningLounge.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            var tracks = await DownloadedAsync(player.Folder, EveningLounge);
 
             var data = (await backend.Admin.GetFromJsonAsync<JsonObject>("/admin/data"))!;
             var zones = new JsonArray(data["zones"]!.AsArray().Where(z => (string?)z!["id"] == MainFloor.ToString()).Select(z => z!.DeepClone()).ToArray());
             var schedule = new JsonArray(data["schedule"]!.AsArray().Where(b => (string?)b!["zoneId"] == MainFloor.ToString()).Select(b => b!.DeepClone()).ToArray());
-            (await backend.Admin.PutAsJsonAsync("/admin/data/schedule", schedule)).EnsureSuccessStatusCode();
-            (await backend.Admin.PutAsJsonAsync("/admin/data/zones", zones)).EnsureSuccessStatusCode();
+            await backend.PutDataAsync("schedule", schedule);
+            await backend.PutDataAsync("zones", zones);
 
             await PlayerHost.WaitUntil(() => !PlayingTracks(player).Any(EveningLounge.Contains), TimeSpan.FromSeconds(20), "the Terrace quiet");
             Assert.Contains(PlayingTracks(player), MorningAcoustic.Contains);
@@ -350,9 +351,7 @@ public class PlaybackTests
             folder = player.Folder;
             try
             {
-                var tracks = Path.Combine(folder, "data", "tracks");
-                await PlayerHost.WaitUntil(() => MorningAcoustic.Concat(EveningLounge).All(t => File.Exists(Path.Combine(tracks, t))),
-                    TimeSpan.FromSeconds(20), "downloads");
+                await DownloadedAsync(folder, MorningAcoustic.Concat(EveningLounge));
             }
             finally
             {
@@ -389,8 +388,7 @@ public class PlaybackTests
         var player = await PlaybackSupport.PairAndStartAsync(backend);
         try
         {
-            var tracks = Path.Combine(player.Folder, "data", "tracks");
-            await PlayerHost.WaitUntil(() => MorningAcoustic.All(t => File.Exists(Path.Combine(tracks, t))), TimeSpan.FromSeconds(20), "downloads");
+            var tracks = await DownloadedAsync(player.Folder, MorningAcoustic);
             await PlayerHost.WaitUntil(() => PlayingTracks(player).Any(MorningAcoustic.Contains), TimeSpan.FromSeconds(20), "Main Floor playing");
             var playing = PlayingTracks(player).First(MorningAcoustic.Contains);
 
@@ -449,7 +447,7 @@ public class PlaybackTests
             var main = schedule.First(b => (string?)b!["zoneId"] == MainFloor.ToString())!;
             main["playlistId"] = "48161460-d453-52bb-8f94-126eecb39a55";
             main["ruleChangeCutsTrack"] = true;
-            (await backend.Admin.PutAsJsonAsync("/admin/data/schedule", schedule)).EnsureSuccessStatusCode();
+            await backend.PutDataAsync("schedule", schedule);
             Assert.False(player.Get<IMqttService>().IsConnected);
 
             player.Get<PlayerLifecycleService>().RequestSync();

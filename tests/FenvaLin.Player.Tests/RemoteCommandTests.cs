@@ -301,7 +301,7 @@ public class RemoteCommandTests
             var block = schedule.Single(b => b!["zoneId"]!.GetValue<string>() == Terrace.ToString())!;
             block["playlistId"] = MorningAcousticId.ToString();
             block["ruleChangeCutsTrack"] = true;
-            (await backend.Admin.PutAsJsonAsync("/admin/data/schedule", schedule)).EnsureSuccessStatusCode();
+            await backend.PutDataAsync("schedule", schedule);
             await PlayerHost.WaitUntil(() => Streams(player, EveningLounge).Count == 0 && Streams(player, MorningAcoustic).Count >= 2,
                 TimeSpan.FromSeconds(20), "both zones on Morning Acoustic");
             await PlayerHost.WaitUntil(async () => (await backend.RecordsAsync("delivery-reports"))
@@ -326,50 +326,48 @@ public class RemoteCommandTests
             await PlayerHost.WaitUntil(async () => (await backend.RecordsAsync("delivery-reports")).Any(r => r!["body"]!["signals"]!.AsArray()
                 .Any(s => s!["kind"]!.GetValue<string>() == "hours")), TimeSpan.FromSeconds(20), "the first sync reported");
             var data = (await backend.Admin.GetFromJsonAsync<JsonObject>("/admin/data"))!;
-            async Task PutAsync(string section, JsonNode value) =>
-                (await backend.Admin.PutAsJsonAsync($"/admin/data/{section}", value)).EnsureSuccessStatusCode();
 
             // names
             var organization = data["organization"]!.DeepClone().AsObject();
             organization["name"] = "Renamed Organization";
-            await PutAsync("organization", organization);
+            await backend.PutDataAsync("organization", organization);
             await PlayerHost.WaitUntil(() => player.Get<DeviceNames>().Organization == "Renamed Organization", TimeSpan.FromSeconds(10), "the new name");
 
             // timezone
             var location = data["location"]!.DeepClone().AsObject();
             location["timeZone"] = "Europe/Istanbul";
-            await PutAsync("location", location);
+            await backend.PutDataAsync("location", location);
             await PlayerHost.WaitUntil(() => player.Get<LocationClock>().TimeZoneId == "Europe/Istanbul", TimeSpan.FromSeconds(10), "the new time zone");
 
             // hours
             var hours = """{"mon":{"open":"08:00","close":"20:00"}}""";
-            await PutAsync("workingHours", JsonValue.Create(hours));
+            await backend.PutDataAsync("workingHours", JsonValue.Create(hours));
             await PlayerHost.WaitUntil(() => sync.State.WorkingHoursJson?.Contains("08:00") == true, TimeSpan.FromSeconds(10), "the new hours");
 
             // zone schedule
             var schedule = data["schedule"]!.DeepClone().AsArray();
             schedule[0]!["playlistId"] = EveningLoungeId.ToString();
-            await PutAsync("schedule", schedule);
+            await backend.PutDataAsync("schedule", schedule);
             await PlayerHost.WaitUntil(() => sync.State.Schedules.TryGetValue(MainFloor, out var blocks)
                 && blocks.Any(b => b.PlaylistId == EveningLoungeId), TimeSpan.FromSeconds(10), "the new schedule");
 
             // zone announcements
             var announcements = data["announcements"]!.DeepClone().AsArray();
             announcements[0]!["name"] = "Renamed announcement";
-            await PutAsync("announcements", announcements);
+            await backend.PutDataAsync("announcements", announcements);
             await PlayerHost.WaitUntil(() => sync.State.Announcements.Any(a => a.Name == "Renamed announcement"), TimeSpan.FromSeconds(10), "the new announcement");
 
             // prayer times
             var adhan = data["adhan"]!.DeepClone().AsObject();
             var enabled = adhan["enabled"]!.GetValue<bool>();
             adhan["enabled"] = !enabled;
-            await PutAsync("adhan", adhan);
+            await backend.PutDataAsync("adhan", adhan);
             await PlayerHost.WaitUntil(() => sync.State.AdhanEnabled == !enabled, TimeSpan.FromSeconds(10), "the new prayer settings");
 
             // zone config: the list (a renamed zone) and a zone's state
             var zones = data["zones"]!.DeepClone().AsArray();
             zones[1]!["name"] = "Garden";
-            await PutAsync("zones", zones);
+            await backend.PutDataAsync("zones", zones);
             await PlayerHost.WaitUntil(() => sync.State.Zones.TryGetValue(Terrace, out var z) && z.Name == "Garden", TimeSpan.FromSeconds(10), "the renamed zone");
             using (var put = await backend.Admin.PutAsJsonAsync($"/admin/zones/{Terrace}/state", new { paused = true })) put.EnsureSuccessStatusCode();
             await PlayerHost.WaitUntil(() => player.Get<ZoneStateStore>().Get(Terrace).Paused, TimeSpan.FromSeconds(10), "the zone paused");

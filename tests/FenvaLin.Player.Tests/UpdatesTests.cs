@@ -305,15 +305,7 @@ public class UpdatesTests
             Application.Current.Styles.Add(new Avalonia.Themes.Fluent.FluentTheme());
     }
 
-    private static List<string> Texts(Window window)
-    {
-        Dispatcher.UIThread.RunJobs();
-        window.UpdateLayout();
-        return window.GetVisualDescendants().OfType<TextBlock>()
-            .Where(t => t.IsEffectivelyVisible)
-            .Select(t => t.Text ?? string.Concat(t.Inlines?.OfType<Avalonia.Controls.Documents.Run>().Select(r => r.Text) ?? []))
-            .ToList();
-    }
+    private static List<string> Texts(Window window) => ShownPage.TextsOf(window);
 
     /// <summary>The preferences are per user and shared by the whole run: leave no snooze behind.</summary>
     private static void ClearSnooze(PlayerHost player) => player.Get<IUpdatePreferenceStore>().Set("update_snooze_version", "");

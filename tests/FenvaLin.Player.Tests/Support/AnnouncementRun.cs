@@ -78,9 +78,7 @@ internal static class AnnouncementRun
         var data = (await backend.Admin.GetFromJsonAsync<JsonObject>("/admin/data"))!;
         var list = data["announcements"]!.AsArray();
         edit(list[0]!.AsObject());
-        using var response = await backend.Admin.PutAsync("/admin/data/announcements",
-            new StringContent(list.ToJsonString(), System.Text.Encoding.UTF8, "application/json"));
-        response.EnsureSuccessStatusCode();
+        await backend.PutDataAsync("announcements", list);
     }
 
     /// <summary>

@@ -76,6 +76,13 @@ public sealed class BackendHost : IAsyncDisposable
     public async Task<JsonArray> RecordsAsync(string? kind = null) =>
         (await Admin.GetFromJsonAsync<JsonArray>(kind is null ? "/admin/records" : $"/admin/records?kind={kind}"))!;
 
+    /// <summary>Rewrites one section of the data file, as <c>PUT /admin/data/{section}</c> does.</summary>
+    public async Task PutDataAsync(string section, JsonNode value)
+    {
+        using var response = await Admin.PutAsJsonAsync($"/admin/data/{section}", value);
+        response.EnsureSuccessStatusCode();
+    }
+
     public async Task<JsonNode?> PostAsync(string path, object? body = null)
     {
         using var response = await Admin.PostAsJsonAsync(path, body ?? new { });

@@ -54,14 +54,7 @@ internal sealed class ShownRoot : IDisposable
         }
     }
 
-    public static List<string> Texts(Control page)
-    {
-        Dispatcher.UIThread.RunJobs();
-        page.UpdateLayout();
-        return page.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible)
-            .Select(t => t.Text ?? string.Concat(t.Inlines?.OfType<Run>().Select(r => r.Text) ?? []))
-            .Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
-    }
+    public static List<string> Texts(Control page) => ShownPage.TextsOf(page);
 
     public static bool Shows(Control page, string text) => Texts(page).Any(t => t.Contains(text, StringComparison.Ordinal));
 

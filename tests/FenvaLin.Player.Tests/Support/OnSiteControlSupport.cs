@@ -53,6 +53,7 @@ internal static class OnSiteControlSupport
 /// </summary>
 internal sealed class PairedPlayer(PlayerHost host) : IAsyncDisposable
 {
+    public PlayerHost Host => host;
     public IServiceProvider Services => host.Services;
     public string Folder => host.Folder;
 

@@ -2,7 +2,6 @@ using System.Net;
 using System.Text;
 using FenvaLin.Player.Core.Data;
 using FenvaLin.Player.Core.Services;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
@@ -31,12 +30,7 @@ internal sealed class PairingApi : IAsyncDisposable
     public static async Task<PairingApi> CreateAsync(TimeProvider? clock = null)
     {
         var folder = TestEnvironment.NewFolder("pairing-api");
-        var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-        {
-            ["Player:GatewayUrl"] = "http://127.0.0.1:9",
-            ["Player:DbPath"] = Path.Combine(folder, "db"),
-            ["Player:Download:DataDirectory"] = Path.Combine(folder, "downloads"),
-        }).Build();
+        var config = TestEnvironment.CoreSettings(folder, "http://127.0.0.1:9");
         PairingApi? api = null;
         var services = new ServiceCollection();
         services.AddLogging(l => l.SetMinimumLevel(LogLevel.Warning));

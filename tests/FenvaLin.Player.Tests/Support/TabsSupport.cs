@@ -31,11 +31,14 @@ internal sealed class ShownPage : IDisposable
     }
 
     /// <summary>Every text the page's visual tree shows now.</summary>
-    public List<string> Texts()
+    public List<string> Texts() => TextsOf(Page);
+
+    /// <summary>Every text the visual tree under <paramref name="root"/> shows now.</summary>
+    public static List<string> TextsOf(Control root)
     {
         Dispatcher.UIThread.RunJobs();
-        _window.UpdateLayout();
-        return Page.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible)
+        root.UpdateLayout();
+        return root.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible)
             .Select(t => t.Text ?? string.Concat(t.Inlines?.OfType<Run>().Select(r => r.Text) ?? []))
             .Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
     }

@@ -30,9 +30,9 @@ internal static class TestEnvironment
     }
 
     /// <summary>The settings the core needs, over <paramref name="dir"/>, with the gateway on a closed port.</summary>
-    public static IConfiguration CoreSettings(string dir) => new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+    public static IConfiguration CoreSettings(string dir, string gateway = "http://127.0.0.1:5999") => new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
     {
-        ["Player:GatewayUrl"] = "http://127.0.0.1:5999",
+        ["Player:GatewayUrl"] = gateway,
         ["Player:DbPath"] = Path.Combine(dir, "db"),
         ["Player:Download:DataDirectory"] = Path.Combine(dir, "downloads"),
     }).Build();
