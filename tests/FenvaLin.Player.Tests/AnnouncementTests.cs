@@ -13,6 +13,7 @@ using FenvaLin.Player.Desktop.Layout;
 using FenvaLin.Player.Host.DeviceHealth;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Tests.Support;
+using static FenvaLin.Player.Tests.Support.StandInData;
 using FenvaLin.Player.UI.Avalonia;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -23,8 +24,6 @@ namespace FenvaLin.Player.Tests;
 /// <summary>Issue 12: interval announcements and prayer-time ducking over the music.</summary>
 public class AnnouncementTests
 {
-    private const string ZoneMain = "9af6c2fa-f475-55f6-9d5e-82f482278cdd";
-    private const string ZoneTerrace = "682d2491-586f-50fd-9c5b-09118d7f9978";
 
     // A one-second announcement and short duck, hold and restore keep the runs short.
     private static void ShortAnnouncement(JsonObject data)
@@ -53,10 +52,10 @@ public class AnnouncementTests
             bus.AnnouncementStarted += name => started = name;
             bus.AnnouncementEnded += () => ended = true;
 
-            using var trace = new VolumeTrace();
+            using var trace = new VolumeTrace(player);
             await PutAnnouncementAsync(backend, OpensShortly());
             await PlayerHost.WaitUntil(() => ended, TimeSpan.FromSeconds(30), "the announcement to end");
-            await PlayerHost.WaitUntil(() => Music().All(c => c.HeardVolume > 0.95f), TimeSpan.FromSeconds(5),
+            await PlayerHost.WaitUntil(() => Music(player).All(c => c.HeardVolume > 0.95f), TimeSpan.FromSeconds(5),
                 "the music to come back");
             trace.Dispose();
 
@@ -94,15 +93,15 @@ public class AnnouncementTests
         {
             var ended = false;
             player.Get<PlayerEventBus>().AnnouncementEnded += () => ended = true;
-            player.Get<ZoneStateStore>().ChangeOnDevice(Guid.Parse(ZoneTerrace), new ZoneStateChange(AnnouncementsMuted: true));
+            player.Get<ZoneStateStore>().ChangeOnDevice(Terrace, new ZoneStateChange(AnnouncementsMuted: true));
 
-            using var trace = new VolumeTrace();
-            var before = Announcements().Select(a => a.Handle).ToHashSet();
+            using var trace = new VolumeTrace(player);
+            var before = Announcements(player).Select(a => a.Handle).ToHashSet();
             var heard = new HashSet<int>();
             await PutAnnouncementAsync(backend, OpensShortly());
             await PlayerHost.WaitUntil(() =>
             {
-                foreach (var a in Announcements()) if (!before.Contains(a.Handle)) heard.Add(a.Handle);
+                foreach (var a in Announcements(player)) if (!before.Contains(a.Handle)) heard.Add(a.Handle);
                 return ended;
             }, TimeSpan.FromSeconds(30), "the announcement to end");
             trace.Dispose();
@@ -115,7 +114,7 @@ public class AnnouncementTests
             using var scope = player.Services.CreateScope();
             var logged = await scope.ServiceProvider.GetRequiredService<PlayerDbContext>().PlayLogs
                 .Where(p => p.Source == "announcement").Select(p => p.ZoneId).ToListAsync();
-            Assert.Equal(new[] { Guid.Parse(ZoneMain) }, logged.ToArray());
+            Assert.Equal(new[] { MainFloor }, logged.ToArray());
         });
     }
 

@@ -2,6 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using FenvaLin.Player.Core.Sync;
 using FenvaLin.Player.Tests.Support;
+using static FenvaLin.Player.Tests.Support.StandInData;
 using FenvaLin.Player.UI.Avalonia.Layout;
 using FenvaLin.Player.UI.Avalonia.Pages;
 using FenvaLin.Player.UI.Avalonia.Pages.Mobile;

@@ -8,6 +8,7 @@ using FenvaLin.Player.Core.Mqtt;
 using FenvaLin.Player.Core.Pairing;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Tests.Support;
+using static FenvaLin.Player.Tests.Support.StandInData;
 using FenvaLin.Player.UI.Avalonia.ViewModels;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;

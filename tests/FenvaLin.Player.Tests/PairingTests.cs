@@ -93,9 +93,7 @@ public class PairingTests
         var clock = new PairingClock();
         await using var api = await PairingApi.CreateAsync(clock);
         var codes = new Queue<(string Code, int Seconds)>([("AAA111", 60), ("BBB222", 60), ("CCC333", 0), ("DDD444", 60)]);
-        api.Answer = (req, _) => req.RequestUri!.AbsolutePath.EndsWith("/register")
-            ? Registered(codes.Dequeue())
-            : PairingApi.Json(HttpStatusCode.OK, """{"data":{"pairingStatus":"Unpaired"}}""");
+        api.Answer = RegisterThenStatus(codes.Dequeue);
         var flow = NewFlow(api, clock);
         flow.Start();
         await PlayerHost.WaitUntil(() => flow.Code?.Code == "AAA111", TimeSpan.FromSeconds(5));
@@ -167,9 +165,7 @@ public class PairingTests
         Assert.Equal(new[] { TimeSpan.FromSeconds(5) }, clock.Pending());
 
         // A network change while a retry stands tries at once, without waiting the backoff out.
-        api.Answer = (req, _) => req.RequestUri!.AbsolutePath.EndsWith("/register")
-            ? Registered(("NET123", 600))
-            : PairingApi.Json(HttpStatusCode.OK, """{"data":{"pairingStatus":"Unpaired"}}""");
+        api.Answer = RegisterThenStatus(() => ("NET123", 600));
         Assert.NotNull(wake);
         wake!(null, EventArgs.Empty);
         await PlayerHost.WaitUntil(() => flow.Code?.Code == "NET123", TimeSpan.FromSeconds(5));
@@ -261,9 +257,7 @@ public class PairingTests
     public async Task Checkin_unpairs_on_three_explicit_rejections_in_a_row_or_a_clone_but_never_on_outages()
     {
         await using var api = await PairingApi.CreateAsync();
-        api.Answer = (req, _) => req.RequestUri!.AbsolutePath.EndsWith("/register")
-            ? Registered(("ABC123", 600))
-            : PairingApi.Json(HttpStatusCode.OK, """{"data":{"pairingStatus":"Paired"}}""");
+        api.Answer = RegisterThenStatus(() => ("ABC123", 600), "Paired");
         await api.With<IPairingService, PairingInfo?>(p => p.RegisterDeviceAsync());
         Assert.True((await api.With<IPairingService, PairingStatusResult?>(p => p.CheckPairingStatusAsync()))!.IsPaired);
 
@@ -305,9 +299,7 @@ public class PairingTests
         Assert.Equal(new GatewayMark("127.0.0.1:9", GatewayAddressSource.ConfigurationSeed), elsewhere.Read());
 
         // Registered: the device keeps the gateway it registered with, and every call goes there.
-        api.Answer = (req, _) => req.RequestUri!.AbsolutePath.EndsWith("/register")
-            ? Registered(("ABC123", 600))
-            : PairingApi.Json(HttpStatusCode.OK, """{"data":{"pairingStatus":"Unpaired"}}""");
+        api.Answer = RegisterThenStatus(() => ("ABC123", 600));
         await api.With<IPairingService, PairingInfo?>(p => p.RegisterDeviceAsync());
         await SetStoredGatewayAsync(api, "http://127.0.0.1:7000/");
         await api.With<IPairingService, PairingStatusResult?>(p => p.CheckPairingStatusAsync());
@@ -432,6 +424,13 @@ public class PairingTests
     private static PairingCodeFlow NewFlow(PairingApi api, TimeProvider clock, NetworkChangeSource? network = null) =>
         new(api.Services.GetRequiredService<IServiceScopeFactory>(), NullLogger.Instance, clock,
             network ?? new NetworkChangeSource(_ => { }, _ => { }));
+
+    /// <summary>Answers a registration with the next code, any other call with the pairing status.</summary>
+    private static Func<HttpRequestMessage, string, HttpResponseMessage> RegisterThenStatus(
+        Func<(string Code, int Seconds)> next, string status = "Unpaired") =>
+        (req, _) => req.RequestUri!.AbsolutePath.EndsWith("/register")
+            ? Registered(next())
+            : PairingApi.Json(HttpStatusCode.OK, $$$"""{"data":{"pairingStatus":"{{{status}}}"}}""");
 
     private static HttpResponseMessage Registered((string Code, int Seconds) code) =>
         PairingApi.Json(HttpStatusCode.OK,

@@ -9,6 +9,7 @@ using FenvaLin.Player.Core.Services;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Host.Sync;
 using FenvaLin.Player.Tests.Support;
+using static FenvaLin.Player.Tests.Support.StandInData;
 using Microsoft.Extensions.DependencyInjection;
 using Un4seen.Bass;
 
@@ -20,9 +21,6 @@ namespace FenvaLin.Player.Tests;
 /// </summary>
 public class PlaybackTests
 {
-    private static readonly Guid MainFloor = Guid.Parse("9af6c2fa-f475-55f6-9d5e-82f482278cdd");
-    private static readonly string[] MorningAcoustic = ["c474474d-2537-5cec-b07a-938875e5cab8", "a189f5ad-a9b0-5991-bc30-ee09a98051ac", "ff50de9d-aeb7-50e0-a8a0-b00c15e843b3", "a5e740ce-ed47-5112-8276-9a5cd0aea798"];
-    private static readonly string[] EveningLounge = ["f8ae03b3-ad81-5490-b705-6dc18c255b06", "dc622fc2-e92c-5a2a-899d-768e4bd5e4da", "2a2d29b7-e1e6-5338-99a3-a792b572abdd"];
 
     private static List<string> PlayingTracks(PlayerHost player, ISet<int>? except = null) =>
         PlaybackSupport.Playing(player).Where(c => except is null || !except.Contains(c.Handle))
@@ -91,7 +89,7 @@ public class PlaybackTests
             var first = schedule[0]!.DeepClone().AsObject();
             first["startTime"] = SiteTime(-60); first["endTime"] = SiteTime(60); first["ruleChangeCutsTrack"] = true;
             var next = schedule[0]!.DeepClone().AsObject();
-            next["id"] = Guid.NewGuid().ToString(); next["playlistId"] = "48161460-d453-52bb-8f94-126eecb39a55";
+            next["id"] = Guid.NewGuid().ToString(); next["playlistId"] = EveningLoungeId.ToString();
             next["startTime"] = SiteTime(60); next["endTime"] = SiteTime(240); next["ruleChangeCutsTrack"] = true;
             data["schedule"] = new JsonArray(first, next);
         });
@@ -422,7 +420,7 @@ public class PlaybackTests
             await backend.PostAsync("/admin/players/all/command", new
             {
                 action = "unplayable_playlists",
-                @params = new { playlist_ids = "[\"48161460-d453-52bb-8f94-126eecb39a55\"]", occurred_at = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+                @params = new { playlist_ids = $"[\"{EveningLoungeId}\"]", occurred_at = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
             });
 
             await PlayerHost.WaitUntil(() => !PlayingTracks(player).Any(EveningLounge.Contains), TimeSpan.FromSeconds(15), "the Terrace quiet");
@@ -445,7 +443,7 @@ public class PlaybackTests
             await player.Get<IMqttService>().DisconnectAsync();
             var schedule = (await backend.Admin.GetFromJsonAsync<JsonObject>("/admin/data"))!["schedule"]!.DeepClone().AsArray();
             var main = schedule.First(b => (string?)b!["zoneId"] == MainFloor.ToString())!;
-            main["playlistId"] = "48161460-d453-52bb-8f94-126eecb39a55";
+            main["playlistId"] = EveningLoungeId.ToString();
             main["ruleChangeCutsTrack"] = true;
             await backend.PutDataAsync("schedule", schedule);
             Assert.False(player.Get<IMqttService>().IsConnected);

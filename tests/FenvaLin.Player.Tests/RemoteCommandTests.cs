@@ -10,6 +10,7 @@ using FenvaLin.Player.Core.Services;
 using FenvaLin.Player.Core.Sync;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Tests.Support;
+using static FenvaLin.Player.Tests.Support.StandInData;
 using Microsoft.Extensions.DependencyInjection;
 using Un4seen.Bass;
 
@@ -23,20 +24,14 @@ namespace FenvaLin.Player.Tests;
 /// </summary>
 public class RemoteCommandTests
 {
-    private static readonly Guid MainFloor = Guid.Parse("9af6c2fa-f475-55f6-9d5e-82f482278cdd");
-    private static readonly Guid Terrace = Guid.Parse("682d2491-586f-50fd-9c5b-09118d7f9978");
     private static readonly Guid MorningAcousticId = Guid.Parse("0bbb2cda-8f66-5120-8fb4-c84a82f13e06");
-    private static readonly Guid EveningLoungeId = Guid.Parse("48161460-d453-52bb-8f94-126eecb39a55");
-    private static readonly string[] MorningAcoustic = ["c474474d-2537-5cec-b07a-938875e5cab8", "a189f5ad-a9b0-5991-bc30-ee09a98051ac", "ff50de9d-aeb7-50e0-a8a0-b00c15e843b3", "a5e740ce-ed47-5112-8276-9a5cd0aea798"];
-    private static readonly string[] EveningLounge = ["f8ae03b3-ad81-5490-b705-6dc18c255b06", "dc622fc2-e92c-5a2a-899d-768e4bd5e4da", "2a2d29b7-e1e6-5338-99a3-a792b572abdd"];
 
     /// <summary>The download loop looks again soon after its queue runs empty, not after 10 s.</summary>
     private static readonly Dictionary<string, string?> QuickDownloads = new() { ["Player:Download:EmptyQueueDelayMs"] = "500" };
 
     /// <summary>The streams of one playlist's tracks in the given state (Main Floor plays Morning Acoustic, the Terrace Evening Lounge).</summary>
     private static List<BassStandInChannel> Streams(PlayerHost player, string[] tracks, string state = "playing") =>
-        BassStandIn.Channels().Where(c => c.Kind == "stream" && c.File is not null && c.State == state
-            && c.File.StartsWith(player.Folder, StringComparison.Ordinal) && tracks.Contains(Path.GetFileName(c.File))).ToList();
+        PlaybackSupport.Streams(player, state).Where(c => tracks.Contains(Path.GetFileName(c.File!))).ToList();
 
     private static void Applied(JsonObject report) =>
         Assert.True(report["stage"]!.GetValue<string>() == "applied", report.ToJsonString());

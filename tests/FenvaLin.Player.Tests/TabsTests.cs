@@ -16,6 +16,7 @@ using FenvaLin.Player.Desktop.Layout;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Localization;
 using FenvaLin.Player.Tests.Support;
+using static FenvaLin.Player.Tests.Support.StandInData;
 using FenvaLin.Player.UI.Avalonia;
 using FenvaLin.Player.UI.Avalonia.Pages;
 using FenvaLin.Player.UI.Avalonia.ViewModels;

@@ -18,18 +18,14 @@ internal static class AnnouncementRun
 {
     public static readonly TimeZoneInfo Athens = TimeZoneInfo.FindSystemTimeZoneById("Europe/Athens");
 
-    // The running player's folder: only its streams count (the audio stand-in is process-wide).
-    private static string s_folder = "/";
-
     public static DateTime LocalNow => TimeZoneInfo.ConvertTime(DateTimeOffset.UtcNow, Athens).DateTime;
 
     /// <summary>Pairs through the code flow, starts the lifecycle and waits for music on every zone.</summary>
     public static async Task OnlineWithMusicAsync(BackendHost backend, PlayerHost player, int zones)
     {
-        s_folder = player.Folder;
         await PairThroughCodeFlowAndStartAsync(backend, player);
-        await PlayerHost.WaitUntil(() => Music().Select(c => c.Mixer).Distinct().Count() >= zones
-            && Music().All(c => c.HeardVolume > 0.5f), TimeSpan.FromSeconds(25), "music on every zone");
+        await PlayerHost.WaitUntil(() => Music(player).Select(c => c.Mixer).Distinct().Count() >= zones
+            && Music(player).All(c => c.HeardVolume > 0.5f), TimeSpan.FromSeconds(25), "music on every zone");
     }
 
     /// <summary>Pairs through the code flow the pairing page runs, and starts the lifecycle.</summary>
@@ -64,13 +60,11 @@ internal static class AnnouncementRun
     }
 
     /// <summary>Music streams playing now (announcement files excluded).</summary>
-    public static IReadOnlyList<BassStandInChannel> Music() =>
-        [.. BassStandIn.Channels().Where(c => c.Kind == "stream" && c.File is { } f && f.StartsWith(s_folder)
-            && !f.Contains("announcement", StringComparison.OrdinalIgnoreCase) && c.State == "playing")];
+    public static IReadOnlyList<BassStandInChannel> Music(PlayerHost player) =>
+        [.. PlaybackSupport.Playing(player).Where(c => !c.File!.Contains("announcement", StringComparison.OrdinalIgnoreCase))];
 
-    public static IReadOnlyList<BassStandInChannel> Announcements() =>
-        [.. BassStandIn.Channels().Where(c => c.Kind == "stream" && c.File is { } f && f.StartsWith(s_folder)
-            && f.Contains("announcement", StringComparison.OrdinalIgnoreCase))];
+    public static IReadOnlyList<BassStandInChannel> Announcements(PlayerHost player) =>
+        [.. PlaybackSupport.Streams(player).Where(c => c.File!.Contains("announcement", StringComparison.OrdinalIgnoreCase))];
 
     /// <summary>The announcement section of the data with one announcement changed.</summary>
     public static async Task PutAnnouncementAsync(BackendHost backend, Action<JsonObject> edit)
@@ -91,15 +85,15 @@ internal static class AnnouncementRun
         private readonly Task _loop;
         public ConcurrentQueue<(int Mixer, float Volume, bool Announcing)> Samples { get; } = new();
 
-        public VolumeTrace()
+        public VolumeTrace(PlayerHost player)
         {
             _loop = Task.Run(async () =>
             {
                 while (!_stop.IsCancellationRequested)
                 {
                     var channels = BassStandIn.Channels();
-                    var announcing = Announcements().Any(a => a.State == "playing");
-                    foreach (var mixer in Music().Select(c => c.Mixer).Distinct())
+                    var announcing = Announcements(player).Any(a => a.State == "playing");
+                    foreach (var mixer in Music(player).Select(c => c.Mixer).Distinct())
                         if (channels.FirstOrDefault(c => c.Handle == mixer) is { } m)
                             Samples.Enqueue((mixer, m.Volume, announcing));
                     try { await Task.Delay(50, _stop.Token); } catch (OperationCanceledException) { }

@@ -121,3 +121,14 @@ public sealed class BackendHost : IAsyncDisposable
         public override bool LocationQuotaClosed => false;
     }
 }
+
+/// <summary>Ids in the stand-in's data file (stubs/Backend/backend-data.json) that tests name.</summary>
+internal static class StandInData
+{
+    public static readonly Guid MainFloor = Guid.Parse("9af6c2fa-f475-55f6-9d5e-82f482278cdd");
+    public static readonly Guid Terrace = Guid.Parse("682d2491-586f-50fd-9c5b-09118d7f9978");
+    public static readonly Guid EveningLoungeId = Guid.Parse("48161460-d453-52bb-8f94-126eecb39a55");
+    /// <summary>The track files of Morning Acoustic (Main Floor's playlist) and Evening Lounge (the Terrace's).</summary>
+    public static readonly string[] MorningAcoustic = ["c474474d-2537-5cec-b07a-938875e5cab8", "a189f5ad-a9b0-5991-bc30-ee09a98051ac", "ff50de9d-aeb7-50e0-a8a0-b00c15e843b3", "a5e740ce-ed47-5112-8276-9a5cd0aea798"];
+    public static readonly string[] EveningLounge = ["f8ae03b3-ad81-5490-b705-6dc18c255b06", "dc622fc2-e92c-5a2a-899d-768e4bd5e4da", "2a2d29b7-e1e6-5338-99a3-a792b572abdd"];
+}

@@ -12,8 +12,6 @@ namespace FenvaLin.Player.Tests.Support;
 /// </summary>
 internal static class OnSiteControlSupport
 {
-    public static readonly Guid MainFloor = Guid.Parse("9af6c2fa-f475-55f6-9d5e-82f482278cdd");
-    public static readonly Guid Terrace = Guid.Parse("682d2491-586f-50fd-9c5b-09118d7f9978");
 
     /// <summary><c>PUT /admin/policy</c>; <paramref name="pin"/> null leaves the site without a PIN.</summary>
     public static async Task SetPolicyAsync(this BackendHost backend, string mode, string? pin, bool announcementMuteVisible = false)

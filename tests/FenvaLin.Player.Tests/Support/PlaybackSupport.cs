@@ -18,10 +18,13 @@ internal static class PlaybackSupport
         return player;
     }
 
-    /// <summary>The streams playing a file out of this player's folder, as the stand-in sees them now.</summary>
-    public static IReadOnlyList<BassStandInChannel> Playing(PlayerHost player) =>
+    /// <summary>The streams of a file out of this player's folder, as the stand-in sees them now.</summary>
+    public static IReadOnlyList<BassStandInChannel> Streams(PlayerHost player, string? state = null) =>
         BassStandIn.Channels().Where(c => c.Kind == "stream" && c.File is not null
-            && c.File.StartsWith(player.Folder, StringComparison.Ordinal) && c.State == "playing").ToList();
+            && c.File.StartsWith(player.Folder, StringComparison.Ordinal) && (state is null || c.State == state)).ToList();
+
+    /// <summary>This player's streams that are playing now.</summary>
+    public static IReadOnlyList<BassStandInChannel> Playing(PlayerHost player) => Streams(player, "playing");
 
     /// <summary>Shuts the player down as the desktop's exit does, then frees its provider.</summary>
     public static async Task StopAsync(PlayerHost player)
