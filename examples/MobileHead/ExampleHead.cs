@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Avalonia.Controls;
 using Avalonia.Layout;
 using Avalonia.Media;
@@ -40,28 +39,8 @@ internal sealed class LaunchSplash : Border, ILaunchSplash
 }
 
 /// <summary>The UI preferences as a small JSON file in the per-user data folder of the example.</summary>
-internal sealed class ExamplePreferences : IUiPreferences
+internal sealed class ExamplePreferences : JsonFilePreferences
 {
-    private readonly string _path = Path.Combine(
-        Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FenvaLin", "MobileHeadExample", "preferences.json");
-    private readonly object _gate = new();
-    private Dictionary<string, string>? _values;
-
-    public string? Get(string key)
-    {
-        lock (_gate) return Values().GetValueOrDefault(key);
-    }
-
-    public void Set(string key, string value)
-    {
-        lock (_gate)
-        {
-            Values()[key] = value;
-            Directory.CreateDirectory(Path.GetDirectoryName(_path)!);
-            File.WriteAllText(_path, JsonSerializer.Serialize(_values));
-        }
-    }
-
-    private Dictionary<string, string> Values() =>
-        _values ??= File.Exists(_path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path)) ?? new() : new();
+    public ExamplePreferences() : base(Path.Combine(
+        Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FenvaLin", "MobileHeadExample", "preferences.json")) { }
 }

@@ -1,54 +1,13 @@
-using System.Text.Json;
 using FenvaLin.Player.Core.Configuration;
 using FenvaLin.Player.UI.Avalonia.Services;
 
 namespace FenvaLin.Player.Desktop.Services;
 
 /// <summary>
-/// The desktop's UI preferences (language, theme, intro seen, update snooze): a small JSON
-/// key/value file in the per-user data folder, so they survive a restart and a reinstall.
+/// The desktop's UI preferences: the JSON file in the per-user data folder, so they survive a
+/// reinstall too.
 /// </summary>
-public sealed class DesktopPreferences : IUiPreferences
+public sealed class DesktopPreferences : JsonFilePreferences
 {
-    private readonly string _path;
-    private readonly object _gate = new();
-    private Dictionary<string, string>? _values;
-
-    public DesktopPreferences() : this(Path.Combine(PlayerDirectories.Local(), "preferences.json")) { }
-
-    public DesktopPreferences(string path) => _path = path;
-
-    public string? Get(string key)
-    {
-        lock (_gate) return Values().GetValueOrDefault(key);
-    }
-
-    public void Set(string key, string value)
-    {
-        lock (_gate)
-        {
-            Values()[key] = value;
-            Directory.CreateDirectory(Path.GetDirectoryName(_path)!);
-            var temp = _path + ".tmp";
-            File.WriteAllText(temp, JsonSerializer.Serialize(_values));
-            File.Move(temp, _path, overwrite: true);
-        }
-    }
-
-    private Dictionary<string, string> Values()
-    {
-        if (_values is not null) return _values;
-        try
-        {
-            _values = File.Exists(_path)
-                ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path)) ?? []
-                : [];
-        }
-        catch (Exception ex) when (ex is IOException or JsonException or UnauthorizedAccessException)
-        {
-            // An unreadable file starts over with defaults rather than stopping the app.
-            _values = [];
-        }
-        return _values;
-    }
+    public DesktopPreferences() : base(Path.Combine(PlayerDirectories.Local(), "preferences.json")) { }
 }
