@@ -1,10 +1,14 @@
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Avalonia.Input.Platform;
 using FenvaLin.Player.Core.Activity;
+using FenvaLin.Player.Core.Audio;
 using FenvaLin.Player.Core.Data.Entities;
 using FenvaLin.Player.Core.Scheduling;
 using FenvaLin.Player.Core.Services;
@@ -18,6 +22,7 @@ using FenvaLin.Player.Localization;
 using FenvaLin.Player.Tests.Support;
 using static FenvaLin.Player.Tests.Support.StandInData;
 using FenvaLin.Player.UI.Avalonia;
+using FenvaLin.Player.UI.Avalonia.Controls;
 using FenvaLin.Player.UI.Avalonia.Pages;
 using FenvaLin.Player.UI.Avalonia.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
@@ -188,7 +193,10 @@ public class TabsTests
         Assert.True(vm.EmptyIsGood);
         vm.IsDoneList = true;
         Assert.Equal(8, vm.Rows.Count);
-        Assert.NotEmpty(vm.SyncRows);
+        // Each sync row is named by its kind, the four location settings apart.
+        string[] kinds = ["Schedule", "Announcements", "Zones", "Working hours", "Prayer times", "Time zone"];
+        await PlayerHost.WaitUntil(() => vm.SyncRows.Count == kinds.Length, what: "the six sync rows");
+        Assert.Equal(kinds, vm.SyncRows.Select(r => r.Name));
 
         // The shell's sync button: a full sync that reaches the server.
         var lastSync = player.Get<LastSyncState>();
@@ -215,6 +223,41 @@ public class TabsTests
         vm.IsProblemsFilter = true;
         Assert.True(vm.IsProblemsFilter && !vm.IsAllFilter);
         Assert.InRange(Rows(), 1, all - 1);
+        Assert.True(shown.BindingErrors.Count == 0, string.Join("\n", shown.BindingErrors));
+    }
+
+    [AvaloniaFact]
+    public async Task Activity_run_of_tracks_opens_on_a_press_and_folds_on_the_next()
+    {
+        await using var backend = await BackendHost.StartAsync();
+        await using var player = await PairedPlayerAsync(backend);
+        // Three tracks played back to back, as the play log reports each row it wrote.
+        string[] tracks = ["Window Seat", "Coffee Steam", "Late Table"];
+        for (var i = 0; i < tracks.Length; i++)
+            player.Get<PlayLogRecorder>().ReportWritten(new PlayLog { ZoneId = MainFloor, TrackTitle = tracks[i], PlayedAt = DateTime.UtcNow.AddMinutes(i - 9) });
+
+        using var shown = new ShownPage(() => new MainShell());
+        shown.Page.FindControl<Button>("TabActivity")!.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        EventRowControl? Run() => shown.Page.GetVisualDescendants().OfType<EventRowControl>()
+            .SingleOrDefault(r => r.DataContext is ActivityRow { IsRun: true });
+        await PlayerHost.WaitUntil(() => shown.Texts().Count > 0 && Run() is not null, what: "the three tracks folded into one run");
+        Assert.DoesNotContain(tracks, shown.Shows);
+
+        // A press on the run's line, where the pointer is on screen.
+        void Press()
+        {
+            var run = Run()!;
+            run.BringIntoView();
+            shown.Texts();
+            var window = TopLevel.GetTopLevel(run)!;
+            var at = run.TranslatePoint(new Point(200, 8), window)!.Value;
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseUp(at, MouseButton.Left);
+        }
+        Press();
+        Assert.All(tracks, t => Assert.True(shown.Shows(t), t));
+        Press();
+        Assert.DoesNotContain(tracks, shown.Shows);
         Assert.True(shown.BindingErrors.Count == 0, string.Join("\n", shown.BindingErrors));
     }
 

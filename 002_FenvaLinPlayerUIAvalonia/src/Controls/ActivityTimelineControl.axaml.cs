@@ -1,4 +1,7 @@
 using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.LogicalTree;
+using FenvaLin.Player.UI.Avalonia.ViewModels;
 
 namespace FenvaLin.Player.UI.Avalonia.Controls;
 
@@ -6,4 +9,12 @@ namespace FenvaLin.Player.UI.Avalonia.Controls;
 public partial class EventRowControl : UserControl
 {
     public EventRowControl() => InitializeComponent();
+
+    /// <summary>A press on a run opens or folds it through the nearest <see cref="ActivityViewModel"/>.</summary>
+    private void OnLinePressed(object? sender, PointerPressedEventArgs e)
+    {
+        if (DataContext is not ActivityRow { IsRun: true } row) return;
+        this.GetLogicalAncestors().OfType<Control>().Select(c => c.DataContext)
+            .OfType<ActivityViewModel>().FirstOrDefault()?.ToggleRun(row.Key);
+    }
 }

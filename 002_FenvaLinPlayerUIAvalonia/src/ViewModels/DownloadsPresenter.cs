@@ -214,7 +214,13 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
                     DeliveryRefreshKind.Music => dl.Music,
                     DeliveryRefreshKind.Playlists => dl.SourceSchedule,
                     DeliveryRefreshKind.Announcements => dl.Announcements,
-                    _ => dl.SourceHours,
+                    _ => src.Id switch
+                    {
+                        SyncKinds.PrayerTimes => dl.SourcePrayer,
+                        SyncKinds.TimeZone => dl.SourceTimeZone,
+                        SyncKinds.Zones => dl.SourceZones,
+                        _ => dl.SourceHours,
+                    },
                 },
                 PanelChanged: panel,
                 Applied: applied,
