@@ -83,6 +83,8 @@ public partial class IntroMobilePage : UserControl
 
     private async void OnPrimary(object? sender, RoutedEventArgs e)
     {
+        // Taps during a running transition are dropped, as in ShiftAsync.
+        if (_advancing) return;
         // On the last slide the primary button finishes the intro instead of shifting.
         if (_index >= SlideCount - 1) { Completed?.Invoke(); return; }
         await ShiftAsync(1);
