@@ -190,6 +190,7 @@ public sealed class DownloadRowViewModel : ObservableObject
             // Each kept row takes another download's Id and data. For example, with 3 shown and 5
             // next, 3 rows are patched and 2 are appended.
             shown[position].Take(next[position]);
+            shown[position].FilePercent = next[position].FilePercent;
         }
         while (shown.Count > next.Count)
         {
