@@ -208,7 +208,8 @@ public sealed class NowPlayingPresenter
             .Select(t => new TodayBlockRowViewModel
             {
                 TimeRangeText = TimeRangeText.Of(shellScheduleCard, t.Block.StartTime, t.Block.EndTime, " - "),
-                PlaylistName = t.Block.Label ?? t.Block.PlaylistName ?? shellScheduleCard.BlockFallback,
+                PlaylistName = !string.IsNullOrEmpty(t.Block.Label) ? t.Block.Label! :
+                               !string.IsNullOrEmpty(t.Block.PlaylistName) ? t.Block.PlaylistName! : shellScheduleCard.BlockFallback,
                 ZoneName = state.Zones.TryGetValue(t.Block.ZoneId, out var zone) ? zone.Name : "",
                 // Current broadcast highlight: only where the block's current occurrence started
                 // on this part's start day.

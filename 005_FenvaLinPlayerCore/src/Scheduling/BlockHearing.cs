@@ -15,7 +15,7 @@ public static class BlockHearing
     public static string NameOf(CachedScheduleBlock b,
         FenvaLin.Player.Localization.ILocalizationService loc)
     {
-        return b.Label ?? b.PlaylistName
+        return !string.IsNullOrEmpty(b.Label) ? b.Label : b.PlaylistName
             ?? loc.Current.Player.Schedule.Schedule.BlockFallback;
     }
 

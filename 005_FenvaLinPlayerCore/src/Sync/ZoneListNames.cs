@@ -45,7 +45,7 @@ public static class ZoneListNames
     /// its <see cref="ScheduleBlockDto.PlaylistName"/>, else <paramref name="fallback"/>.
     /// </summary>
     public static string NameOf(ScheduleBlockDto block, string fallback) =>
-        block.Label ?? block.PlaylistName ?? fallback;
+        !string.IsNullOrEmpty(block.Label) ? block.Label : block.PlaylistName ?? fallback;
 
     /// <summary>
     /// A reader from list id to its name and palette color. The instant and time zone are
