@@ -28,6 +28,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
     private bool _hasCode;
     private bool _isRetrying;
     private bool _isRequesting;
+    private bool _autoRenewing;
 
     private string _title = "";
     private string _subtitle = "";
@@ -85,9 +86,9 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
         Subtitle = p.EnterCodePrompt;
         Hint = p.GoToPlayersHint;
         CodeHeader = LocalizedUppercase.ToUpperLocalized(_loc, p.PairingCodeLabel);
-        // The status follows a fixed priority: completed, expired, retrying, has code, waiting.
+        // The status follows a fixed priority: completed, expired, retrying, has code, auto-renewing, waiting.
         // This matches what OnFlowChanged last set, so a language switch keeps the same state.
-        StatusMessage = _flow.IsCompleted ? p.Success : IsExpired ? p.Expired : IsRetrying ? RetryingStatus(IsRequesting) : HasCode ? p.EnterCodePrompt : p.WaitingForCodeHint;
+        StatusMessage = _flow.IsCompleted ? p.Success : IsExpired ? p.Expired : IsRetrying ? RetryingStatus(IsRequesting) : HasCode ? p.EnterCodePrompt : _autoRenewing ? p.CodeExpiredRequesting : p.WaitingForCodeHint;
         ExpiredTitle = p.Expired;
         RenewButtonText = p.RequestNewCode;
         RetryButtonText = p.Retry;
@@ -299,6 +300,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
                 }
                 RefreshGatewayMark();
                 IsRetrying = false;
+                _autoRenewing = false;
                 Code = info.Code;
                 HasCode = true;
                 SetState(true, false, false);
@@ -325,6 +327,7 @@ public sealed class PairingViewModel : ObservableObject, IDisposable
                 RefreshGatewayMark();
                 IsRetrying = false;
                 ClearCode();
+                _autoRenewing = true;
                 StatusMessage = p.CodeExpiredRequesting;
                 break;
             case PairingCodeChange.Paired:
