@@ -76,6 +76,7 @@ public sealed class SystemViewModel : ObservableObject, IDisposable
     private bool _autostartEnabled;
     private bool _playerIdCopied;
     private bool _supportCopied;
+    private readonly Dictionary<string, int> _copyGeneration = new();
 
     // 라벨은 생성 시점의 현재 언어로 캡처한다.
     public PlayerScope.Player_DeviceHealthScope.Player_DeviceHealth_SystemScope Labels { get; }
@@ -374,9 +375,15 @@ public sealed class SystemViewModel : ObservableObject, IDisposable
         set(true);
         RaisePropertyChanged(label);
         RaisePropertyChanged(flag);
-        // Each call schedules its own reset after `CopiedFor`, so the label returns to idle 1.8 s
-        // after that call.
-        DispatcherTimer.RunOnce(() => { set(false); RaisePropertyChanged(label); RaisePropertyChanged(flag); },
+        // Each call schedules a reset after `CopiedFor`; only the latest call's reset applies, so the
+        // label returns to idle 1.8 s after the last call.
+        var generation = _copyGeneration.TryGetValue(label, out var previous) ? previous + 1 : 1;
+        _copyGeneration[label] = generation;
+        DispatcherTimer.RunOnce(() =>
+            {
+                if (_copyGeneration[label] != generation) return;
+                set(false); RaisePropertyChanged(label); RaisePropertyChanged(flag);
+            },
             CopiedFor);
     }
 
