@@ -132,7 +132,14 @@ public sealed class ZoneRowViewModel : ObservableObject
         var bmp = await CoverImageCache.GetOrLoadAsync(url);
         // CoverBitmap raises bound property changes, so the result is set on the UI thread
         // whatever thread the await resumed on.
-        Dispatcher.UIThread.Post(() => CoverBitmap = bmp);
+        Dispatcher.UIThread.Post(() =>
+        {
+            // Only the load for the URL still current may set the cover.
+            if (_coverUrl == url)
+            {
+                CoverBitmap = bmp;
+            }
+        });
     }
 
     public int PositionSeconds
@@ -485,6 +492,7 @@ public sealed class ZoneRowViewModel : ObservableObject
             // arrives.
             RaisePropertyChanged(nameof(PlaylistSwitchTitle));
             RaisePropertyChanged(nameof(PlaylistSwitchSub));
+            RaisePropertyChanged(nameof(TrackCountName));
             RaiseStatus();
         }
     }
