@@ -155,7 +155,9 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
         _logger.LogDebug("ReconcilingScheduleEngine: zone {ZoneId} schedule invalidated", zoneId.ToString()[..8]);
         // Forgetting the zone also disables the unplayable-tracks skip for it, so the next pass
         // requests its playlist again.
-        _requestedPlaylists.Remove(zoneId);
+        await _gate.WaitAsync(ct);
+        try { _requestedPlaylists.Remove(zoneId); }
+        finally { _gate.Release(); }
         await ReconcileAsync(ct, startTickLoop: true);
     }
 
@@ -165,7 +167,9 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
     {
         _logger.LogDebug("ReconcilingScheduleEngine: announcements invalidated");
         // Cleared entries come back through the first-sight path, which memoizes without firing.
-        _announcementNextFire.Clear();
+        await _gate.WaitAsync(ct);
+        try { _announcementNextFire.Clear(); }
+        finally { _gate.Release(); }
         await ReconcileAsync(ct, startTickLoop: true);
     }
 
@@ -197,7 +201,7 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
     {
         // By the time this returns the engine is reconciled: a zone with no
         // covering block is silent, regardless of stale standby/cache state.
-        await ReconcileAsync(ct, startTickLoop: true);
+        await ReconcileAsync(ct, wait: true, startTickLoop: true);
     }
 
     public async Task StopAsync(CancellationToken ct = default)
