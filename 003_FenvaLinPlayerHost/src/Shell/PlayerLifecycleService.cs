@@ -679,9 +679,8 @@ public sealed class PlayerLifecycleService : IDeviceControlActions, IDisposable
                 return;
             }
             _recoveryGeneration = generation;
+            _authRecovery.Start(generation);
         }
-
-        _authRecovery.Start(generation);
     }
 
     /// <summary>
