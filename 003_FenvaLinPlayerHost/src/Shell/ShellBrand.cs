@@ -56,7 +56,7 @@ public static class ShellBrand
     /// and the gaps between them take their share, clamped to the band.
     /// </summary>
     public static double LineWidth(double rowWidth, double tabsWidth, double actionsWidth)
-        => Math.Clamp(rowWidth - tabsWidth - actionsWidth - LogoAndGaps, MinLineWidth, MaxLineWidth);
+        => Math.Clamp(rowWidth - tabsWidth - actionsWidth - LogoAndGaps - TabsToActionsGap, MinLineWidth, MaxLineWidth);
 
     /// <summary>
     /// The part of the line's width the device reference takes: <paramref name="lineWidth"/> × 0.56.
