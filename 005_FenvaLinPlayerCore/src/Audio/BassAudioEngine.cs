@@ -1692,8 +1692,11 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 // Released only if no later play or stop has already replaced the fading schedule.
                 fading.ReleaseRetired();
                 ctx.FadingOut = null;
-                if (!fading.HasTrack && ctx.Schedule == null && HoldsOnlyAnnouncement(ctx))
+                if (!fading.HasTrack && ctx.Schedule == null && ctx.Announcement == null && HoldsOnlyAnnouncement(ctx))
+                {
+                    DestroyZone(ctx);
                     _zones.Remove(zoneId);
+                }
             }
         }
     }
