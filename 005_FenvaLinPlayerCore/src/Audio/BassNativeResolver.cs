@@ -58,7 +58,9 @@ public static class BassNativeResolver
         // probe runs.
         if (_bundlePath is { } bundled)
         {
-            NativeLibrary.TryLoad(bundled(libraryName), assembly, DllImportSearchPath.ApplicationDirectory, out var bundlePtr);
+            var bundleFile = bundled(libraryName);
+            if (bundleFile is null) return 0;
+            NativeLibrary.TryLoad(bundleFile, assembly, DllImportSearchPath.ApplicationDirectory, out var bundlePtr);
             return bundlePtr;
         }
 
