@@ -446,9 +446,9 @@ public class BassSoundDeviceService : ISoundDeviceService
             if (entry is null || !entry.IsEnabled) return false;
 
             // Release BASS on the device first so it can be initialized again.
-            Bass.BASS_SetDevice(deviceIndex);
+            var selected = Bass.BASS_SetDevice(deviceIndex);
             // BASS_Free releases the current device, which is why this index is selected first.
-            Bass.BASS_Free();
+            if (selected) Bass.BASS_Free();
 
             if (!Bass.BASS_Init(deviceIndex, 44100, BASSInit.BASS_DEVICE_SPEAKERS, IntPtr.Zero))
             {
