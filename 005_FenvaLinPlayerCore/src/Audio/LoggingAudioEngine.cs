@@ -117,9 +117,10 @@ public class LoggingAudioEngine : IAudioEngine
         lock (_lock)
         {
             var zone = GetOrCreateZone(zoneId);
-            // The volume in force at the moment of ducking is saved, and RestoreVolumeAsync brings
-            // it back.
-            zone.OriginalVolume = zone.Volume;
+            // The volume in force at the moment of the first duck is saved, and RestoreVolumeAsync
+            // brings it back.
+            if (!zone.IsDucked)
+                zone.OriginalVolume = zone.Volume;
             zone.Volume = duckVolume;
             zone.IsDucked = true;
         }
