@@ -448,6 +448,7 @@ internal sealed class TrackQueue
         }
 
         _tracks.RemoveAt(at);
+        var atHead = at == Index;
         // Removing a track before the head shifts every later position down by one.
         if (at < Index)
         {
@@ -455,7 +456,7 @@ internal sealed class TrackQueue
         }
 
         // True means Index now already names the track that followed the removed one.
-        return at == Index;
+        return atHead;
     }
 
     /// <summary>
