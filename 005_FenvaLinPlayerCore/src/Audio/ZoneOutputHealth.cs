@@ -46,8 +46,9 @@ internal static class ZoneOutputHealth
         (Guid PlaylistId, int Position, ShuffleRule Rule)? kept,
         (Guid PlaylistId, int Position, ShuffleRule Rule)? playing)
     {
-        // Guid.Empty counts as naming no playlist, so it gives null.
-        if ((kept ?? playing) is { } play && play.PlaylistId != Guid.Empty) return play;
+        // Guid.Empty counts as naming no playlist, so that play is passed over.
+        if (kept is { } keptPlay && keptPlay.PlaylistId != Guid.Empty) return keptPlay;
+        if (playing is { } play && play.PlaylistId != Guid.Empty) return play;
         return null;
     }
 
