@@ -1,4 +1,5 @@
 using System.Data;
+using System.Data.Common;
 using JetBrains.Annotations;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -68,9 +69,14 @@ public static class AvaloniaSchemaBootstrap
             cmd.CommandText = "SELECT name FROM sqlite_master WHERE type='table' AND name='DeviceConfig' LIMIT 1";
             return cmd.ExecuteScalar() is not null;
         }
+        catch (DbException ex) when ((ex.ErrorCode & 0xFF) is 5 or 6)
+        {
+            // A busy (5) or locked (6) file is not a broken schema, so the error reaches the caller.
+            throw;
+        }
         catch
         {
-            // Any failure, including one while opening the file, counts as unhealthy and leads to
+            // Any other failure, including one while opening the file, counts as unhealthy and leads to
             // a rebuild.
             return false;
         }
