@@ -110,7 +110,8 @@ public sealed class PeriodicCheckinService : BackgroundService
             // subscriber the result is just returned.
             var handlers = CheckinCompleted;
             if (handlers is not null)
-                await handlers(result, ct);
+                foreach (Func<CheckinResult, CancellationToken, Task> handler in handlers.GetInvocationList())
+                    await handler(result, ct);
 
             return result;
         }
