@@ -70,7 +70,7 @@ public static class PriorityCalculator
     {
         var covering = window.CoveringStartDay(now, zone, startsOn);
         if (covering is { } day)
-            return (DownloadPriority.Critical, window.OccurrenceOn(day, zone).Start);
+            return (DownloadPriority.Critical, window.OccurrenceOn(day, zone).End);
 
         var next = window.NextStart(now, zone, startsOn);
         if (next is { } start && start - now < Soon)
