@@ -28,7 +28,7 @@ public abstract class QueuedDownloadManager : BackgroundService
     volatile bool _queueDirty = true;
     readonly DownloadSpeedMeter _speed = new();
 
-    CancellationTokenSource? _currentDownloadCts;
+    volatile CancellationTokenSource? _currentDownloadCts;
     int _downloadedFiles;
     long _downloadedBytes;
     int _totalFiles;
@@ -64,7 +64,8 @@ public abstract class QueuedDownloadManager : BackgroundService
         _queueDirty = true;
         // Aborts the file in flight. A download that reports "Cancelled" goes back to
         // NotDownloaded without counting as a failure.
-        _currentDownloadCts?.Cancel();
+        try { _currentDownloadCts?.Cancel(); }
+        catch (ObjectDisposedException) { }
     }
 
     public IReadOnlyList<DownloadItem> GetQueueSnapshot()
