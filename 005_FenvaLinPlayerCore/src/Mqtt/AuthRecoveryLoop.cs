@@ -115,7 +115,7 @@ public sealed class AuthRecoveryLoop : IDisposable
         lock (_lock)
         {
             // Without a live loop, Wake does nothing and leaves the cooldown untouched.
-            if (_cts is not { IsCancellationRequested: false })
+            if (_cts is not { IsCancellationRequested: false } || Loop is not { IsCompleted: false })
                 return;
             var now = _clock.GetUtcNow();
             // The first Wake always passes because _lastWake starts at MinValue.
