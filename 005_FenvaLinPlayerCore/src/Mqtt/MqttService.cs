@@ -533,8 +533,8 @@ public class MqttService : IMqttService, IDisposable
             _authRejected = false;
             CancelReconnectTimer();
 
-            // Decided under the lock `OnDisconnectedAsync` also holds, so a close
-            // cannot interleave with the subscribe-and-heartbeat path below.
+            // Decided under the lock `OnDisconnectedAsync` also holds. A close can still land
+            // during the subscribe below, so the heartbeat start checks again under the lock.
             superseded = _stopRequested || _connectingGeneration != _connectionGeneration;
         }
 
@@ -580,7 +580,15 @@ public class MqttService : IMqttService, IDisposable
             _logger.LogError("Failed to subscribe to wildcard topic: {Message}", ex.Message);
         }
 
-        StartHeartbeat();
+        lock (_reconnectLock)
+        {
+            if (_stopRequested || _connectingGeneration != _connectionGeneration || !_mqttClient.IsConnected)
+            {
+                return;
+            }
+
+            StartHeartbeat();
+        }
     }
 
     // ──────────────── Identity: channel + routing events ────────────────
