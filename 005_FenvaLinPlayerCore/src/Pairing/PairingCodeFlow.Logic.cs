@@ -431,7 +431,14 @@ public sealed partial class PairingCodeFlow
     {
         // Cancelling comes first. Callbacks already running stop at their next check, and
         // SetNetworkWatch refuses to attach from here on.
-        _cts.Cancel();
+        try
+        {
+            _cts.Cancel();
+        }
+        catch (ObjectDisposedException)
+        {
+            // Already torn down by an earlier Dispose; the rest below is safe to repeat.
+        }
         StopTimers();
         SetNetworkWatch(false);
 
