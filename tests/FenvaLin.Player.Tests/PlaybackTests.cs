@@ -109,6 +109,16 @@ public class PlaybackTests
                 var files = PlayingTracks(player);
                 return files.Any(EveningLounge.Contains) && !files.Any(MorningAcoustic.Contains);
             }, TimeSpan.FromSeconds(20), "the next block playing");
+
+            // Three more hours east the last block is over too: the music fades out and the
+            // zone's mixer is freed with it.
+            var channels = BassStandIn.Channels();
+            var mixer = PlaybackSupport.Playing(player).First(c => EveningLounge.Contains(Path.GetFileName(c.File!)));
+            while (mixer.Mixer != 0) mixer = channels.First(c => c.Handle == mixer.Mixer);
+            location["timeZone"] = "Asia/Bangkok";
+            await backend.PutDataAsync("location", location);
+            await PlayerHost.WaitUntil(() => !PlayingTracks(player).Any() && BassStandIn.Channels().All(c => c.Handle != mixer.Handle),
+                TimeSpan.FromSeconds(30), "the zone quiet and its mixer freed");
         }
         finally
         {
