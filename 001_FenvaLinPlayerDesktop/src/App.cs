@@ -94,7 +94,7 @@ public class App : Application
             logger.LogInformation("FenvaLin Player Desktop - DI bootstrap complete");
 
             // ThemeService resolves & applies the saved theme preference. A failure here must NOT
-            // block startup (INT-BOOT-001).
+            // block startup.
             try { Services.GetRequiredService<IThemeService>().Initialize(); }
             catch (Exception ex) { logger.LogWarning(ex, "[Theme] Initialize failed - staying on default"); }
 

@@ -36,7 +36,7 @@ public static class Bootstrap
     {
         // Native "bass" is bundled per platform (runtimes/{rid}/native/) rather than
         // looked up on the machine PATH - otherwise audio fails on a
-        // clean machine (INT-NEW-002). Must run before anything touches Bass.
+        // clean machine. Must run before anything touches Bass.
         BassNativeResolver.Register();
         // Must follow Register, because it is the first touch of Bass.
         BassLicense.EnsureRegistered();
@@ -56,7 +56,7 @@ public static class Bootstrap
         services.AddHeadShell();
 
         var provider = services.BuildHeadProvider();
-        AppHost.InitializeLanguage(provider); // CS-017: UI language before any window opens
+        AppHost.InitializeLanguage(provider); // UI language before any window opens
         AvaloniaSchemaBootstrap.Run(provider, null);
         var logger = provider.GetRequiredService<ILoggerFactory>().CreateLogger("Startup");
         // Runs before the activity feed and the hosted services start, so they see any pairing

@@ -21,7 +21,7 @@ using static FenvaLin.Player.Tests.Support.AnnouncementRun;
 
 namespace FenvaLin.Player.Tests;
 
-/// <summary>Issue 12: interval announcements and prayer-time ducking over the music.</summary>
+/// <summary>Interval announcements and prayer-time ducking over the music.</summary>
 public class AnnouncementTests
 {
 

@@ -25,7 +25,7 @@ using Microsoft.Extensions.Options;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 8: the program's start. The headless application is the desktop App (Support/DesktopStart),
+/// The program's start. The headless application is the desktop App (Support/DesktopStart),
 /// so App.Services is what Bootstrap.Build made. Other tests point AppHost at providers of their
 /// own, so each test here points it back, as App's start does.
 /// </summary>

@@ -14,7 +14,7 @@ using static FenvaLin.Player.Tests.Support.ShownRoot;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 18: the UI library's mobile flow through RootView (rows M1–M5) — splash, intro, pairing
+/// The UI library's mobile flow through RootView — splash, intro, pairing
 /// with the backend stand-in, the paired notice and the tab shell — with a head like the example's.
 /// </summary>
 public class MobileLibraryTests

@@ -20,7 +20,7 @@ using static FenvaLin.Player.Tests.Support.OnSiteControlSupport;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 14: the on-site controls, through the <see cref="OnSiteControlViewModel"/> the shell
+/// The on-site controls, through the <see cref="OnSiteControlViewModel"/> the shell
 /// resolves, against the backend stand-in.
 /// </summary>
 public class OnSiteControlTests

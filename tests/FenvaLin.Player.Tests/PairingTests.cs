@@ -17,14 +17,14 @@ using Microsoft.Extensions.Logging.Abstractions;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 9: pairing, unpairing and the device identity, through the pairing screen's view model,
+/// Pairing, unpairing and the device identity, through the pairing screen's view model,
 /// the pairing flow, the player's lifecycle and the backend stand-in.
 /// </summary>
 public class PairingTests
 {
     private static readonly TimeSpan Poll = PairingCodeFlow.DefaultPollInterval;
 
-    // ── B1, B2: the code on screen, pairing by it, a new code on request ──
+    // ── The code on screen, pairing by it, a new code on request ──
 
     [Fact]
     public async Task New_device_shows_the_code_the_backend_issued_and_pairs_within_a_poll()
@@ -85,7 +85,7 @@ public class PairingTests
         Assert.Equal(host.Get<ILocalizationService>().Current.Player.Pairing.Pairing.CodeUnavailableRetrying, vm.StatusMessage);
     }
 
-    // ── B3: the code renews itself at expiry, failures back off, a network change wakes a retry ──
+    // ── The code renews itself at expiry, failures back off, a network change wakes a retry ──
 
     [Fact]
     public async Task Code_renews_at_expiry_or_waits_for_the_operator_in_manual_mode()
@@ -173,7 +173,7 @@ public class PairingTests
         Assert.Null(wake);
     }
 
-    // ── B4: one identity across restarts, a new one when the backend says it is cloned ──
+    // ── One identity across restarts, a new one when the backend says it is cloned ──
 
     [Fact]
     public async Task Restart_keeps_the_device_id_the_player_and_the_pairing()
@@ -321,7 +321,7 @@ public class PairingTests
         GatewaySeedValidation.EnsureValid("https://127.0.0.1:8443");
     }
 
-    // ── B5: the server ends the pairing; the screen goes back to a new code ──
+    // ── The server ends the pairing; the screen goes back to a new code ──
 
     [Fact]
     public async Task Unpair_command_from_the_server_tears_down_and_the_pairing_page_shows_a_new_code()
@@ -384,7 +384,7 @@ public class PairingTests
         await lifecycle.ShutdownAsync();
     }
 
-    // ── A5: --reset-pairing (its hand-off exit code: DesktopShellTests) ──
+    // ── --reset-pairing (its hand-off exit code is tested in DesktopShellTests) ──
 
     [Fact]
     public async Task Reset_pairing_option_clears_the_local_pairing_and_keeps_the_device_id()

@@ -7,7 +7,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace FenvaLin.Player.Tests;
 
-/// <summary>Issue 10: the rules the schedule, the download queue and the catch-up rest on.</summary>
+/// <summary>The rules the schedule, the download queue and the catch-up rest on.</summary>
 public class PlaybackRulesTests
 {
     // Wednesday 16 December 2026, noon, on a UTC site clock.

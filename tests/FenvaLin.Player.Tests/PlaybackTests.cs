@@ -16,7 +16,7 @@ using Un4seen.Bass;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 10: after pairing the player syncs, downloads and plays each zone's schedule through the
+/// After pairing the player syncs, downloads and plays each zone's schedule through the
 /// audio engine (on the Bass stand-in), with the backend stand-in's answer set paid in test code.
 /// </summary>
 public class PlaybackTests

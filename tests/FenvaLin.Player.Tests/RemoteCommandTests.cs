@@ -17,7 +17,7 @@ using Un4seen.Bass;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 11: commands and signals the management side publishes over MQTT (sent here through the
+/// Commands and signals the management side publishes over MQTT (sent here through the
 /// backend stand-in's admin endpoints) reach the player through its broker session, the inbound
 /// router, the lifecycle's command handler and the sync signals, and act on the player; each
 /// command's delivery report and the zones' status messages come back to the stand-in.

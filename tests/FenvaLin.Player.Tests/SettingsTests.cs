@@ -19,7 +19,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 15: the language, theme and start-with-the-computer settings on the System tab, through
+/// The language, theme and start-with-the-computer settings on the System tab, through
 /// the desktop's own provider (App.Services) and its per-user preferences.
 /// </summary>
 public class SettingsTests

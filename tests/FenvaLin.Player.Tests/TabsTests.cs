@@ -31,7 +31,7 @@ using static FenvaLin.Player.Tests.Support.OnSiteControlSupport;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 13: the five tabs of the shell, each page opened as the shell opens it, over a player
+/// The five tabs of the shell, each page opened as the shell opens it, over a player
 /// paired with the backend stand-in (its two zones blocked by the unpaid answer).
 /// </summary>
 public class TabsTests

@@ -17,7 +17,7 @@ using Microsoft.Extensions.Options;
 namespace FenvaLin.Player.Tests;
 
 /// <summary>
-/// Issue 17: the hosted check finds the stand-in's newer release through the releases API, the
+/// The hosted check finds the stand-in's newer release through the releases API, the
 /// banner, tray item and System row show it, the notes open, the download runs with progress, and
 /// "Later" snoozes it across a restart.
 /// </summary>

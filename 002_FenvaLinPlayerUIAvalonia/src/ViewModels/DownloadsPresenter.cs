@@ -5,7 +5,7 @@ using FenvaLin.Player.Localization;
 
 namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 
-// System viza stanja preuzimanja (10 spec. Preuzimanja). Čista projekcija; tekst kroz prevođenje.
+// System viza stanja preuzimanja. Čista projekcija; tekst kroz prevođenje.
 public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider clock)
 {
     // Stariji izvještaj od ovoga razdoblja pretpostavlja zastoj i ne pokazuje brzinu.
@@ -32,7 +32,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
     public static DownloadsStreamCard KeepUnchanged(DownloadsStreamCard? old, DownloadsStreamCard next)
         => old is not null && old.Rows.SequenceEqual(next.Rows) ? next with { Rows = old.Rows } : next;
 
-    // Vrsta zaglavlja iz stanja reda i izvještaja o prijenosu (spec. Preuzimanja).
+    // Vrsta zaglavlja iz stanja reda i izvještaja o prijenosu.
     public static DownloadsHeroKind PickKind(DownloadStatusSnapshot s,
                                              DownloadProgressInfo? music, DownloadProgressInfo? announcement)
     {
@@ -138,7 +138,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
             percent, bar, barline, chips, nowTitle, nowFile, nowSub, nowPercent, nowText);
     }
 
-    // Sažetak zaglavlja ovisno o stanju (spec. Preuzimanja).
+    // Sažetak zaglavlja ovisno o stanju.
     public EmphasisText Summary(DownloadStatusSnapshot s, DownloadsHeroKind kind, double percent)
     {
         var d = loc.Current.Player.Sync.Downloads;
@@ -290,7 +290,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
     public string FormatPercent(double percent)
         => string.Format(loc.Current.Player.Sync.Downloads.PercentFormat, (int)Math.Floor(percent));
 
-    // Trenutak ljudskim jezikom (spec. Preuzimanja).
+    // Trenutak ljudskim jezikom.
     public string FormatMoment(DateTimeOffset at)
     {
         var t = loc.Current.Player.Sync.Downloads;
@@ -306,7 +306,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
         return local.ToString("dd.MM HH:mm", CultureInfo.InvariantCulture);
     }
 
-    // Proteklo razdoblje zaglavlja osvježivanja i sinkronizacije (spec. Preuzimanja).
+    // Proteklo razdoblje zaglavlja osvježivanja i sinkronizacije.
     public string FormatAgo(DateTimeOffset at)
     {
         var a = loc.Current.Player.Sync.TimeAgo;
@@ -429,7 +429,7 @@ public sealed class DownloadsPresenter(ILocalizationService loc, TimeProvider cl
         };
     }
 
-    // Kratko, emocionalno lišeno objašnjenje, uvijek napomenom iz podataka (spec. Preuzimanja):
+    // Kratko, emocionalno lišeno objašnjenje, uvijek napomenom iz podataka:
     // zahtjev za odmah i ponovo uhvaćeni imaju prednost pred mjestima iz rasporeda.
     private string Why(DownloadEntry entry, int maxRetries)
     {

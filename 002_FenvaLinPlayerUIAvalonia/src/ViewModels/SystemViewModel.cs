@@ -340,14 +340,14 @@ public sealed class SystemViewModel : ObservableObject, IDisposable
         }
     }
 
-    // 복사 버튼(TC-U23~26)의 라벨은 idle/성공(1.8 s) 두 상태다.
+    // 복사 버튼의 라벨은 idle/성공(1.8 s) 두 상태다.
     public string CopyPlayerIdLabel => _playerIdCopied ? Labels.Copied : Labels.Copy;
     public bool IsPlayerIdCopied => _playerIdCopied;
 
     public string CopySupportLabel => _supportCopied ? Labels.Copied : Labels.CopySupport;
     public bool IsSupportCopied => _supportCopied;
 
-    /// <summary>"기본정보 복사" 클립보드 텍스트 — 장치명·버전·OS·MQTT·게이트웨이(TC-U25).</summary>
+    /// <summary>"기본정보 복사" 클립보드 텍스트 — 장치명·버전·OS·MQTT·게이트웨이.</summary>
     public string SupportText
     {
         get

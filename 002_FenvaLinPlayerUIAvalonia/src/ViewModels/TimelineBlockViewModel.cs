@@ -80,7 +80,7 @@ public sealed class TimelineBlockViewModel : ObservableObject
 /// <summary>블록 안의 "안 들음" 구간 좌표(%).</summary>
 public sealed record TimelinePieceViewModel(double LeftPercent, double WidthPercent);
 
-/// <summary>TC-U04: 시간 눈금.</summary>
+/// <summary>시간 눈금.</summary>
 public sealed class TimelineHourMarkerViewModel
 {
     public double LeftPercent { get; init; }

@@ -6,7 +6,7 @@ namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 
 public sealed class TimelineZoneRowViewModel
 {
-    // 레인 한 줄의 세로 높이 = 막대 높이 + 위아래 여백(pad). 트랙 전체 높이는 레인 수에서 매번 계산한다(하드코딩 금지, 원칙 4).
+    // 레인 한 줄의 세로 높이 = 막대 높이 + 위아래 여백(pad). 트랙 전체 높이는 레인 수에서 매번 계산한다(하드코딩 금지).
     public const double LaneHeight = 34;       // 막대 높이
     public const double LaneGap = 4;           // 위 2 + 아래 2
     // 바쁜 구역(`Compact`) 레인은 8 px 막대 + 여백 3 px.

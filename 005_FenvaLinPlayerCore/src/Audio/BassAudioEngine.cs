@@ -1471,7 +1471,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             var pending = _switches.Pending(zoneId);
             // A pending switch to this list is answered once its first track plays.
             questioned = pending?.ToPlaylistId == playlistId;
-            // Read before the new schedule replaces the current one at 1339.
+            // Read before the new schedule replaces the current one.
             questionedTrack = questioned ? ctx.Schedule?.CurrentTrack?.Id : null;
             // Any wait is dropped, since this play answers it.
             _switches.Drop(zoneId);

@@ -100,7 +100,7 @@ public interface ISoundDeviceService
     /// BASS output is freed), after the cache has been invalidated. Subscribe to react without
     /// polling — e.g. to re-resolve a zone that was configured for a device that just returned.
     /// Already-open streams are unaffected: their device is selected once at BASS_Init and never
-    /// switched mid-stream (audio/MANUAL-BASS.md §6 — switching corrupts the Windows audio
+    /// switched mid-stream (switching corrupts the Windows audio
     /// stack). Backends that cannot observe device changes simply never raise it.
     /// </summary>
     event Action? OutputChanged { add { } remove { } }

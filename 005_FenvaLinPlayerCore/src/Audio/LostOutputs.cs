@@ -1,7 +1,7 @@
 namespace FenvaLin.Player.Core.Audio;
 
 /// <summary>
-/// The backend-neutral half of output bookkeeping (audio/FENVALIN-MUTE-FIX.md M1-1): which outputs
+/// The backend-neutral half of output bookkeeping: which outputs
 /// are lost, keyed by device index, and when each is due to be re-opened. All mutation happens on
 /// the owning backend's device thread; observers read point-in-time snapshots.
 /// </summary>
@@ -28,7 +28,7 @@ internal sealed class LostOutputs
         _tried = [];
     }
 
-    /// <summary>Any output currently lost — THE wake predicate (UX-S6): the playback thread parks when this is false, on every backend.</summary>
+    /// <summary>Any output currently lost — THE wake predicate: the playback thread parks when this is false, on every backend.</summary>
     public bool Any => _lost.Count > 0;
 
     public bool Contains(int deviceIndex) => _lost.ContainsKey(deviceIndex);

@@ -1,8 +1,7 @@
 namespace FenvaLin.Player.Core.Control;
 
 /// <summary>
-/// What the player may do locally, pushed from the cloud
-/// (design §2.3).
+/// What the player may do locally, pushed from the cloud.
 /// </summary>
 public sealed record ControlPolicy(
     string Mode,
@@ -11,7 +10,7 @@ public sealed record ControlPolicy(
     string? Version)
 {
     /// <summary>The fail-safe reset, and what a player gets when the
-    /// server hasn't answered yet: everything server-driven (design §2.5).</summary>
+    /// server hasn't answered yet: everything server-driven.</summary>
     public static readonly ControlPolicy Default = new("central", false, null, null);
 
     /// <summary>
@@ -28,7 +27,7 @@ public sealed record ControlPolicy(
 
 /// <summary>
 /// A PUT-acknowledged write the server hasn't got to yet, stored as the
-/// operation and replayed through the ordinary PUT (design §5.7).
+/// operation and replayed through the ordinary PUT.
 /// </summary>
 [System.Text.Json.Serialization.JsonPolymorphic(TypeDiscriminatorPropertyName = "op")]
 [System.Text.Json.Serialization.JsonDerivedType(typeof(LowerModeOp), "lower_mode")]

@@ -6,11 +6,11 @@ namespace FenvaLin.Player.Core.Control;
 /// <summary>
 /// What the player may do locally, as last pushed from the cloud.
 ///
-/// <para>Single source of truth for the policy (design §2.3) and for pending
-/// acknowledged writes (§5.7).</para>
+/// <para>Single source of truth for the policy and for pending
+/// acknowledged writes.</para>
 ///
 /// <para>Persisted to <see cref="FileName"/> because a pending acknowledged
-/// write has to survive a restart (§5.7).</para>
+/// write has to survive a restart.</para>
 /// </summary>
 public sealed class ControlPolicyState
 {
@@ -94,14 +94,14 @@ public sealed class ControlPolicyState
     // -----------------------------------------------------------------------
 
     /// <summary>Server state from a heartbeat response or a pull. Takes no
-    /// version check - a pull is deliberately unconditional (design §2.6).</summary>
+    /// version check - a pull is deliberately unconditional.</summary>
     public bool ApplyServer(ControlPolicy server)
         => Update(() => _server = server);
 
     /// <summary>
     /// Server state pushed over MQTT, rejected when a later push has already
-    /// been applied - delivery is at-least-once and may arrive out of order
-    /// (design §2.6). Named <c>TryApply</c> to keep it apart from
+    /// been applied - delivery is at-least-once and may arrive out of order.
+    /// Named <c>TryApply</c> to keep it apart from
     /// <see cref="ApplyServer"/>, which a pull MUST call unconditionally.
     /// </summary>
     public bool TryApplyPushed(ControlPolicy server, DateTimeOffset publishedAt, out bool changed)
@@ -116,7 +116,7 @@ public sealed class ControlPolicyState
         }, out changed);
 
     // -----------------------------------------------------------------------
-    // Pending acknowledged writes (design §5.7)
+    // Pending acknowledged writes
     // -----------------------------------------------------------------------
 
     /// <summary>
@@ -269,7 +269,7 @@ public sealed class ControlPolicyState
         catch (Exception ex)
         {
             // Corrupt or partial file: fail safe to pure central-mode and let
-            // the next server answer rebuild it (design §2.5).
+            // the next server answer rebuild it.
             _logger.LogWarning(ex, "Control policy file {Path} could not be read - central mode until the server answers", _storePath);
         }
     }

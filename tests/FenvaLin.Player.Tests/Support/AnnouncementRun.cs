@@ -10,7 +10,7 @@ using Un4seen.Bass;
 namespace FenvaLin.Player.Tests.Support;
 
 /// <summary>
-/// Issue 12 (announcements and prayer ducking): brings a player online against a paid stand-in
+/// For the announcement and prayer-ducking tests: brings a player online against a paid stand-in
 /// the way the desktop does (pairing code flow, then the lifecycle start), and watches the
 /// audio stand-in's channels while a test runs.
 /// </summary>

@@ -9,7 +9,7 @@ using FenvaLin.Player.UI.Avalonia.Services;
 namespace FenvaLin.Player.Tests.Support;
 
 /// <summary>
-/// For the mobile library tests (issue 18): the part a mobile head plays for RootView, and the
+/// For the mobile library tests: the part a mobile head plays for RootView, and the
 /// RootView shown in a window (with the binding errors logged meanwhile).
 /// </summary>
 internal sealed class TestMobileHead(bool animatedSplash = false, bool reduceMotion = true) : IMobileHead

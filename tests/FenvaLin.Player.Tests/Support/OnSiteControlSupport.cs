@@ -7,7 +7,7 @@ using FenvaLin.Player.Host.Shell;
 namespace FenvaLin.Player.Tests.Support;
 
 /// <summary>
-/// For the on-site control tests (issue 14): the site policy set at the stand-in as the panel
+/// For the on-site control tests: the site policy set at the stand-in as the panel
 /// sets it, and a player paired and started the way the pairing page and the main window do it.
 /// </summary>
 internal static class OnSiteControlSupport

@@ -4,7 +4,7 @@ using Un4seen.Bass;
 namespace FenvaLin.Player.Tests.Support;
 
 /// <summary>
-/// Issue 10's steps shared by its tests: pair a fresh player as the pairing page does (register,
+/// Steps the playback tests share: pair a fresh player as the pairing page does (register,
 /// the operator pairs the code, the status poll answers paired), then bring it up as the main
 /// window does; and read what the audio stand-in plays out of one player's data folder.
 /// </summary>

@@ -16,7 +16,7 @@ namespace FenvaLin.Player.Tests.Support;
 /// The player's provider built with the registrations the desktop's Bootstrap.Build makes (the
 /// Linux update stack included), over a data folder of its own, pointed at a backend stand-in.
 /// Bootstrap itself reads the process-wide configuration once, so tests that need their own
-/// folders build through here; BootstrapTests go through Bootstrap.Build itself.
+/// folders build through here; DesktopStartTests go through Bootstrap.Build itself.
 /// </summary>
 public sealed class PlayerHost : IDisposable
 {

@@ -7,7 +7,7 @@ using MQTTnet.Protocol;
 namespace FenvaLin.Player.Tests.Support;
 
 /// <summary>
-/// Issue 11's steps: send a command through the backend stand-in's admin endpoint and wait for
+/// Remote-command helpers: send a command through the backend stand-in's admin endpoint and wait for
 /// the player's terminal delivery report on it; and, for what the stand-in never sends (a retained
 /// or an old command, the same command twice), publish on the player's topic over the stand-in's
 /// broker as a second client signed in with the player's own token.

@@ -7,7 +7,7 @@ using Avalonia.VisualTree;
 namespace FenvaLin.Player.Tests.Support;
 
 /// <summary>
-/// For the tab tests (issue 13): a page shown in a window of the desktop's size, the texts it
+/// For the tab tests: a page shown in a window of the desktop's size, the texts it
 /// shows, and the binding errors Avalonia logged while it was up.
 /// </summary>
 internal sealed class ShownPage : IDisposable

@@ -1,6 +1,6 @@
 namespace FenvaLin.Billing.Entities;
 
-/// <summary>Paket fiyat artışı bildirim süresi — yazma kuralı (taslak tarih) ile yetki hesabı (aktif fiyat hangi tarihte) aynı hakikati kullansın diye TEK yerde (rev-7).</summary>
+/// <summary>Paket fiyat artışı bildirim süresi — yazma kuralı (taslak tarih) ile yetki hesabı (aktif fiyat hangi tarihte) aynı hakikati kullansın diye TEK yerde.</summary>
 public static class PriceChangeNoticePeriod
 {
     /// <summary>

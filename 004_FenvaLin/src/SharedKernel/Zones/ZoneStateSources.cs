@@ -1,6 +1,6 @@
 namespace FenvaLin.SharedKernel.Zones;
 
-/// <summary>Zone state akışı — panel/cihaz karşılıklı hariç; TAM <c>"panel"|"device"|"system"</c> (spec 04 denetleme 24/29).</summary>
+/// <summary>Zone state akışı — panel/cihaz karşılıklı hariç; TAM <c>"panel"|"device"|"system"</c>.</summary>
 public static class ZoneStateSources
 {
     /// <summary>
