@@ -1,7 +1,0 @@
-using Avalonia.Controls;
-
-namespace FenvaLin.Player.UI.Avalonia.Controls;
-
-public partial class ActivityContent : UserControl
-{
-}
