@@ -93,18 +93,18 @@ public static class BassNativeResolver
         // Probe order is executable runtimes folder, executable folder, base runtimes folder, base
         // folder; the first file that loads wins. For "bass" on macOS arm64 the first candidate is
         // runtimes/osx-arm64/native/libbass.dylib.
-        var searchRoots = new List<string>();
+        var candidates = new List<string>();
 
         if (hostDir is not null)
         {
-            searchRoots.Add(Path.Combine(hostDir, "runtimes", rid, "native", fileName));
-            searchRoots.Add(Path.Combine(hostDir, fileName));
+            candidates.Add(Path.Combine(hostDir, "runtimes", rid, "native", fileName));
+            candidates.Add(Path.Combine(hostDir, fileName));
         }
 
-        searchRoots.Add(Path.Combine(baseDir, "runtimes", rid, "native", fileName));
-        searchRoots.Add(Path.Combine(baseDir, fileName));
+        candidates.Add(Path.Combine(baseDir, "runtimes", rid, "native", fileName));
+        candidates.Add(Path.Combine(baseDir, fileName));
 
-        foreach (var candidate in searchRoots)
+        foreach (var candidate in candidates)
         {
             // A missing or unloadable candidate moves on to the next root.
             if (File.Exists(candidate) && NativeLibrary.TryLoad(candidate, out var handle))

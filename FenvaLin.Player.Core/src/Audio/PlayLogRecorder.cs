@@ -326,8 +326,8 @@ public sealed class PlayLogRecorder : IHostedService, IDisposable
     {
         // Short plays are kept only as skips and flagged Skipped. At 29 seconds, a "stopped" play
         // is dropped and a skip is kept; from 30 seconds every reason is kept.
-        var short_ = open.PlayedSeconds < MinPlayedSeconds;
-        if (short_ && !PlayEndReasons.IsSkip(reason)) return;
+        var tooShort = open.PlayedSeconds < MinPlayedSeconds;
+        if (tooShort && !PlayEndReasons.IsSkip(reason)) return;
 
         var log = new PlayLog
         {
@@ -341,7 +341,7 @@ public sealed class PlayLogRecorder : IHostedService, IDisposable
             PlayedAt = open.StartedAt,
             EndReason = reason,
             EndCommandId = reason == "panel_skip" ? intent?.CommandId : null,
-            Skipped = short_,
+            Skipped = tooShort,
             PlaylistId = open.PlaylistId,
             PlaylistName = open.PlaylistName,
             Uploaded = false,

@@ -21,12 +21,12 @@ internal static class TrackOrders
     /// or <c>null</c> when there is no resume track with a stored place; and those
     /// after it, followed by the tracks with no stored place.
     /// </returns>
-    public static (List<CachedTrack> Played, List<CachedTrack>? At, List<CachedTrack> Ahead) SplitAtResume(
+    public static (List<CachedTrack> Saved, List<CachedTrack>? Played, List<CachedTrack> Ahead) SplitAtResume(
         List<CachedTrack> tracks,
         IReadOnlyDictionary<Guid, int> saved,
         Guid? resumeAfterTrackId)
     {
-        var oldest = tracks
+        var inStoredOrder = tracks
             .Where(t => saved.ContainsKey(t.Id))
             .OrderBy(t => saved[t.Id])
             .ToList();
@@ -35,15 +35,15 @@ internal static class TrackOrders
         // No resume track, or one without a stored place: nothing to split at.
         if (resumeAfterTrackId is not { } resume || !saved.TryGetValue(resume, out var place))
         {
-            return (oldest, null, added);
+            return (inStoredOrder, null, added);
         }
 
         // Places are compared in stored order, not by position in tracks. With saved {A:0, B:1,
         // C:2}, tracks [C, D, A, B] and resume B, the played part is [A, B] and the ahead part is
         // [C, D]. D has no stored place, so it goes last.
-        var played = oldest.Where(t => saved[t.Id] <= place).ToList();
-        var ahead = oldest.Where(t => saved[t.Id] > place).Concat(added).ToList();
-        return (oldest, played, ahead);
+        var played = inStoredOrder.Where(t => saved[t.Id] <= place).ToList();
+        var ahead = inStoredOrder.Where(t => saved[t.Id] > place).Concat(added).ToList();
+        return (inStoredOrder, played, ahead);
     }
 
     /// <summary>Where one list's parts meet in another's.</summary>

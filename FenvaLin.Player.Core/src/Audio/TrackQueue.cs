@@ -599,10 +599,10 @@ internal sealed class TrackQueue
         }
 
         QueuedTrack? previous = null;
-        var therePos = 1;
-        // This walks back past tracks that cannot be played. therePos is how many rows back the
+        var previousBack = 1;
+        // This walks back past tracks that cannot be played. previousBack is how many rows back the
         // previous one sits. For example, Index 5 with row 4 unplayable and row 3 playable gives
-        // previous row 3 and therePos 2.
+        // previous row 3 and previousBack 2.
         for (var i = Index - 1; i >= 0 && previous == null; i--)
         {
             if (playable == null || playable(_tracks[i]))
@@ -611,7 +611,7 @@ internal sealed class TrackQueue
             }
             else
             {
-                therePos++;
+                previousBack++;
             }
         }
 
@@ -625,7 +625,7 @@ internal sealed class TrackQueue
             : TrackWindow.Named(_tracks[Index + 1]);
 
         // With no playable track behind, the distance reported is 1.
-        return new ZoneTrackOrder(Rule, previous, next, wraps, previous == null ? 1 : therePos, TrackWindow.Around(_tracks, Index, playable), null);
+        return new ZoneTrackOrder(Rule, previous, next, wraps, previous == null ? 1 : previousBack, TrackWindow.Around(_tracks, Index, playable), null);
     }
 
     /// <summary>Back to the head of the list.</summary>

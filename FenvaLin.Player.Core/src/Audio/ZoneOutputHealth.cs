@@ -42,9 +42,9 @@ internal static class ZoneOutputHealth
     /// The play an output comes back to — the kept one if there is one, else what was playing;
     /// <c>null</c> when neither names a playlist.
     /// </summary>
-    public static (Guid PlaylistId, int Position, ShuffleRule Rule)? RebuildPlay(
-        (Guid PlaylistId, int Position, ShuffleRule Rule)? kept,
-        (Guid PlaylistId, int Position, ShuffleRule Rule)? playing)
+    public static (Guid PlaylistId, int Volume, ShuffleRule Rule)? RebuildPlay(
+        (Guid PlaylistId, int Volume, ShuffleRule Rule)? kept,
+        (Guid PlaylistId, int Volume, ShuffleRule Rule)? playing)
     {
         // Guid.Empty counts as naming no playlist, so that play is passed over.
         if (kept is { } keptPlay && keptPlay.PlaylistId != Guid.Empty) return keptPlay;
@@ -55,9 +55,9 @@ internal static class ZoneOutputHealth
     /// <summary>
     /// What an output comes back to, unless the zone was <paramref name="paused"/> — then nothing.
     /// </summary>
-    public static (Guid PlaylistId, int Position, ShuffleRule Rule)? ReturnPlay(
-        (Guid PlaylistId, int Position, ShuffleRule Rule)? kept,
-        (Guid PlaylistId, int Position, ShuffleRule Rule)? playing,
+    public static (Guid PlaylistId, int Volume, ShuffleRule Rule)? ReturnPlay(
+        (Guid PlaylistId, int Volume, ShuffleRule Rule)? kept,
+        (Guid PlaylistId, int Volume, ShuffleRule Rule)? playing,
         bool paused) =>
         paused ? null : RebuildPlay(kept, playing);
 
@@ -66,8 +66,8 @@ internal static class ZoneOutputHealth
     /// is paused — as it was paused at the loss when the loss was marked.
     /// </summary>
     public static ZoneOutputHold Hold(
-        (Guid PlaylistId, int Position, ShuffleRule Rule)? kept,
-        (Guid PlaylistId, int Position, ShuffleRule Rule)? playing,
+        (Guid PlaylistId, int Volume, ShuffleRule Rule)? kept,
+        (Guid PlaylistId, int Volume, ShuffleRule Rule)? playing,
         bool lossMarked,
         bool isPaused,
         bool pausedForLoss)

@@ -87,8 +87,8 @@ public class MusicDownloadManager : QueuedDownloadManager
                     // schedule can give a different order at each rebuild.
                     var (priority, start) = PriorityCalculator.Calculate([block], now, zone);
 
-                    var trackIds = playlistTracks.Where(pt => pt.PlaylistId == block.PlaylistId);
-                    foreach (var pt in trackIds)
+                    var blockTracks = playlistTracks.Where(pt => pt.PlaylistId == block.PlaylistId);
+                    foreach (var pt in blockTracks)
                     {
                         var place = new QueuePlace(priority, start, block.PlaylistId, pt.SortOrder);
                         // A track shared by several playlists is wanted for the most urgent one only
@@ -115,10 +115,10 @@ public class MusicDownloadManager : QueuedDownloadManager
                         track.RetryCount, _config.MaxRetries);
 
                     // A finished download whose file awaits replacement is queued again under a new name.
-                    var pricedOut = disposition == DownloadDisposition.Local
+                    var awaitsReplacement = disposition == DownloadDisposition.Local
                         && DownloadedFile.AwaitsReplacement(track, _config.MaxRetries);
 
-                    if (disposition == DownloadDisposition.Local && !pricedOut)
+                    if (disposition == DownloadDisposition.Local && !awaitsReplacement)
                     {
                         downloadedCount++;
                         downloadedSize += track.FileSizeBytes ?? 0;
@@ -127,7 +127,7 @@ public class MusicDownloadManager : QueuedDownloadManager
 
                     // Tracks that are neither Local nor Queue are left out of the queue, though
                     // their size still counts toward totalSize.
-                    if (disposition != DownloadDisposition.Queue && !pricedOut) continue;
+                    if (disposition != DownloadDisposition.Queue && !awaitsReplacement) continue;
 
                     // Every track here was fetched by a key of trackPriorities, so the lookup
                     // finds its place.
@@ -147,14 +147,14 @@ public class MusicDownloadManager : QueuedDownloadManager
                         RemoteUrl = track.FileUrl,
                         LocalPath = Path.Combine(
                             FilesDirectory,
-                            pricedOut ? DownloadedFile.ReplacementName(track.Id, track.FileUrl, track.FileSizeBytes) : track.Id.ToString()),
+                            awaitsReplacement ? DownloadedFile.ReplacementName(track.Id, track.FileUrl, track.FileSizeBytes) : track.Id.ToString()),
                         ExpectedSize = track.FileSizeBytes ?? 0,
                         Priority = priority,
                         RetryCount = track.RetryCount,
                         LastError = track.DownloadError,
                         ScheduleStart = place.Start,
                         SortOrder = place.SortOrder,
-                        ReplacesFile = pricedOut
+                        ReplacesFile = awaitsReplacement
                     });
                 }
 

@@ -46,7 +46,7 @@ public class PlayLogApi
     public virtual async Task<PlayLogUploadResult> UploadAsync(IReadOnlyList<PlayLog> records,
         CancellationToken ct = default)
     {
-        Guid deviceId;
+        Guid playerId;
         string operationalToken;
         // The scope, and the PlayerDbContext in it, is disposed before the request goes out, so
         // the context is not held open while waiting on the network.
@@ -56,12 +56,12 @@ public class PlayLogApi
             var config = await scope.ServiceProvider.GetRequiredService<PlayerDbContext>().GetConfigAsync(ct);
             if (config?.PlayerId is not { } id || string.IsNullOrEmpty(config.JwtToken))
                 return PlayLogUploadResult.Failed(PlayLogUploadOutcome.Unavailable);
-            deviceId = id;
+            playerId = id;
             operationalToken = config.JwtToken;
         }
 
         // Built outside the try so the catch can still name the URL in its log line.
-        var url = $"/api/players/{deviceId}/play-logs";
+        var url = $"/api/players/{playerId}/play-logs";
         try
         {
             var client = _httpClientFactory.CreateClient("PlayerApi");

@@ -106,11 +106,11 @@ public sealed class AnnouncementPlayback
                 .ToListAsync(ct);
             // Active target zones by name, and those of them that take the announcement.
             activeZones = zones.Where(z => z.IsActive).ToDictionary(z => z.Id, z => z.Name);
-            var idle = targetIds.Where(activeZones.ContainsKey).ToList();
-            taking = idle.Where(z => TakesAnnouncement(_zoneStates, z)).ToList();
+            var activeTargets = targetIds.Where(activeZones.ContainsKey).ToList();
+            taking = activeTargets.Where(z => TakesAnnouncement(_zoneStates, z)).ToList();
             // A zone only drops out of taking when a store is present, because without one every
             // zone takes it.
-            foreach (var zoneId in idle.Except(taking))
+            foreach (var zoneId in activeTargets.Except(taking))
                 Missed(
                     _zoneStates!.Get(zoneId)!.Paused
                         ? ActivityEventType.AnnouncementZonePaused

@@ -19,7 +19,7 @@ internal static class SyncContentFingerprint
     /// <summary>
     /// Deterministic text for one scope: tagged record lines in stable order,
     /// newline-terminated. Derived from the decoded <see cref="SyncState"/> in its
-    /// canonical order (ids, weekdays), so independent implementations converge.
+    /// canonical order (ids), so independent implementations converge.
     /// </summary>
     public static string For(string scope, SyncState state) => scope switch
     {
@@ -34,18 +34,18 @@ internal static class SyncContentFingerprint
     {
         // Schedules and PlaylistTracks are id-keyed dictionaries - wire order never
         // reaches the text; fingerprinting walks sorted ids instead.
-        var apply = new StringBuilder();
+        var text = new StringBuilder();
         var playlists = new SortedSet<Guid>();
         // ToArray takes a snapshot before sorting, so the walk never sees the dictionary change
         // mid-iteration.
-        foreach (var (weekday, blocks) in state.Schedules.ToArray().OrderBy(z => z.Key))
+        foreach (var (zoneId, blocks) in state.Schedules.ToArray().OrderBy(z => z.Key))
         {
             foreach (var b in blocks.ToArray().OrderBy(b => b.Id))
             {
                 // Only playlists referenced by a block contribute tracks; tracks of unreferenced
                 // playlists never change the text.
                 playlists.Add(b.PlaylistId);
-                Line(apply, "block", weekday, b.Id, b.PlaylistId, b.PlaylistName, b.Label,
+                Line(text, "block", zoneId, b.Id, b.PlaylistId, b.PlaylistName, b.Label,
                     Time(b.StartTime), Time(b.EndTime), b.DaysActive, b.DateFrom,
                     b.DateUntil, b.IsActive, b.ShuffleOnLoad, b.ShuffleOnEnd,
                     b.HasPriority, b.RuleChangeCutsTrack);
@@ -58,42 +58,42 @@ internal static class SyncContentFingerprint
             if (!state.PlaylistTracks.TryGetValue(playlistId, out var tracks)) continue;
             // Id breaks ties between equal SortOrder values, so the order stays deterministic.
             foreach (var t in tracks.ToArray().OrderBy(t => t.SortOrder).ThenBy(t => t.Id))
-                Line(apply, "track", playlistId, t.Id, t.SortOrder);
+                Line(text, "track", playlistId, t.Id, t.SortOrder);
         }
 
-        return apply.ToString();
+        return text.ToString();
     }
 
     private static string Announcements(SyncState state)
     {
-        var apply = new StringBuilder();
+        var text = new StringBuilder();
         // Walked in id order - target zones sorted, trackCount included.
         foreach (var a in state.Announcements.ToArray().OrderBy(a => a.Id))
         {
             // A null and an empty TargetZoneIds give the same text.
-            Line(apply, "announcement", a.Id, a.Name, a.StartDate, a.EndDate,
+            Line(text, "announcement", a.Id, a.Name, a.StartDate, a.EndDate,
                 Time(a.StartTime), Time(a.EndTime), a.DaysActive, a.MusicVolume,
                 a.AnnounceVolume, a.IntervalMinutes, a.IsActive, a.TrackCount,
                 string.Join(',', (a.TargetZoneIds ?? []).Order()));
         }
 
-        return apply.ToString();
+        return text.ToString();
     }
 
     private static string Prayer(SyncState state)
     {
-        var apply = new StringBuilder();
+        var text = new StringBuilder();
         // The pause options are included so a changed option alone (with
         // unchanged times) changes the fingerprint.
-        Line(apply, "adhan", state.AdhanEnabled, state.PrayerPauseBefore, state.PrayerResumeAfter);
+        Line(text, "adhan", state.AdhanEnabled, state.PrayerPauseBefore, state.PrayerResumeAfter);
 
         // Keys ordinal-sorted over a snapshot of the dictionary.
         var prayerTimes = state.TodayPrayerTimes;
         if (prayerTimes is not null)
             foreach (var (key, value) in prayerTimes.ToArray().OrderBy(p => p.Key, StringComparer.Ordinal))
-                Line(apply, "prayer", key, Time(value));
+                Line(text, "prayer", key, Time(value));
 
-        return apply.ToString();
+        return text.ToString();
     }
 
     /// <summary>Seconds dropped so times compare as HH:mm.</summary>

@@ -286,14 +286,14 @@ public class SyncService : ISyncService
                 a.IsActive, AnnouncementTargets.Parse(a.TargetZoneIds), a.TrackCount)).ToList();
 
             // Load playlist tracks efficiently using join
-            var ptGroups = await _db.CachedPlaylistTracks
+            var playlistTracks = await _db.CachedPlaylistTracks
                 .Include(pt => pt.Track)
                 .OrderBy(pt => pt.SortOrder)
                 .ToListAsync(ct);
 
             // GroupBy keeps source order inside each group, so every playlist's tracks stay sorted
             // by SortOrder.
-            foreach (var group in ptGroups.GroupBy(pt => pt.PlaylistId))
+            foreach (var group in playlistTracks.GroupBy(pt => pt.PlaylistId))
             {
                 // A link whose track row is missing still shows, with blank title and artist, zero
                 // duration and NotDownloaded.

@@ -17,7 +17,7 @@ public static class ZoneListNames
     public static IReadOnlyList<ScheduleBlockDto> ZoneBlocks(SyncState sync, Guid zoneId)
     {
         // A null state, null map, unknown zone or null entry all give an empty list.
-        return sync?.Schedules is { } block && block.TryGetValue(zoneId, out var own) && own is not null
+        return sync?.Schedules is { } schedules && schedules.TryGetValue(zoneId, out var own) && own is not null
             ? own
             : [];
     }
