@@ -137,10 +137,10 @@ public sealed class VelopackUpdateProvider : IUpdateProvider
 
     public Task ApplyAndRestartAsync(bool background, CancellationToken ct = default)
     {
-        Velopack.UpdateInfo? pending;
+        Velopack.UpdateInfo? downloaded;
         // Read under the gate so a download finishing concurrently is seen whole.
-        lock (_gate) pending = _downloaded;
-        if (pending is null)
+        lock (_gate) downloaded = _downloaded;
+        if (downloaded is null)
             throw new InvalidOperationException(
                 "ApplyAndRestartAsync, tamamlanmis bir DownloadAsync olmadan cagrildi.");
 
@@ -149,7 +149,7 @@ public sealed class VelopackUpdateProvider : IUpdateProvider
         // The applied package is the one actually downloaded. A background restart relaunches
         // with --background.
         string[] restartArgs = background ? ["--background"] : [];
-        manager.ApplyUpdatesAndRestart(pending.TargetFullRelease, restartArgs);
+        manager.ApplyUpdatesAndRestart(downloaded.TargetFullRelease, restartArgs);
         return Task.CompletedTask;
     }
 

@@ -480,9 +480,9 @@ public class ReconcilingScheduleEngine : IScheduleEngine, IAsyncDisposable
         var actions = ZoneDecision.Decide(new ZoneSituation(zone.IsActive, target, musicVolume, control.Paused, sound));
         // The scheduler wants the playlist that was already requested, but the
         // zone's tracks are unplayable: don't request it again.
-        if (actions.Play is { } target2 && _audio.IsZoneTracksUnplayable(zone.Id)
-            && _requestedPlaylists.TryGetValue(zone.Id, out var repaired)
-            && repaired == target2.PlaylistId)
+        if (actions.Play is { } play && _audio.IsZoneTracksUnplayable(zone.Id)
+            && _requestedPlaylists.TryGetValue(zone.Id, out var requested)
+            && requested == play.PlaylistId)
         {
             actions = actions with { Play = null };
         }

@@ -94,9 +94,9 @@ public static class IconStore
         foreach (Match m in _circleRegex.Matches(svg))
         {
             // The circle regex only matches cx, cy and r in that order.
-            if (TryD(m.Groups[1].Value, out var cx) &&
-                TryD(m.Groups[2].Value, out var cy) &&
-                TryD(m.Groups[3].Value, out var r))
+            if (TryParseNumber(m.Groups[1].Value, out var cx) &&
+                TryParseNumber(m.Groups[2].Value, out var cy) &&
+                TryParseNumber(m.Groups[3].Value, out var r))
             {
                 var left = cx - r;
                 var right = cx + r;
@@ -113,10 +113,10 @@ public static class IconStore
         foreach (Match m in _lineRegex.Matches(svg))
         {
             var attrs = ParseAttrs(m.Groups[1].Value);
-            if (attrs.TryGetValue("x1", out var x1) && TryD(x1, out var x1v) &&
-                attrs.TryGetValue("y1", out var y1) && TryD(y1, out var y1v) &&
-                attrs.TryGetValue("x2", out var x2) && TryD(x2, out var x2v) &&
-                attrs.TryGetValue("y2", out var y2) && TryD(y2, out var y2v))
+            if (attrs.TryGetValue("x1", out var x1) && TryParseNumber(x1, out var x1v) &&
+                attrs.TryGetValue("y1", out var y1) && TryParseNumber(y1, out var y1v) &&
+                attrs.TryGetValue("x2", out var x2) && TryParseNumber(x2, out var x2v) &&
+                attrs.TryGetValue("y2", out var y2) && TryParseNumber(y2, out var y2v))
             {
                 AppendShape(sb, string.Format(ci, "M {0} {1} L {2} {3}", x1v, y1v, x2v, y2v));
             }
@@ -127,14 +127,14 @@ public static class IconStore
         {
             var attrs = ParseAttrs(m.Groups[1].Value);
             if (attrs.TryGetValue("width", out var ws) && attrs.TryGetValue("height", out var hs) &&
-                TryD(ws, out var w) && TryD(hs, out var h))
+                TryParseNumber(ws, out var w) && TryParseNumber(hs, out var h))
             {
                 attrs.TryGetValue("x", out var xs);
                 attrs.TryGetValue("y", out var ys);
-                // Missing or unparsable x and y fall back to 0, since a failed TryD also yields 0.
-                TryD(xs ?? "0", out var x); TryD(ys ?? "0", out var y);
+                // Missing or unparsable x and y fall back to 0, since a failed TryParseNumber also yields 0.
+                TryParseNumber(xs ?? "0", out var x); TryParseNumber(ys ?? "0", out var y);
                 attrs.TryGetValue("rx", out var rxs);
-                TryD(rxs ?? "0", out var rx);
+                TryParseNumber(rxs ?? "0", out var rx);
                 if (rx > 0)
                 {
                     // rx is used for both corner radii and ry is ignored. For x=2, y=3, w=20,
@@ -218,6 +218,6 @@ public static class IconStore
         return attrs;
     }
 
-    private static bool TryD(string s, out double value)
+    private static bool TryParseNumber(string s, out double value)
         => double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 }

@@ -469,8 +469,8 @@ public sealed class LiveTimelineViewModel : ObservableObject, IDisposable
         UpdateDateLabel();
         var now = LocalNow;
         // A fractional hour, ignoring seconds. For example, 13:30 gives 13.5.
-        var minutes = now.Hour + (now.Minute / 60.0);
-        var percent = (minutes - _minHour) * 100 / _totalHours;
+        var hours = now.Hour + (now.Minute / 60.0);
+        var percent = (hours - _minHour) * 100 / _totalHours;
         // Outside the visible span the line is hidden.
         if (percent is < 0 or > 100)
         {

@@ -13,16 +13,16 @@ namespace FenvaLin.Player.UI.Avalonia.ViewModels;
 public sealed class SystemPresenter
 {
     /// <summary>The Player copy this presenter reads.</summary>
-    private ILocalizationService Loc;
+    private ILocalizationService _loc;
     /// <summary>The clock that derived times follow.</summary>
-    private TimeProvider Clock;
-    public SystemPresenter(ILocalizationService loc, TimeProvider clock) { Loc = loc; Clock = clock; }
+    private TimeProvider _clock;
+    public SystemPresenter(ILocalizationService loc, TimeProvider clock) { _loc = loc; _clock = clock; }
 
     /// <summary>
     /// Read afresh on every access so a language change shows on the next call; methods copy it
     /// into a local so one call uses one language throughout.
     /// </summary>
-    private PlayerScope.Player_DeviceHealthScope.Player_DeviceHealth_SystemScope Text { get => Loc.Current.Player.DeviceHealth.System; }
+    private PlayerScope.Player_DeviceHealthScope.Player_DeviceHealth_SystemScope Text { get => _loc.Current.Player.DeviceHealth.System; }
 
     /// <summary>What the System screen shows as its headline status, and how strong it is. The wording comes
     /// from one fixed order, so a device never shows two failures at once: blocked playback outranks
@@ -67,7 +67,7 @@ public sealed class SystemPresenter
     /// <summary>"1 download failed" or "6 downloads failed".</summary>
     private string FilesFailed(int count)
     {
-        var activity = Loc.Current.Player.DeviceHealth.Activity;
+        var activity = _loc.Current.Player.DeviceHealth.Activity;
         return CountText.Format(count, activity.DownloadsFailedOneFormat, activity.DownloadsFailedFormat);
     }
 
@@ -99,10 +99,10 @@ public sealed class SystemPresenter
     /// <summary>The connection to the server, and how long it has been down when it is.</summary>
     private SystemCheck ServerCheck(DeviceHealth health) => health.Connection switch
     {
-        ConnectionHealth.Connected => new(Text.CheckServer, Loc.Current.Player.Sync.Connection.Connected, SystemTone.Ok, ActivityLink.None),
+        ConnectionHealth.Connected => new(Text.CheckServer, _loc.Current.Player.Sync.Connection.Connected, SystemTone.Ok, ActivityLink.None),
         ConnectionHealth.Reconnecting => new(Text.CheckServer, health.IsReconnecting ? Text.CheckReconnecting : Text.CheckReading, SystemTone.Neutral, ActivityLink.None),
         _ => new(Text.CheckServer, string.Format(Text.CheckDisconnectedFormat,
-            Math.Max(1, (int)(Clock.GetUtcNow() - (health.DisconnectedSince ?? Clock.GetUtcNow())).TotalMinutes)), SystemTone.Bad, ActivityLink.None),
+            Math.Max(1, (int)(_clock.GetUtcNow() - (health.DisconnectedSince ?? _clock.GetUtcNow())).TotalMinutes)), SystemTone.Bad, ActivityLink.None),
     };
 
     /// <summary>Whether the audio devices of the zones are present.</summary>
@@ -148,14 +148,14 @@ public sealed class SystemPresenter
     /// <summary>How long ago something happened, worded as the screens word it.</summary>
     private string Ago(DateTimeOffset at)
     {
-        var loc = Loc.Current.Player.Sync.TimeAgo;
-        var age = Clock.GetUtcNow() - at;
+        var timeAgo = _loc.Current.Player.Sync.TimeAgo;
+        var age = _clock.GetUtcNow() - at;
         // Each step truncates: 59 min 50 s reads as 59 minutes, 90 minutes as 1 hour, 47 hours as
         // 1 day. A time ahead of the clock gives a negative age and reads as just now.
-        if (age.TotalMinutes < 1) return loc.JustNow;
-        if (age.TotalHours < 1) return string.Format(loc.MinFormat, (int)age.TotalMinutes);
-        if (age.TotalDays < 1) return string.Format(loc.HourFormat, (int)age.TotalHours);
-        return string.Format(loc.DayFormat, (int)age.TotalDays);
+        if (age.TotalMinutes < 1) return timeAgo.JustNow;
+        if (age.TotalHours < 1) return string.Format(timeAgo.MinFormat, (int)age.TotalMinutes);
+        if (age.TotalDays < 1) return string.Format(timeAgo.HourFormat, (int)age.TotalHours);
+        return string.Format(timeAgo.DayFormat, (int)age.TotalDays);
     }
 
     /// <summary>The label for one zone or for several.</summary>
@@ -164,7 +164,7 @@ public sealed class SystemPresenter
     /// <summary>Where this device stands right now: the local time and its time zone.
     /// Without a given zone id it shows the IANA id of the clock's local time zone.</summary>
     public string LocationTime(string? timeZoneId) =>
-        $"{TimeZoneInfo.ConvertTime(Clock.GetUtcNow(), Clock.LocalTimeZone):HH:mm} · {timeZoneId ?? IanaId(Clock.LocalTimeZone)}";
+        $"{TimeZoneInfo.ConvertTime(_clock.GetUtcNow(), _clock.LocalTimeZone):HH:mm} · {timeZoneId ?? IanaId(_clock.LocalTimeZone)}";
 
     /// <summary>The IANA id of a time zone, or its own id when it has none.</summary>
     private static string IanaId(TimeZoneInfo zone) =>

@@ -48,7 +48,7 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
     /// </summary>
     public Func<bool>? RestartInBackground { get; set; }
 
-    private PlayerScope.Player_UpdateScope.Player_Update_UpdateScope T => _loc.Current.Player.Update.Update;
+    private PlayerScope.Player_UpdateScope.Player_Update_UpdateScope Texts => _loc.Current.Player.Update.Update;
 
     public bool IsAvailable => _current is UpdateState.Available;
 
@@ -66,19 +66,19 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
 
     public string Title => _current switch
     {
-        UpdateState.Available a => string.Format(T.Banner.TitleFormat, a.Version),
-        UpdateState.Downloading d => string.Format(T.Banner.DownloadingFormat, _version, d.PercentComplete),
-        UpdateState.ReadyToRestart or UpdateState.Applying => T.Banner.Restarting,
-        UpdateState.Failed => T.Banner.Error,
+        UpdateState.Available a => string.Format(Texts.Banner.TitleFormat, a.Version),
+        UpdateState.Downloading d => string.Format(Texts.Banner.DownloadingFormat, _version, d.PercentComplete),
+        UpdateState.ReadyToRestart or UpdateState.Applying => Texts.Banner.Restarting,
+        UpdateState.Failed => Texts.Banner.Error,
         _ => "",
     };
 
     public string Description => _current switch
     {
-        UpdateState.Available { SizeBytes: { } size } => T.Banner.Desc + " " + string.Format(T.Banner.SizeFormat, DownloadsPresenter.FormatSize(size)),
-        UpdateState.Available => T.Banner.Desc,
-        UpdateState.ReadyToRestart or UpdateState.Applying => string.Format(T.Banner.RestartingDescFormat, _version),
-        UpdateState.Failed => T.Banner.ErrorDesc,
+        UpdateState.Available { SizeBytes: { } size } => Texts.Banner.Desc + " " + string.Format(Texts.Banner.SizeFormat, DownloadsPresenter.FormatSize(size)),
+        UpdateState.Available => Texts.Banner.Desc,
+        UpdateState.ReadyToRestart or UpdateState.Applying => string.Format(Texts.Banner.RestartingDescFormat, _version),
+        UpdateState.Failed => Texts.Banner.ErrorDesc,
         _ => "",
     };
 
@@ -95,28 +95,28 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
     public bool ShowDownloadIcon => IsAvailable;
 
     /// <summary>"Update" where the provider replaces the player itself; "Download" where the installer is offered.</summary>
-    public string PrimaryLabel => _provider.CanApplyInPlace ? T.Banner.Update : T.Download;
+    public string PrimaryLabel => _provider.CanApplyInPlace ? Texts.Banner.Update : Texts.Download;
 
-    public string PrimaryTooltip => T.Mac.Hint;
+    public string PrimaryTooltip => Texts.Mac.Hint;
 
-    public string LaterLabel => T.Banner.Later;
+    public string LaterLabel => Texts.Banner.Later;
 
-    public string LaterTooltip => T.Banner.LaterHint;
+    public string LaterTooltip => Texts.Banner.LaterHint;
 
-    public string CancelLabel => T.Banner.Cancel;
+    public string CancelLabel => Texts.Banner.Cancel;
 
-    public string RetryLabel => T.Banner.Retry;
+    public string RetryLabel => Texts.Banner.Retry;
 
-    public string ViewNotesLabel => T.Banner.ViewNotes;
+    public string ViewNotesLabel => Texts.Banner.ViewNotes;
 
     // ── System row ──────────────────────────────────────────────────────────────────────────────
     /// <summary>"New: {v}" beside the running version while an update is on offer.</summary>
-    public string SystemBadge => _current is UpdateState.Available a ? string.Format(T.System.BadgeFormat, a.Version) : "";
+    public string SystemBadge => _current is UpdateState.Available a ? string.Format(Texts.System.BadgeFormat, a.Version) : "";
 
     public bool HasSystemBadge => SystemBadge.Length > 0;
 
     public string LastCheckedText => _state.LastCheckedAt is { } at
-        ? string.Format(T.System.LastCheckedFormat, at.ToLocalTime().ToString("g", CultureInfo.CurrentCulture))
+        ? string.Format(Texts.System.LastCheckedFormat, at.ToLocalTime().ToString("g", CultureInfo.CurrentCulture))
         : "";
 
     public bool HasLastChecked => LastCheckedText.Length > 0;
@@ -124,7 +124,7 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
     /// <summary>A store-managed build takes its updates from the store and says so instead.</summary>
     public bool IsStoreManaged => _provider is StoreManagedUpdateProvider;
 
-    public string StoreManagedText => T.System.StoreManaged;
+    public string StoreManagedText => Texts.System.StoreManaged;
 
     // ── Release notes dialog ────────────────────────────────────────────────────────────────────
     public bool IsNotesOpen
@@ -133,15 +133,15 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
         private set => SetField(ref _isNotesOpen, value);
     }
 
-    public string NotesTitle => string.Format(T.Notes.TitleFormat, _version);
+    public string NotesTitle => string.Format(Texts.Notes.TitleFormat, _version);
 
     public IReadOnlyList<MarkdownLiteBlock> NotesBlocks { get; private set; } = [];
 
     public bool HasNotes => NotesBlocks.Count > 0;
 
-    public string NotesEmpty => T.Notes.Empty;
+    public string NotesEmpty => Texts.Notes.Empty;
 
-    public string NotesCloseLabel => T.Notes.Close;
+    public string NotesCloseLabel => Texts.Notes.Close;
 
     // ── Interrupt-playback confirm ──────────────────────────────────────────────────────────────
     public bool IsConfirmOpen
@@ -150,13 +150,13 @@ public sealed class UpdateViewModel : ObservableObject, IDisposable
         private set => SetField(ref _isConfirmOpen, value);
     }
 
-    public string ConfirmTitle => T.Confirm.Title;
+    public string ConfirmTitle => Texts.Confirm.Title;
 
-    public string ConfirmBody => T.Confirm.Body;
+    public string ConfirmBody => Texts.Confirm.Body;
 
-    public string ConfirmCancelLabel => T.Confirm.Cancel;
+    public string ConfirmCancelLabel => Texts.Confirm.Cancel;
 
-    public string ConfirmProceedLabel => T.Confirm.Proceed;
+    public string ConfirmProceedLabel => Texts.Confirm.Proceed;
 
     // ── Presses ─────────────────────────────────────────────────────────────────────────────────
     /// <summary>Opens the notes of the version on offer.</summary>

@@ -60,9 +60,9 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
         {
             var nameScope = new NameScope();
 
-            Styles.Add(CreatePageStyle1());
-            Styles.Add(CreatePageStyle2());
-            Styles.Add(CreatePageStyle3());
+            Styles.Add(CreateButtonStyles());
+            Styles.Add(CreateCopyAndDotStyles());
+            Styles.Add(CreateArtStyles());
 
             ContentRoot = Named(nameScope, new Grid
             {
@@ -99,7 +99,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
             {
                 ColumnDefinitions = new ColumnDefinitions("Auto,*,Auto"),
                 ColumnSpacing = 10,
-                Margin = new Thickness(0, 6, 0, SwipeIntentDistance)
+                Margin = new Thickness(0, 6, 0, 12)
             };
             // Row 1 is the star row of ContentRoot, so the carousel stretches to fill the free
             // height.
@@ -172,7 +172,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
             // middle.
             outerCone.RenderTransformOrigin = RelativePoint.Center;
 
-            var innerCone = AddEllipse(art, 41, 84, SwipeIntentDistance, "BizAccentPrimary");
+            var innerCone = AddEllipse(art, 41, 84, 12, "BizAccentPrimary");
             innerCone.Classes.Add("a1cone");
             innerCone.RenderTransformOrigin = RelativePoint.Center;
 
@@ -194,7 +194,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
             // units apart. Each bar's bottom-centre origin makes a vertical scale grow upward from
             // that line.
             AddBar(art, 134, 76, 9, 42, 4.5, 0.55, "a1bar", "k1");
-            AddBar(art, 148, SwipeCommitDistance, 9, 62, 4.5, 0.75, "a1bar", "k2");
+            AddBar(art, 148, 56, 9, 62, 4.5, 0.75, "a1bar", "k2");
             AddBar(art, 162, 82, 9, 36, 4.5, 0.6, "a1bar", "k3");
             AddBar(art, 176, 48, 9, 70, 4.5, null, "a1bar", "k4");
             AddBar(art, 190, 70, 9, 48, 4.5, 0.8, "a1bar", "k5");
@@ -220,7 +220,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
             AddEllipse(art, 30.2, 32.2, 5.6, "BizTextTertiary");
             AddEllipse(art, 39.2, 32.2, 5.6, "BizTextTertiary");
 
-            AddRectangle(art, 22, SwipeCommitDistance, 42, 8, 4, "BizAccentPrimary");
+            AddRectangle(art, 22, 56, 42, 8, 4, "BizAccentPrimary");
             AddRectangle(art, 22, 72, 88, 6, 3, "SetupArtFaint");
             AddRectangle(art, 22, 85, 66, 6, 3, "SetupArtFaint");
             AddRectangle(art, 22, 98, 80, 6, 3, "SetupArtFaint");
@@ -301,7 +301,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
             tray.StrokeThickness = 2;
 
             // The slots after the first are spaced 20 units apart inside the tray.
-            var slots = new double[] { SwipeCommitDistance, 76, 96, 116, 136 };
+            var slots = new double[] { 56, 76, 96, 116, 136 };
             // Each slot first gets a faint track at 0.2 opacity.
             foreach (var left in slots)
             {

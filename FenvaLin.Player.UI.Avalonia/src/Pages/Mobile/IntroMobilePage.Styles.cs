@@ -15,7 +15,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
     /// </summary>
     public partial class IntroMobilePage : UserControl
     {
-        private static Styles CreatePageStyle1() => new()
+        private static Styles CreateButtonStyles() => new()
         {
             Rule<Button>(x => x.OfType<Button>().Class("cta"),
                 (Button.BackgroundProperty, Resource("BizAccentPrimary")),
@@ -31,7 +31,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
                 (Button.BorderThicknessProperty, new Thickness(0))),
         };
 
-        private static Styles CreatePageStyle2() => new()
+        private static Styles CreateCopyAndDotStyles() => new()
         {
             Rule<TextBlock>(x => x.OfType<TextBlock>().Class("introt"),
                 (TextBlock.FontSizeProperty, 24d),
@@ -62,7 +62,7 @@ namespace FenvaLin.Player.UI.Avalonia.Pages.Mobile
                 (Border.PaddingProperty, new Thickness(18))),
         };
 
-        private static Styles CreatePageStyle3() => new()
+        private static Styles CreateArtStyles() => new()
         {
             // Shapes that only carry a class keep their builder's colours; these give the accents.
             Rule<Shape>(x => x.Is<Shape>().Class("a1ring"), (Shape.OpacityProperty, 0.5d)),
