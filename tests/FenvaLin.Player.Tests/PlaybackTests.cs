@@ -284,7 +284,7 @@ public class PlaybackTests
             await PlaybackSupport.StopAsync(player);
         }
 
-        var before = Un4seen.Bass.BassStandIn.Channels().Select(c => c.Handle).ToHashSet();
+        var before = BassStandIn.Channels().Select(c => c.Handle).ToHashSet();
         var again = PlayerHost.Create(backend, folder: folder);
         try
         {
@@ -372,7 +372,7 @@ public class PlaybackTests
         }
 
         // The backend is gone, yet both zones play what the cache holds.
-        var before = Un4seen.Bass.BassStandIn.Channels().Select(c => c.Handle).ToHashSet();
+        var before = BassStandIn.Channels().Select(c => c.Handle).ToHashSet();
         var again = PlayerHost.Create(null, folder: folder);
         try
         {

@@ -212,7 +212,7 @@ public class TabsTests
         await using var backend = await BackendHost.StartAsync();
         await using var player = await PairedPlayerAsync(backend);
         using var shown = new ShownPage(() => new ActivityPage());
-        var vm = (ActivityViewModel)((Control)shown.Page).DataContext!;
+        var vm = (ActivityViewModel)shown.Page.DataContext!;
         int Rows() => vm.Feed.Groups.Sum(g => g.Rows.Count);
         // The unpaid answer stops playback: an open problem beside the start and sync rows.
         await PlayerHost.WaitUntil(() => vm.Feed.ProblemCount > 0 && Rows() > vm.Feed.ProblemCount, what: "the feed read");
@@ -267,7 +267,7 @@ public class TabsTests
         await using var backend = await BackendHost.StartAsync();
         await using var player = await PairedPlayerAsync(backend);
         using var shown = new ShownPage(() => new SystemPage());
-        var vm = (SystemViewModel)((Control)shown.Page).DataContext!;
+        var vm = (SystemViewModel)shown.Page.DataContext!;
         await PlayerHost.WaitUntil(() => vm.HasZones && vm.HasOrganizationName, what: "the device card filled");
 
         Assert.True(shown.Shows(vm.PlayerId));

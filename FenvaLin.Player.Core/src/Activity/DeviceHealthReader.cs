@@ -93,8 +93,7 @@ public sealed class DeviceHealthReader : IDisposable
     /// Playing, and "Playing" reads as station broken while the zone is silent by design.
     private bool OutsideHoursNow()
     {
-        var placement = WorkingHoursStatus.At(_sync.State.WorkingHoursJson, _locationClock.GetUtcNow(), _locationClock.LocalTimeZone);
-        return !placement.AllowsPlayback;
+        return !WorkingHoursStatus.At(_sync.State.WorkingHoursJson, _locationClock.GetUtcNow(), _locationClock.LocalTimeZone).AllowsPlayback;
     }
 
     /// True once the station has gone quiet by its own account alone. This is deliberately

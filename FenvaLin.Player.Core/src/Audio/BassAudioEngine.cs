@@ -1281,8 +1281,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 return null;
         }
 
-        var tracks = await SchedulePlayer.LoadPlayableTracksAsync(_scopeFactory, playlistId);
-        return tracks.Count;
+        return (await SchedulePlayer.LoadPlayableTracksAsync(_scopeFactory, playlistId)).Count;
     }
 
     /// <summary>

@@ -55,8 +55,7 @@ public sealed class ZoneFullscreenHold
         // The first probe without a track starts the clock, so it stays open. With probes at 0 s
         // and 2.9 s it stays open, and at 3 s it closes, since the check is strict.
         var since = _noTrackSince ??= now;
-        var gap = now - since;
 
-        return gap is { } held && held < TrackGap;
+        return now - since < TrackGap;
     }
 }

@@ -164,12 +164,10 @@ public class DeviceCheckinService : IDeviceCheckinService
                     return new CheckinResult(null, "Unpaired", null, DateTime.UtcNow, null);
                 }
 
-                // The 3 logged as the required count is a literal and must stay equal to the
-                // tracker's threshold.
                 _logger.LogWarning(DeviceRejection.RejectedEvent, "Check-in rejected by backend ({Status} {Code}), " +
                                    "{Count}/{Required} in a row - pairing kept until the answer repeats",
                     (int)response.StatusCode, errorCode,
-                    _pairingLoss.Consecutive, 3);
+                    _pairingLoss.Consecutive, PairingLossTracker.Threshold);
                 return null;
             }
 

@@ -1,4 +1,5 @@
 using FenvaLin.Player.Core.Control;
+using FenvaLin.SharedKernel.Announcements;
 
 namespace FenvaLin.Player.Core.Scheduling;
 
@@ -17,11 +18,11 @@ public static class AnnouncementLevels
 
     /// <summary>The media volume the announcement starts at.</summary>
     public static int Announcement(int zoneVolume, int announcePercent) =>
-        Share(zoneVolume, Math.Clamp(announcePercent, 0, 100));
+        Share(zoneVolume, Math.Clamp(announcePercent, AnnouncementVolumeRule.AnnounceMin, AnnouncementVolumeRule.AnnounceMax));
 
     /// <summary>The music volume song playback ducks down to.</summary>
     public static int Music(int musicVolume, int musicPercent) =>
-        Share(musicVolume, Math.Clamp(musicPercent, 0, 50));
+        Share(musicVolume, Math.Clamp(musicPercent, AnnouncementVolumeRule.MusicMin, AnnouncementVolumeRule.MusicMax));
 
     /// <summary>
     /// The volume is clamped again and halves round away from zero. Example: volume 70 at 25% gives

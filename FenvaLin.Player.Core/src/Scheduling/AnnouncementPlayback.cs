@@ -82,7 +82,7 @@ public sealed class AnnouncementPlayback
             var db = scope.ServiceProvider.GetRequiredService<PlayerDbContext>();
             // Only tracks whose files are on disk - playing missing files would be pure silence.
             var trackPaths = (await db.CachedAnnouncementTracks
-                    .Where(t => t.AnnouncementId == announcement.Id && (int)t.DownloadStatus == 2)
+                    .Where(t => t.AnnouncementId == announcement.Id && t.DownloadStatus == DownloadStatus.Downloaded)
                     .OrderBy(t => t.SortOrder)
                     .ToListAsync(ct))
                 .Where(t => !string.IsNullOrEmpty(t.LocalPath) && File.Exists(t.LocalPath))
@@ -265,9 +265,8 @@ public sealed class AnnouncementPlayback
         PlayerDbContext db, CachedAnnouncement announcement, CancellationToken ct)
     {
         // No selection means every active zone.
-        var zones = AnnouncementTargets.Parse(announcement.TargetZoneIds)
+        return AnnouncementTargets.Parse(announcement.TargetZoneIds)
             ?? await db.CachedZones.Where(z => z.IsActive).Select(z => z.Id).ToArrayAsync(ct);
-        return zones;
     }
 
     /// <summary>

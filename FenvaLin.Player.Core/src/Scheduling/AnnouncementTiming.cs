@@ -18,7 +18,8 @@ namespace FenvaLin.Player.Core.Scheduling;
 public sealed record AnnouncementTiming(int DuckSeconds, int HoldSeconds, int RestoreSeconds)
 {
     /// <summary>첫 설치 초깃값 — <c>1초 · 1초 · 2초</c>.</summary>
-    public static readonly AnnouncementTiming Initial = new(1, 1, 2);
+    public static readonly AnnouncementTiming Initial = new(
+        AnnouncementDuckTiming.DuckDefaultSeconds, AnnouncementDuckTiming.HoldDefaultSeconds, AnnouncementDuckTiming.RestoreDefaultSeconds);
 
     /// <summary>낮추기로만 줄이는 기간.</summary>
     public TimeSpan Duck => TimeSpan.FromSeconds(DuckSeconds);

@@ -536,8 +536,7 @@ public class SyncService : ISyncService
         if (_delivery is null) return null;
         var config = await _db.GetConfigAsync(ct);
         if (config?.PlayerId is not { } playerId) return null;
-        var status = await FetchSyncStatusAsync(playerId, ct);
-        return status;
+        return await FetchSyncStatusAsync(playerId, ct);
     }
 
     private Task RecordAsync(

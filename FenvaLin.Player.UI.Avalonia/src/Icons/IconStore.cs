@@ -153,14 +153,12 @@ public static class IconStore
         // 5. Convert <polyline points="..." /> and <polygon points="..." />
         foreach (Match m in _polylineRegex.Matches(svg))
         {
-            var d = PointsToPath(m.Groups[1].Value, closePath: false);
-            AppendShape(sb, d);
+            AppendShape(sb, PointsToPath(m.Groups[1].Value, closePath: false));
         }
 
         foreach (Match m in _polygonRegex.Matches(svg))
         {
-            var d = PointsToPath(m.Groups[1].Value, closePath: true);
-            AppendShape(sb, d);
+            AppendShape(sb, PointsToPath(m.Groups[1].Value, closePath: true));
         }
 
         return sb.ToString().Trim();
@@ -199,7 +197,6 @@ public static class IconStore
         // Fewer than two points or an odd token count drops the shape; tokens are copied without
         // numeric checks.
         if (parts.Length < 4 || parts.Length % 2 != 0) return string.Empty;
-        var ci = CultureInfo.InvariantCulture;
         var sb = new StringBuilder();
         sb.Append("M ").Append(parts[0]).Append(' ').Append(parts[1]);
         for (var i = 2; i < parts.Length; i += 2)

@@ -47,7 +47,7 @@ public sealed class HomeViewModel : ObservableObject, IDisposable
         _loc = loc;
         _block = block;
         Control = control;
-        _clock = (TimeProvider?)clock ?? TimeProvider.System;
+        _clock = clock ?? TimeProvider.System;
         _presenter = new NowPlayingPresenter(loc, _clock);
         _hold = new ZoneFullscreenHold(_clock);
         Timeline = new LiveTimelineViewModel(_clock);

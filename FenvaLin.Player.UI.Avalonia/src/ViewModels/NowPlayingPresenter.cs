@@ -89,8 +89,7 @@ public sealed class NowPlayingPresenter
     /// </summary>
     public IEnumerable<(ScheduleBlockDto Block, DailyWindow.DayPart Part)> TodayParts(SyncState state)
     {
-        var localNow = LocalNow;
-        var today = DateOnly.FromDateTime(localNow);
+        var today = DateOnly.FromDateTime(LocalNow);
         // A null block list is treated as empty. Inactive zones are not filtered here, so callers
         // that need playable blocks apply IsPlayable themselves.
         foreach (var blocks in state.Schedules.Values)

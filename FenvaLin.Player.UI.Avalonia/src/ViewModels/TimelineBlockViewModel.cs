@@ -55,7 +55,7 @@ public sealed class TimelineBlockViewModel : ObservableObject
     /// <summary>
     /// 9 = `ThinLaneHeight` (6) + `ThinLaneGap` (3). Example: lane 2 sits 18 px down.
     /// </summary>
-    public Thickness ThinLaneOffset => new(0, Lane * 9, 0, 0); // 순번 줄을 재생 중 줄에서 두께 하나만큼 내린다(기본 줄).
+    public Thickness ThinLaneOffset => new(0, Lane * (TimelineZoneRowViewModel.ThinLaneHeight + TimelineZoneRowViewModel.ThinLaneGap), 0, 0); // 순번 줄을 재생 중 줄에서 두께 하나만큼 내린다(기본 줄).
     public double LeftPercent { get; init; }
     public double WidthPercent { get; init; }
     public IBrush ColorBrush { get; init; } = Brushes.Gray;
@@ -69,11 +69,11 @@ public sealed class TimelineBlockViewModel : ObservableObject
     /// <summary>
     /// Example: lane 2 sits 76 px down.
     /// </summary>
-    public Thickness LaneOffset => new(0, Lane * 38, 0, 0); // LaneHeight(34) + LaneGap(4) = 38 (뷰가 하드코딩하지 않도록)
+    public Thickness LaneOffset => new(0, Lane * (TimelineZoneRowViewModel.LaneHeight + TimelineZoneRowViewModel.LaneGap), 0, 0); // 뷰가 하드코딩하지 않도록
     /// <summary>
     /// Example: lane 2 sits 22 px down.
     /// </summary>
-    public Thickness CompactLaneOffset => new(0, Lane * 11, 0, 0); // CompactLaneHeight(8) + CompactLaneGap(3) = 11
+    public Thickness CompactLaneOffset => new(0, Lane * (TimelineZoneRowViewModel.CompactLaneHeight + TimelineZoneRowViewModel.CompactLaneGap), 0, 0);
     public bool IsAllNotHeard { get; init; }
 }
 
