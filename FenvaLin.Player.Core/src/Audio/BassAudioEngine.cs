@@ -322,7 +322,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
     // engine is where a zone's own walk lives, so it is where the loop goes.
     private readonly Dictionary<Guid, ZoneLoop> _loops = new();
 
-    // ── IDeviceHealth ──────────────────────────────────────────────────
+    // ── Construction ───────────────────────────────────────────────────
 
     public BassAudioEngine(
         IServiceScopeFactory scopeFactory,
@@ -515,7 +515,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
     private bool HasNoOutput(Guid zoneId, ZoneContext ctx)
         => _devicePausedZones.Contains(zoneId) || IsOutputLost(ctx);
 
-    // ── IDeviceHealth (DeviceHealthMonitor decides, this performs) ─────
+    // ── IZoneOutputControl (DeviceHealthMonitor decides, this performs) ─
 
     public void StartDeviceHealthMonitor() => _health.Start();
     public void StopDeviceHealthMonitor() => _health.Stop();

@@ -2,7 +2,7 @@ namespace FenvaLin.Player.Core.Audio;
 
 /// <summary>
 /// What moving to another output device involves — read out of the one rule
-/// <see cref="AudioEngine"/> follows: a move <b>keeps the track playing</b>,
+/// <see cref="BassAudioEngine"/> follows: a move <b>keeps the track playing</b>,
 /// because what the user is listening for is the track, not where it lands.
 /// </summary>
 internal static class ZoneDeviceSwitch

@@ -1,7 +1,7 @@
 namespace FenvaLin.Player.Core.Download;
 
 /// <summary>
-/// Where <see cref="DownloadService"/> reports its host-visible state: the modal's
+/// Where <see cref="QueuedDownloadManager"/> reports its host-visible state: the modal's
 /// progress line and the app's "can playback start yet" signal.
 /// </summary>
 public interface IDownloadProgressSink

@@ -39,9 +39,9 @@ internal sealed class MqttInboundRouter(
             topic, retained, payload.Length, string.IsNullOrEmpty(preview) ? "(empty)" : preview);
         try
         {
-            // biz/player/{playerId}/command
-            // biz/player/{playerId}/zone/{zoneId}/schedule
-            // biz/player/{playerId}/hours
+            // fenvalin/player/{playerId}/command
+            // fenvalin/player/{playerId}/zone/{zoneId}/schedule
+            // fenvalin/player/{playerId}/hours
             var segments = topic.Split('/');
             // Expects at least "{prefix}/player/{playerId}/{sub}"; the first segment is not
             // checked. Anything shorter or outside "player" is dropped without logging.
@@ -282,7 +282,7 @@ internal sealed class MqttInboundRouter(
     }
 
     /// <summary>
-    /// biz/player/{player_id}/timezone: location-level, carries the time zone
+    /// fenvalin/player/{player_id}/timezone: location-level, carries the time zone
     /// name and the location id.
     /// </summary>
     internal void HandleTimeZoneSignal(string payload)
@@ -309,7 +309,7 @@ internal sealed class MqttInboundRouter(
     }
 
     /// <summary>
-    /// biz/player/{player_id}/control-policy: the location's mode and version,
+    /// fenvalin/player/{player_id}/control-policy: the location's mode and version,
     /// the announcement mute flag and an optional PIN hash. The timestamp is
     /// the publisher's millisecond stamp.
     /// </summary>

@@ -1,8 +1,8 @@
 namespace FenvaLin.Player.Core.Mqtt;
 
 /// <summary>
-/// The zone status the player puts on <c>fenvalin/v1/connex/{playerId}/status/{zoneId}</c> -
-/// sampled rather than event-driven.  A retained publish goes out when a zone's
+/// The zone status the player puts on <c>fenvalin/{organizationId}/{zoneId}/status</c> -
+/// sampled rather than event-driven.  A publish goes out when a zone's
 /// wire state changed or the <see cref="HeartbeatInterval"/> ran out; the heartbeat is
 /// also set against broker-side staleness, so it is mandatory.
 /// </summary>

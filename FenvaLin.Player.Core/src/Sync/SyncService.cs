@@ -922,7 +922,7 @@ public class SyncService : ISyncService
 
             // Step 4: Always update in-memory state AND notify.
             // Backend confirmed adhan is enabled - even if our local flag was false before,
-            // we must propagate the change so the UI and ScheduleManager pick it up.
+            // we must propagate the change so the UI and the schedule engine pick it up.
             _logger.LogInformation("Prayer times ENABLED at backend - updating local state and notifying UI");
             State.AdhanEnabled = config.AdhanEnabled;
             State.PrayerPauseBefore = config.AdhanPauseBefore;

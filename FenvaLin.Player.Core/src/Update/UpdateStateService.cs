@@ -83,7 +83,7 @@ public sealed class UpdateStateService(Microsoft.Extensions.Logging.ILogger<Upda
     /// </summary>
     private void PublishChange()
     {
-        // subscriber hatasi UpdateService state'ini bozmasin.
+        // subscriber hatasi UpdateStateService state'ini bozmasin.
         try { Changed?.Invoke(); }
         catch (System.Exception ex)
         {

@@ -15,7 +15,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using FenvaLin.Player.Host.Playback;
 using FenvaLin.Player.Host.Shell;
-using AvControl = Avalonia.Controls.Control;
 
 namespace FenvaLin.Player.Desktop.Layout;
 

@@ -52,8 +52,8 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
         private void OnUnpair(object? sender, RoutedEventArgs e) => Vm?.BeginUnpair();
 
         /// <summary>
-        /// Builds the tree in code. The whole card shows only while IsOnSite is true, and the
-        /// shortcut grid only while CanShowShortcuts is true. All binding paths resolve against the
+        /// Builds the tree in code. The whole card shows only while IsAvailable is true, and the
+        /// shortcut grid only while CanControl is true. All binding paths resolve against the
         /// DataContext.
         /// </summary>
         private void InitializeComponent()
@@ -267,7 +267,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             };
             // Cancel and Save have no visibility path, so they show whenever the form does.
             formButtons.Children.Add(CreateTextButton("L.Cancel", OnCancelPinForm, null, "biz-ghost", "sm"));
-            // The save label comes from SavePinLabel rather than a fixed string, so its wording
+            // The save label comes from PinFormSubmit rather than a fixed string, so its wording
             // can follow the current form.
             formButtons.Children.Add(CreateTextButton("PinFormSubmit", OnSavePinForm, null, "biz-btn", "sm"));
             form.Children.Add(formButtons);
@@ -296,9 +296,9 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             actions.Children.Add(CreateActionButton("rotate-ccw", "L.FullResetTitle", "L.FullResetSub", OnFullReset, true));
             actions.Children.Add(CreateActionButton("unlink", "L.UnpairTitle", "L.UnpairSub", OnUnpair, true));
 
-            // Exactly one of the two texts below shows, chosen by ActionStatusIsError and its
-            // negation. This panel hides both while HasActionStatus is false. Both bind the same
-            // ActionStatusText, so they differ only in their "error" or "ok" colour.
+            // Exactly one of the two texts below shows, chosen by IsDeviceMessageError and its
+            // negation. This panel hides both while HasDeviceMessage is false. Both bind the same
+            // DeviceMessage, so they differ only in their "error" or "ok" colour.
             var status = new Panel();
             status.Bind(IsVisibleProperty, new Binding("HasDeviceMessage"));
             var statusError = CreateText("DeviceMessage", "error");
@@ -324,7 +324,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
             if (danger)
                 button.Classes.Add("danger");
             button.Click += onClick;
-            // All four action buttons share ActionsEnabled, so they enable or disable together.
+            // All four action buttons share IsIdle, so they enable or disable together.
             button.Bind(IsEnabledProperty, new Binding("IsIdle"));
             button.Bind(AutomationProperties.NameProperty, new Binding(labelPath));
 
@@ -378,7 +378,7 @@ namespace FenvaLin.Player.UI.Avalonia.Controls
         {
             var box = new TextBox();
             box.Classes.Add("pin");
-            // TextBox.Text binds two-way by default, so typed digits flow back into the PinForm*
+            // TextBox.Text binds two-way by default, so typed digits flow back into the *PinEntry
             // properties.
             box.Bind(TextBox.TextProperty, new Binding(textPath));
             box.Bind(TextBox.PlaceholderTextProperty, new Binding(hintPath));

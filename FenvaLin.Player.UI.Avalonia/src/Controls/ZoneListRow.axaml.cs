@@ -50,7 +50,7 @@ public partial class ZoneListRow : UserControl
             : new ColumnDefinitions(WideColumns);
         Layout.RowDefinitions = new RowDefinitions(RowsOf(narrow));
         Place(NameCell, 0, 0, 1);
-        Place(BadgeCell, narrow ? 0 : 0, narrow ? 1 : 1, 1);
+        Place(BadgeCell, 0, 1, 1);
         // When narrow, output-now and controls span both "*,Auto" columns, on rows 1 and 2.
         Place(NowCell, narrow ? 1 : 0, narrow ? 0 : 2, narrow ? 2 : 1);
         Place(ControlsCell, narrow ? 2 : 0, narrow ? 0 : 3, narrow ? 2 : 1);

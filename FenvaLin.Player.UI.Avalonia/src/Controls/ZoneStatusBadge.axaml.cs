@@ -11,7 +11,7 @@ public partial class ZoneStatusBadge : UserControl
 {
     public ZoneStatusBadge()
     {
-        // XAML bindings are typed against ZoneStatusViewModel, so set that DataContext.
+        // XAML bindings are typed against ZoneRowViewModel, the DataContext the row passes down.
         InitializeComponent();
     }
 }

@@ -16,7 +16,7 @@ public sealed record SystemZoneRow( string Zone, string Device, string Channel, 
     /// <summary>True when audio is present and something is to play.</summary>
     public bool IsReady => AudioState == ZoneAudioState.Ready && !IsNotPlaying;
     /// <summary>
-    /// Only AudioDeviceMissing switches the zone glyph to volume-x. A zone that is Ok but not
+    /// Only DeviceMissing switches the zone glyph to volume-x. A zone that is Ok but not
     /// playing keeps the speaker glyph, yet gets the alert state icon because IsReady is false.
     /// </summary>
     public bool IsMissing => AudioState == ZoneAudioState.DeviceMissing;

@@ -6,7 +6,7 @@ namespace FenvaLin.Player.Core.Data.Entities;
 
 /// <summary>
 /// Shared download properties for entities that have a cached local copy
-/// (SongItem, Announcement).
+/// (CachedTrack, CachedAnnouncementTrack).
 /// </summary>
 public interface IDownloadRecord
 {
