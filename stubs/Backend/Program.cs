@@ -563,8 +563,8 @@ JsonNode SignalPayload(PlayerRecord p, string topic)
         }
         if (parts is ["zone", var zone, "config"])
             return new JsonObject { ["event"] = d.Zones.Any(z => z.Id.ToString() == zone) ? "updated" : "zone_deleted" };
-        var (kind, scope) = parts is ["zone", var z2, var k] && Guid.TryParse(z2, out var zid)
-            ? (k, zid)
+        var (kind, scope) = parts is ["zone", var zoneText, var zoneKind] && Guid.TryParse(zoneText, out var zoneId)
+            ? (zoneKind, zoneId)
             : (topic.Replace('-', '_'), d.Location.Id);
         return new JsonObject { ["revision"] = store.RevisionOf(kind, scope), ["timestamp"] = now };
     }

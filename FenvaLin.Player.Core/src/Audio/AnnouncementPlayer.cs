@@ -78,7 +78,7 @@ internal sealed class AnnouncementPlayer : IDisposable
         {
             if (!File.Exists(path))
             {
-                _logger.LogWarning("[Announcement] Zone {Zone}: File missing: {File}", S(_zoneId), Path.GetFileName(path));
+                _logger.LogWarning("[Announcement] Zone {Zone}: File missing: {File}", Short(_zoneId), Path.GetFileName(path));
                 continue;
             }
 
@@ -86,7 +86,7 @@ internal sealed class AnnouncementPlayer : IDisposable
             var stream = Bass.BASS_StreamCreateFile(path, 0, 0, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT);
             if (stream == 0)
             {
-                _logger.LogWarning("[Announcement] Zone {Zone}: Cannot decode '{File}': {Error}", S(_zoneId), Path.GetFileName(path), Bass.BASS_ErrorGetCode());
+                _logger.LogWarning("[Announcement] Zone {Zone}: Cannot decode '{File}': {Error}", Short(_zoneId), Path.GetFileName(path), Bass.BASS_ErrorGetCode());
                 continue;
             }
             clips.Add((stream, Bass.BASS_ChannelBytes2Seconds(stream, Bass.BASS_ChannelGetLength(stream)), path));
@@ -94,7 +94,7 @@ internal sealed class AnnouncementPlayer : IDisposable
 
         if (clips.Count == 0)
         {
-            _logger.LogWarning("[Announcement] Zone {Zone}: None of {Count} file(s) could be played", S(_zoneId), trackPaths.Count);
+            _logger.LogWarning("[Announcement] Zone {Zone}: None of {Count} file(s) could be played", Short(_zoneId), trackPaths.Count);
             return null;
         }
 
@@ -114,7 +114,7 @@ internal sealed class AnnouncementPlayer : IDisposable
             }
 
             startedAt ??= DateTimeOffset.UtcNow;
-            _logger.LogInformation("[Announcement] Zone {Zone}: ▶ {File} [{Index}/{Total}]", S(_zoneId), Path.GetFileName(path), i + 1, clips.Count);
+            _logger.LogInformation("[Announcement] Zone {Zone}: ▶ {File} [{Index}/{Total}]", Short(_zoneId), Path.GetFileName(path), i + 1, clips.Count);
 
             try
             {
@@ -131,15 +131,15 @@ internal sealed class AnnouncementPlayer : IDisposable
 
         if (ct.IsCancellationRequested)
         {
-            _logger.LogInformation("[Announcement] Zone {Zone}: Stopped", S(_zoneId));
+            _logger.LogInformation("[Announcement] Zone {Zone}: Stopped", Short(_zoneId));
             return null;
         }
         if (startedAt is not { } started) return null;
 
         if (_cancel.IsCancellationRequested)
-            _logger.LogInformation("[Announcement] Zone {Zone}: Cut short after {Played:0.#}s of {Duration:0.#}s", S(_zoneId), played, duration);
+            _logger.LogInformation("[Announcement] Zone {Zone}: Cut short after {Played:0.#}s of {Duration:0.#}s", Short(_zoneId), played, duration);
         else
-            _logger.LogInformation("[Announcement] Zone {Zone}: Complete ({Duration:0.#}s)", S(_zoneId), duration);
+            _logger.LogInformation("[Announcement] Zone {Zone}: Complete ({Duration:0.#}s)", Short(_zoneId), duration);
 
         return new AnnouncementPlayResult(started, (int)Math.Round(played), (int)Math.Round(duration));
     }
@@ -154,7 +154,7 @@ internal sealed class AnnouncementPlayer : IDisposable
             _clipEnded = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
             if (!BassMix.BASS_Mixer_StreamAddChannel(_subMixer, stream, BASSFlag.BASS_DEFAULT))
             {
-                _logger.LogWarning("[Announcement] Zone {Zone}: Failed to add '{File}' to the mixer: {Error}", S(_zoneId), Path.GetFileName(path), Bass.BASS_ErrorGetCode());
+                _logger.LogWarning("[Announcement] Zone {Zone}: Failed to add '{File}' to the mixer: {Error}", Short(_zoneId), Path.GetFileName(path), Bass.BASS_ErrorGetCode());
                 return false;
             }
 
@@ -222,5 +222,5 @@ internal sealed class AnnouncementPlayer : IDisposable
         }
     }
 
-    private static string S(Guid id) => id.ToString()[..8];
+    private static string Short(Guid id) => id.ToString()[..8];
 }

@@ -137,14 +137,14 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 if (deviceIndex == -1)
                 {
                     _logger.LogWarning("[BASS] Zone {Zone}: configured device '{Device}' not present - cannot play announcement",
-                        S(zoneId), deviceName ?? "(unset)");
+                        Short(zoneId), deviceName ?? "(unset)");
                     return null;
                 }
                 ctx = EnsureZone(zoneId, deviceIndex, speakerCount, audioOutput, agcPreset)!;
                 if (ctx == null)
                 {
                     _logger.LogWarning("[BASS] Zone {Zone}: device {Idx} is not open - cannot play announcement",
-                        S(zoneId), deviceIndex);
+                        Short(zoneId), deviceIndex);
                     return null;
                 }
             }
@@ -155,7 +155,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             {
                 // No output - nothing to announce to. Destroying the mixer too
                 // would just force a rebuild the moment the device returns.
-                _logger.LogWarning("[BASS] Zone {Zone}: No output - cannot play announcement", S(zoneId));
+                _logger.LogWarning("[BASS] Zone {Zone}: No output - cannot play announcement", Short(zoneId));
                 // A loss is noted only once per device until it is cleared.
                 if (IsOutputLost(ctx) && !_lostOutputs.Contains(ctx.DeviceIndex))
                     _lostOutputs.NoteLoss(ctx.DeviceIndex, _soundDevices.GetDeviceTable());
@@ -172,7 +172,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             player = new AnnouncementPlayer(zoneId, _logger);
             if (!player.AttachToMaster(ctx.MasterMixer, ctx.DeviceIndex, ctx.OutputMatrix))
             {
-                _logger.LogWarning("[BASS] Zone {Zone}: Announcement player attach failed", S(zoneId));
+                _logger.LogWarning("[BASS] Zone {Zone}: Announcement player attach failed", Short(zoneId));
                 player.Dispose();
                 DropIfOnlyAnnouncement(zoneId, ctx);
                 return null;
@@ -488,7 +488,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
 
     // ── Internal helpers ───────────────────────────────────────────────
 
-    private static string S(Guid id) => id.ToString()[..8];
+    private static string Short(Guid id) => id.ToString()[..8];
 
     private async Task RunRebuildAsync(Guid zoneId, CancellationToken rebuild, Func<Task> play)
     {
@@ -786,7 +786,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         // Logged only when the lists differ from the stored loop.
         if (changed)
             _logger.LogInformation("[BASS] Zone {Zone}: loop of {Count} list(s) from the next track: {Lists}",
-                S(zoneId), loop.Lists.Count, string.Join(", ", loop.Lists.Select(l => S(l.PlaylistId))));
+                Short(zoneId), loop.Lists.Count, string.Join(", ", loop.Lists.Select(l => Short(l.PlaylistId))));
         return Task.CompletedTask;
     }
 
@@ -861,7 +861,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             // configuration from the database.
             if (!_zones.TryGetValue(zoneId, out ctx!) || ctx.MasterMixer == 0)
             {
-                _logger.LogInformation("[BASS] Zone {Zone}: No active playback - config saved for next play", S(zoneId));
+                _logger.LogInformation("[BASS] Zone {Zone}: No active playback - config saved for next play", Short(zoneId));
                 return;
             }
         }
@@ -878,7 +878,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 ctx.FxCompressorHandle = fxComp;
                 ctx.AgcPreset = newAgcPreset;
             }
-            _logger.LogInformation("[BASS] Zone {Zone}: AGC changed to {Preset}", S(zoneId), newAgcPreset ?? "Hard");
+            _logger.LogInformation("[BASS] Zone {Zone}: AGC changed to {Preset}", Short(zoneId), newAgcPreset ?? "Hard");
         }
 
         ZoneDeviceChange action = ZoneDeviceSwitch.Plan(
@@ -897,7 +897,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 ctx.Schedule?.UpdateMatrix(matrix);
                 ctx.Announcement?.UpdateMatrix(matrix);
             }
-            _logger.LogInformation("[BASS] Zone {Zone}: Output changed to {Output} (matrix updated)", S(zoneId), newAudioOutput);
+            _logger.LogInformation("[BASS] Zone {Zone}: Output changed to {Output} (matrix updated)", Short(zoneId), newAudioOutput);
             return;
         }
         else if (action == ZoneDeviceChange.Device)
@@ -931,12 +931,12 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             if (action == ZoneDeviceChange.Device)
             {
                 _logger.LogInformation("[BASS] Zone {Zone}: Device changed to '{Dev}' (same speaker count, SetDevice)",
-                    S(zoneId), newLabel);
+                    Short(zoneId), newLabel);
                 return;
             }
 
             _logger.LogWarning("[BASS] Zone {Zone}: device '{Dev}' refused the mixer ({Error}) - zone not moved, rebuilding through the play path",
-                S(zoneId), newLabel, failed);
+                Short(zoneId), newLabel, failed);
         }
         else if (newDeviceIndex == -1)
         {
@@ -944,7 +944,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             // rebuild below goes through the play path, which holds the zone
             // until the device is there.
             _logger.LogWarning("[BASS] Zone {Zone}: device '{Dev}' is not in the device list - no fallback to another device, rebuilding through the play path",
-                S(zoneId), newLabel);
+                Short(zoneId), newLabel);
         }
 
         (Guid Playlist, int Volume, ShuffleRule Shuffle)? pending;
@@ -966,7 +966,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
 
         // SpeakerCount still holds the old value; DestroyZone does not reset it.
         _logger.LogInformation("[BASS] Zone {Zone}: Device changed to '{Dev}' ({OldSp}→{NewSp} speakers) - rebuilding, next track",
-            S(zoneId), newLabel, ctx.SpeakerCount, newSpeakerCount);
+            Short(zoneId), newLabel, ctx.SpeakerCount, newSpeakerCount);
 
         if (pending is { } play)
         {
@@ -1011,7 +1011,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         // When selection fails, any previous context was already removed above.
         if (!_soundDevices.SelectDevice(deviceIndex))
         {
-            _logger.LogWarning("[BASS] Zone {Zone}: device {Idx} is not open - no mixer built", S(zoneId), deviceIndex);
+            _logger.LogWarning("[BASS] Zone {Zone}: device {Idx} is not open - no mixer built", Short(zoneId), deviceIndex);
             return null;
         }
 
@@ -1020,7 +1020,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         int mixer = BassMix.BASS_Mixer_StreamCreate(44100, speakerCount, BASSFlag.BASS_MIXER_NONSTOP);
         if (mixer == 0)
         {
-            _logger.LogError("[BASS] Zone {Zone}: Master mixer failed: {Error}", S(zoneId), Bass.BASS_ErrorGetCode());
+            _logger.LogError("[BASS] Zone {Zone}: Master mixer failed: {Error}", Short(zoneId), Bass.BASS_ErrorGetCode());
             // A context with MasterMixer 0 is stored, so callers see a zone without a mixer
             // instead of building one again on every call.
             var deadCtx = new ZoneContext { ZoneId = zoneId, DeviceIndex = deviceIndex, AudioOutput = audioOutput };
@@ -1047,7 +1047,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         };
         _zones[zoneId] = ctx;
         _logger.LogInformation("[BASS] Zone {Zone}: Master mixer - device={Idx}, speakers={Sp}, output={Out}",
-            S(zoneId), deviceIndex, speakerCount, audioOutput ?? "Stereo");
+            Short(zoneId), deviceIndex, speakerCount, audioOutput ?? "Stereo");
         return ctx;
     }
 
@@ -1061,10 +1061,10 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         ctx.Announcement = null;
         // Properties cannot be passed by ref, so the handles go through locals and are written
         // back.
-        int d = ctx.FxDampHandle, c = ctx.FxCompressorHandle;
-        RemoveAGC(ctx.MasterMixer, ref d, ref c);
-        ctx.FxDampHandle = d;
-        ctx.FxCompressorHandle = c;
+        int fxDamp = ctx.FxDampHandle, fxComp = ctx.FxCompressorHandle;
+        RemoveAGC(ctx.MasterMixer, ref fxDamp, ref fxComp);
+        ctx.FxDampHandle = fxDamp;
+        ctx.FxCompressorHandle = fxComp;
 
         if (ctx.MasterMixer != 0)
         {
@@ -1297,7 +1297,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         if (schedule.HasTrack && schedule.PlaylistId == playlistId && _switches.Drop(zoneId))
         {
             schedule.SetVolume(volume);
-            _logger.LogInformation("[BASS] Zone {Zone}: block back on the playing playlist - no longer waiting for another", S(zoneId));
+            _logger.LogInformation("[BASS] Zone {Zone}: block back on the playing playlist - no longer waiting for another", Short(zoneId));
             return true;
         }
 
@@ -1310,7 +1310,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         _switches.Hold(zoneId, schedule.PlaylistId, playlistId, shuffle);
         schedule.SetVolume(volume);
         _logger.LogInformation("[BASS] Zone {Zone}: playlist {New} has no playable track yet - {Old} plays on until its first track lands",
-            S(zoneId), S(playlistId), S(schedule.PlaylistId));
+            Short(zoneId), Short(playlistId), Short(schedule.PlaylistId));
 
         // A landing after landingsSeen was read, during the playable-count load, means
         // targetPlayable may be stale. The waiting zones are then re-checked on the thread pool so
@@ -1324,7 +1324,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
     {
         // The fire-and-forget call logs its own failures, so none goes unobserved.
         try { await MoveWaitingZonesAsync(playlistId, ct); }
-        catch (Exception ex) { _logger.LogWarning(ex, "[BASS] Waiting zones could not move to playlist {Playlist}", S(playlistId)); }
+        catch (Exception ex) { _logger.LogWarning(ex, "[BASS] Waiting zones could not move to playlist {Playlist}", Short(playlistId)); }
     }
 
     /// <summary>
@@ -1358,10 +1358,10 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             }
 
             _logger.LogInformation("[BASS] Zone {Zone}: first track of playlist {New} landed - moving to it",
-                S(waiting.ZoneId), S(playlistId));
+                Short(waiting.ZoneId), Short(playlistId));
             // A failed move is logged and the remaining zones still move.
             try { await _deferredPlays.PlayPlaylistAsync(waiting.ZoneId, playlistId, volume, waiting.Shuffle, ct); }
-            catch (Exception ex) { _logger.LogWarning(ex, "[BASS] Zone {Zone}: moving to playlist {New} failed", S(waiting.ZoneId), S(playlistId)); }
+            catch (Exception ex) { _logger.LogWarning(ex, "[BASS] Zone {Zone}: moving to playlist {New} failed", Short(waiting.ZoneId), Short(playlistId)); }
         }
     }
 
@@ -1385,7 +1385,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         if (deviceIndex == -1 || !_soundDevices.SelectDevice(deviceIndex))
         {
             _logger.LogWarning("[BASS] Zone {Zone}: configured device '{Device}' not present or not open - pausing zone (will resume when plugged in)",
-                S(zoneId), deviceName ?? "(unset)");
+                Short(zoneId), deviceName ?? "(unset)");
             lock (_lock)
             {
                 if (!_rebuilds.Admit(zoneId, ct)) return;
@@ -1418,7 +1418,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                     // No output to play to. Creating a new schedule here would be
                     // overwritten by the rebuild once real playback resumes.
                     ctx.PendingPlay = (playlistId, volume, shuffle);
-                    _logger.LogDebug("[BASS] Zone {Zone}: no output - play request kept for the return", S(zoneId));
+                    _logger.LogDebug("[BASS] Zone {Zone}: no output - play request kept for the return", Short(zoneId));
                     return;
                 }
 
@@ -1427,7 +1427,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 // ends that state.
                 if (ctx.Schedule is { TracksUnplayable: true } held && held.PlaylistId == playlistId)
                 {
-                    _logger.LogDebug("[BASS] Zone {Zone}: tracks unplayable - same playlist not retried", S(zoneId));
+                    _logger.LogDebug("[BASS] Zone {Zone}: tracks unplayable - same playlist not retried", Short(zoneId));
                     return;
                 }
 
@@ -1436,7 +1436,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 if (ctx.Schedule is { } preparing && preparing.IsChangingTrackIn(playlistId))
                 {
                     preparing.SetVolume(volume);
-                    _logger.LogDebug("[BASS] Zone {Zone}: track change under way - same playlist not rebuilt", S(zoneId));
+                    _logger.LogDebug("[BASS] Zone {Zone}: track change under way - same playlist not rebuilt", Short(zoneId));
                     return;
                 }
 
@@ -1460,7 +1460,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
                 // The mixer already exists but its device just went away.
                 ctx.PendingPlay = (playlistId, volume, shuffle);
                 _logger.LogInformation("[BASS] Zone {Zone}: device {Idx} has no output - play request kept for the return",
-                    S(zoneId), deviceIndex);
+                    Short(zoneId), deviceIndex);
                 return;
             }
             ctx.RequestedDeviceName = deviceName;
@@ -1490,7 +1490,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
 
             if (!schedule.AttachToMaster(ctx.MasterMixer, deviceIndex, ctx.OutputMatrix))
             {
-                _logger.LogError("[BASS] Zone {Zone}: Schedule player attach failed", S(zoneId));
+                _logger.LogError("[BASS] Zone {Zone}: Schedule player attach failed", Short(zoneId));
                 intent?.Dispose();
                 return;
             }
@@ -1523,7 +1523,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             var arrived = schedule.CurrentTrack?.Id;
             _switches.RecordSwitch(zoneId, questionedTrack, arrived);
             _logger.LogInformation("[BASS] Zone {Zone}: moved to playlist {Playlist} ({From} -> {To})",
-                S(zoneId), S(playlistId), questionedTrack is { } q ? S(q) : "-", arrived is { } a ? S(a) : "-");
+                Short(zoneId), Short(playlistId), questionedTrack is { } q ? Short(q) : "-", arrived is { } a ? Short(a) : "-");
         }
     }
 
@@ -1571,8 +1571,8 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
         }
 
         _logger.LogInformation("[BASS] Zone {Zone}: Playing - device={Dev}({Idx}), output={Out}, speakers={Sp}, resume={Resume}",
-            S(zoneId), deviceName ?? "Default", deviceIndex, audioOutput ?? "Stereo", speakerCount,
-            resume is { } r ? $"{S(r.Track)}@{r.Position}s" : resumeTrackId.HasValue ? S(resumeTrackId.Value) : "none");
+            Short(zoneId), deviceName ?? "Default", deviceIndex, audioOutput ?? "Stereo", speakerCount,
+            resume is { } r ? $"{Short(r.Track)}@{r.Position}s" : resumeTrackId.HasValue ? Short(resumeTrackId.Value) : "none");
 
         await schedule.PlayAsync(playlistId, volume, shuffle, resumeTrackId, fadeDuration, resume, shuffleChanged);
         return true;
@@ -1613,7 +1613,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             _switches.Drop(zoneId);
             _loops.Remove(zoneId);
         }
-        _logger.LogInformation("[BASS] Zone {Zone}: Stopped", S(zoneId));
+        _logger.LogInformation("[BASS] Zone {Zone}: Stopped", Short(zoneId));
         return Task.CompletedTask;
     }
 
@@ -1671,7 +1671,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             _switches.Drop(zoneId);
             _loops.Remove(zoneId);
         }
-        _logger.LogInformation("[BASS] Zone {Zone}: Music stopped", S(zoneId));
+        _logger.LogInformation("[BASS] Zone {Zone}: Music stopped", Short(zoneId));
         return Task.CompletedTask;
     }
 
@@ -1839,7 +1839,7 @@ public partial class BassAudioEngine : IAudioEngine, IDisposable, IDeferredPlayS
             try { await schedule.RefreshTracksAsync(playlistId); }
             catch (Exception ex)
             {
-                _logger.LogWarning(ex, "[BASS] Live track refresh failed for playlist {Playlist}", S(playlistId));
+                _logger.LogWarning(ex, "[BASS] Live track refresh failed for playlist {Playlist}", Short(playlistId));
             }
         }
 

@@ -246,11 +246,11 @@ public sealed class PlayLogRecorder : IHostedService, IDisposable
                 }
                 // Title, artist, duration and playlist come only from info about this very track;
                 // otherwise they stay empty, with duration 0.
-                var line = info?.TrackId == trackId ? info : null;
+                var trackInfo = info?.TrackId == trackId ? info : null;
                 // An empty playlist id is stored as no playlist.
                 _open[zoneId] = new Listening(
-                    trackId, line?.TrackTitle, line?.ArtistName, line?.DurationSeconds ?? 0,
-                    line?.PlaylistId is { } p && p != Guid.Empty ? p : null, line?.PlaylistName,
+                    trackId, trackInfo?.TrackTitle, trackInfo?.ArtistName, trackInfo?.DurationSeconds ?? 0,
+                    trackInfo?.PlaylistId is { } p && p != Guid.Empty ? p : null, trackInfo?.PlaylistName,
                     _clock.GetUtcNow().UtcDateTime, position);
             }
         }

@@ -222,7 +222,7 @@ public partial class SchedulePlayer : IDisposable
         // The slide runs on the sub-mixer, so the playing track and any outgoing crossfade track
         // fade together.
         Bass.BASS_ChannelSlideAttribute(mixer, BASSAttribute.BASS_ATTRIB_VOL, 0f, (int)fadeOut.TotalMilliseconds);
-        _logger.LogInformation("[Schedule] Zone {Zone}: Music retired - fading it out over {Fade}s", S(_zoneId), fadeOut.TotalSeconds);
+        _logger.LogInformation("[Schedule] Zone {Zone}: Music retired - fading it out over {Fade}s", Short(_zoneId), fadeOut.TotalSeconds);
 
         _ = Task.Run(async () =>
         {
@@ -231,9 +231,9 @@ public partial class SchedulePlayer : IDisposable
                 // The silence tail is added, so a 3 s fade frees the streams after 3.5 s.
                 await Task.Delay(fadeOut + TimeSpan.FromSeconds(FadeOutTailSec));
                 // This is false when an earlier ReleaseRetired call has already taken the streams.
-                if (ReleaseRetired()) _logger.LogDebug("[Schedule] Zone {Zone}: Retired music faded out and freed", S(_zoneId));
+                if (ReleaseRetired()) _logger.LogDebug("[Schedule] Zone {Zone}: Retired music faded out and freed", Short(_zoneId));
             }
-            catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: Error freeing the retired music", S(_zoneId)); }
+            catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: Error freeing the retired music", Short(_zoneId)); }
         });
 
         return true;
@@ -296,7 +296,7 @@ public partial class SchedulePlayer : IDisposable
         => hasTrack && CrossfadesRequested(fadeDurationSec, paused);
 
     /// <summary>The 8-char id prefix the [Schedule] log lines are tagged with.</summary>
-    private static string S(Guid id) => id.ToString()[..8];
+    private static string Short(Guid id) => id.ToString()[..8];
 
     // ── Loop state (one lock: _lock) ─────────────────────────────────────
     /// <summary>The loop successor of the current list through the look-ahead, Reading while
@@ -335,18 +335,18 @@ public partial class SchedulePlayer : IDisposable
             try
             {
                 // LoadNow blocks on a DB read, so this runs on the pool and off the lock.
-                var (truth, nextTracks) = rotation.Choose(current, LoadNow);
+                var (nextList, nextTracks) = rotation.Choose(current, LoadNow);
                 using (_lock.EnterScope())
                 {
                     if (_disposed || reading != _lookAheads) return;
                     // Peek runs against the live loop store, under the lock, with the tracks read
                     // from the copy.
-                    _lookAhead = (true, _loop.Peek(current, truth, nextTracks));
+                    _lookAhead = (true, _loop.Peek(current, nextList, nextTracks));
                 }
             }
             catch (Exception ex)
             {
-                _logger.LogDebug(ex, "[Schedule] Zone {Zone}: Loop look-ahead could not be read", S(_zoneId));
+                _logger.LogDebug(ex, "[Schedule] Zone {Zone}: Loop look-ahead could not be read", Short(_zoneId));
             }
         });
     }
@@ -410,7 +410,7 @@ public partial class SchedulePlayer : IDisposable
         {
             // The read fails, not the rotation's bookkeeping - the playing list goes on,
             // and the failure must not kill the advance path under it.
-            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Loop lists could not be read - the playing list goes on", S(_zoneId));
+            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Loop lists could not be read - the playing list goes on", Short(_zoneId));
             return false;
         }
 
@@ -454,7 +454,7 @@ public partial class SchedulePlayer : IDisposable
             _leftList = !rotation.Contains(current) ? current : null;
         }
 
-        _logger.LogInformation("[Schedule] Zone {Zone}: Loop - next track from playlist {Playlist} ({Idx}/{Total})", S(_zoneId), S(to.Value), entered.Index + 1, entered.Count);
+        _logger.LogInformation("[Schedule] Zone {Zone}: Loop - next track from playlist {Playlist} ({Idx}/{Total})", Short(_zoneId), Short(to.Value), entered.Index + 1, entered.Count);
         // This is not awaited: the advance goes on while the order is written.
         if (persist) _savedOrder.PersistAsync(to.Value, entered);
         return true;
@@ -522,7 +522,7 @@ public partial class SchedulePlayer : IDisposable
         try { return await LoopStartAsync(); }
         catch (Exception ex)
         {
-            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Loop start could not be read - the requested list starts", S(_zoneId));
+            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Loop start could not be read - the requested list starts", Short(_zoneId));
             return null;
         }
     }
@@ -585,7 +585,7 @@ public partial class SchedulePlayer : IDisposable
         catch (Exception ex)
         {
             // Re-read fails: the last catalog snapshot is used for the settings switch now.
-            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Track list read failed for the new round (the last one is used)", S(_zoneId));
+            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Track list read failed for the new round (the last one is used)", Short(_zoneId));
         }
 
         bool cut;
@@ -598,7 +598,7 @@ public partial class SchedulePlayer : IDisposable
             // Without a cut, the playing track stays first and keeps playing, so no track change
             // is needed.
             _queue.NewRound(rule, catalog, keepCurrent: !cut);
-            _logger.LogInformation("[Schedule] Zone {Zone}: Shuffle rule changed - new round ({Rule}, {Mode}), {Total} tracks", S(_zoneId), rule, cut ? "cut to its first track" : "the playing track first", _queue.Count);
+            _logger.LogInformation("[Schedule] Zone {Zone}: Shuffle rule changed - new round ({Rule}, {Mode}), {Total} tracks", Short(_zoneId), rule, cut ? "cut to its first track" : "the playing track first", _queue.Count);
         }
 
         if (cut)
@@ -606,7 +606,7 @@ public partial class SchedulePlayer : IDisposable
             // This starts the new round's first track. GiveUpSlot fades the playing track out
             // first when the transition asks for it.
             try { PlayCurrentTrack(); }
-            catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH starting the new round", S(_zoneId)); }
+            catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH starting the new round", Short(_zoneId)); }
             finally { using (_lock.EnterScope()) _transition.Close(); }
         }
 
@@ -639,7 +639,7 @@ public partial class SchedulePlayer : IDisposable
                 if (_fadeDurationSec <= 0) return; // crossfade disabled: the End callback loads the next track after the hard cut
                 if (!_transition.TryOpen()) return; // another change reaches first
 
-                _logger.LogInformation("[Schedule] Zone {Zone}: Crossfade - fade-out started", S(_zoneId));
+                _logger.LogInformation("[Schedule] Zone {Zone}: Crossfade - fade-out started", Short(_zoneId));
                 // This slides the track's own volume to 0. Since the sync sits at length minus the
                 // fade, a 3 s fade reaches silence at the track's end.
                 Bass.BASS_ChannelSlideAttribute(_currentDecode, BASSAttribute.BASS_ATTRIB_VOL, 0f, _fadeDurationSec * 1000);
@@ -660,7 +660,7 @@ public partial class SchedulePlayer : IDisposable
             // Load next track - its fade-in overlaps while the old one finishes
             _ = Task.Run(() => ChangeTrack(endedTrack));
         }
-        catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in OnFadeOutCallback", S(_zoneId)); }
+        catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in OnFadeOutCallback", Short(_zoneId)); }
     }
 
     /// <summary>
@@ -701,7 +701,7 @@ public partial class SchedulePlayer : IDisposable
         // the stream, and Release turns the second into a no-op.
         BassMix.BASS_Mixer_ChannelSetSync(outgoing, BASSSync.BASS_SYNC_MIXTIME | BASSSync.BASS_SYNC_POS, silentAt, _onFadingOutTrackEndProc, IntPtr.Zero);
         BassMix.BASS_Mixer_ChannelSetSync(outgoing, BASSSync.BASS_SYNC_MIXTIME | BASSSync.BASS_SYNC_END, 0, _onFadingOutTrackEndProc, IntPtr.Zero);
-        _logger.LogInformation("[Schedule] Zone {Zone}: Requested change - fading the playing track out, the next starts once it is silent", S(_zoneId));
+        _logger.LogInformation("[Schedule] Zone {Zone}: Requested change - fading the playing track out, the next starts once it is silent", Short(_zoneId));
         return true;
     }
 
@@ -734,7 +734,7 @@ public partial class SchedulePlayer : IDisposable
                 moveOn = MovesOnAfterFadeOut(_disposed, _queue.CurrentLeaving);
             }
 
-            _logger.LogInformation("[Schedule] Zone {Zone}: Crossfade - old track done, scheduling cleanup", S(_zoneId));
+            _logger.LogInformation("[Schedule] Zone {Zone}: Crossfade - old track done, scheduling cleanup", Short(_zoneId));
             // Freeing is deferred to a Task; the mixer callback returns at once.
             FreeStreamLater(channel);
 
@@ -746,11 +746,11 @@ public partial class SchedulePlayer : IDisposable
                 _ = Task.Run(() =>
                 {
                     var outcome = Step(TrackStep.Next);
-                    _logger.LogInformation("[Schedule] Zone {Zone}: Playing track left the playlist during a crossfade - moving on: {Outcome}", S(_zoneId), outcome.Outcome);
+                    _logger.LogInformation("[Schedule] Zone {Zone}: Playing track left the playlist during a crossfade - moving on: {Outcome}", Short(_zoneId), outcome.Outcome);
                 });
             }
         }
-        catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in OnFadingOutTrackEndCallback", S(_zoneId)); }
+        catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in OnFadingOutTrackEndCallback", Short(_zoneId)); }
     }
 
     /// <summary>Whether the playing track left the playlist (nothing is disposed).</summary>
@@ -771,9 +771,9 @@ public partial class SchedulePlayer : IDisposable
                 // The 200 ms grace lets the mixer drop the channel before it is freed.
                 Thread.Sleep(200);
                 FreeStream(stream);
-                _logger.LogDebug("[Schedule] Zone {Zone}: Crossfade - old stream freed", S(_zoneId));
+                _logger.LogDebug("[Schedule] Zone {Zone}: Crossfade - old stream freed", Short(_zoneId));
             }
-            catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: Error freeing old stream", S(_zoneId)); }
+            catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: Error freeing old stream", Short(_zoneId)); }
         });
     }
 
@@ -788,7 +788,7 @@ public partial class SchedulePlayer : IDisposable
                 // If a new track is already active on a different channel, this is stale.
                 if (channel != _currentDecode)
                 {
-                    _logger.LogDebug("[Schedule] Zone {Zone}: END sync for non-current channel {Ch} - ignoring (crossfade handled)", S(_zoneId), channel);
+                    _logger.LogDebug("[Schedule] Zone {Zone}: END sync for non-current channel {Ch} - ignoring (crossfade handled)", Short(_zoneId), channel);
                     return;
                 }
                 // The change stays open until ChangeTrack closes it in its finally block.
@@ -801,7 +801,7 @@ public partial class SchedulePlayer : IDisposable
             // SYNC_MIXTIME callback must return quickly: file I/O and decode on a Task.
             _ = Task.Run(() => ChangeTrack(endedTrack));
         }
-        catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in OnTrackEndCallback", S(_zoneId)); }
+        catch (Exception ex) { _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in OnTrackEndCallback", Short(_zoneId)); }
     }
 
     /// <summary>
@@ -841,7 +841,7 @@ public partial class SchedulePlayer : IDisposable
             if (outcome == TrackChangeOutcome.Changed) NoteMoveOffLeftList(from, now);
             // Natural track ends are logged by their callbacks; only requested steps are logged
             // here.
-            if (endedTrack == null) _logger.LogInformation("[Schedule] Zone {Zone}: track {Step} requested - {Outcome}", S(_zoneId), step, outcome);
+            if (endedTrack == null) _logger.LogInformation("[Schedule] Zone {Zone}: track {Step} requested - {Outcome}", Short(_zoneId), step, outcome);
             return new(outcome, step,
                 FromTrackId: from,
                 ToTrackId: outcome is TrackChangeOutcome.Changed or TrackChangeOutcome.Restarted ? now : null);
@@ -849,7 +849,7 @@ public partial class SchedulePlayer : IDisposable
         catch (Exception ex)
         {
             // An exception escaping here would kill the process; log it and report the failure.
-            _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in ChangeTrack", S(_zoneId));
+            _logger.LogError(ex, "[Schedule] Zone {Zone}: CRASH in ChangeTrack", Short(_zoneId));
             return new(TrackChangeOutcome.Failed, step, FromTrackId: from, ToTrackId: null);
         }
         finally { lock (_lock) _transition.Close(); }
@@ -893,7 +893,7 @@ public partial class SchedulePlayer : IDisposable
         }
         catch (Exception ex)
         {
-            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Track list refresh failed (continuing with current snapshot)", S(_zoneId));
+            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Track list refresh failed (continuing with current snapshot)", Short(_zoneId));
         }
 
         bool reorder = false;
@@ -906,7 +906,7 @@ public partial class SchedulePlayer : IDisposable
             // With force: false the queue keeps its position and only takes in the changed list.
             if (refreshed != null && _queue.Adopt(refreshed, deviceOrder, force: false))
             {
-                _logger.LogInformation("[Schedule] Zone {Zone}: Track list {Change} {Old} → {New}", S(_zoneId), DescribeListChange(keptCount, _queue.Kept.Count), keptCount, _queue.Kept.Count);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Track list {Change} {Old} → {New}", Short(_zoneId), DescribeListChange(keptCount, _queue.Kept.Count), keptCount, _queue.Kept.Count);
                 // A changed list is persisted when the rule keeps a device order.
                 reorder = _queue.DeviceOrder;
             }
@@ -916,7 +916,7 @@ public partial class SchedulePlayer : IDisposable
                 case TrackQueue.Step.Empty: return; // an empty list has no order to save
                 case TrackQueue.Step.Reshuffled:
                     reorder = true; // the saved order must carry the re-shuffle
-                    _logger.LogInformation("[Schedule] Zone {Zone}: Playlist loop - re-shuffled harmonically", S(_zoneId));
+                    _logger.LogInformation("[Schedule] Zone {Zone}: Playlist loop - re-shuffled harmonically", Short(_zoneId));
                     break;
             }
         }
@@ -1016,7 +1016,7 @@ public partial class SchedulePlayer : IDisposable
                     skipCurrent = SkipsDroppedTrack(_subMixer != 0, _transition.HasTrack(_currentDecode));
                     if (!skipCurrent) _queue.DropLeaving();
                 }
-                _logger.LogInformation("[Schedule] Zone {Zone}: Track list {Change} {Old} → {New} (live refresh)", S(_zoneId), DescribeListChange(keptCount, _queue.Kept.Count), keptCount, _queue.Kept.Count);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Track list {Change} {Old} → {New} (live refresh)", Short(_zoneId), DescribeListChange(keptCount, _queue.Kept.Count), keptCount, _queue.Kept.Count);
             }
 
             // Step runs outside _lock. It is refused when the transition does not accept a
@@ -1024,14 +1024,14 @@ public partial class SchedulePlayer : IDisposable
             if (skipCurrent)
             {
                 var outcome = Step(TrackStep.Next);
-                _logger.LogInformation("[Schedule] Zone {Zone}: Playing track left the playlist - moving on: {Outcome}", S(_zoneId), outcome.Outcome);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Playing track left the playlist - moving on: {Outcome}", Short(_zoneId), outcome.Outcome);
             }
 
             if (reorder) await _savedOrder.PersistAsync(_playlistId, _queue);
 
             if (startPlayback)
             {
-                _logger.LogInformation("[Schedule] Zone {Zone}: Tracks arrived for an empty playlist - starting playback", S(_zoneId));
+                _logger.LogInformation("[Schedule] Zone {Zone}: Tracks arrived for an empty playlist - starting playback", Short(_zoneId));
                 // A ducked zone keeps its duck level until Restore.
                 if (!_isDucked) Bass.BASS_ChannelSetAttribute(_subMixer, BASSAttribute.BASS_ATTRIB_VOL, _volume / 100f);
                 PlayCurrentTrack();
@@ -1039,7 +1039,7 @@ public partial class SchedulePlayer : IDisposable
         }
         catch (Exception ex)
         {
-            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Live track refresh failed", S(_zoneId));
+            _logger.LogWarning(ex, "[Schedule] Zone {Zone}: Live track refresh failed", Short(_zoneId));
         }
     }
 
@@ -1115,7 +1115,7 @@ public partial class SchedulePlayer : IDisposable
 
         // The warning is logged once per failing start, after the budget has been spent.
         if (started == TrackStart.Unplayable)
-            _logger.LogWarning("[Schedule] Zone {Zone}: {Limit} tracks in a row could not be played - stopped until new content or a new block", S(_zoneId), TrackFailureBudget.Limit);
+            _logger.LogWarning("[Schedule] Zone {Zone}: {Limit} tracks in a row could not be played - stopped until new content or a new block", Short(_zoneId), TrackFailureBudget.Limit);
 
         return started;
     }
@@ -1160,7 +1160,7 @@ public partial class SchedulePlayer : IDisposable
         // An empty file is unusable the same as a missing one.
         if (TrackFileRepair.IsUnusable(TrackFileRepair.LengthOf(track.LocalPath)))
         {
-            _logger.LogWarning("[Schedule] Zone {Zone}: File missing or empty: {Title}", S(_zoneId), track.Title);
+            _logger.LogWarning("[Schedule] Zone {Zone}: File missing or empty: {Title}", Short(_zoneId), track.Title);
             // Missing and empty files count as failures, so the budget skips past them.
             return TrackStart.Unplayable;
         }
@@ -1181,7 +1181,7 @@ public partial class SchedulePlayer : IDisposable
 
         if (newStream == 0)
         {
-            _logger.LogWarning("[Schedule] Zone {Zone}: Cannot decode '{Title}': {Error}", S(_zoneId), track.Title, Bass.BASS_ErrorGetCode());
+            _logger.LogWarning("[Schedule] Zone {Zone}: Cannot decode '{Title}': {Error}", Short(_zoneId), track.Title, Bass.BASS_ErrorGetCode());
             return TrackStart.Unplayable;
         }
 
@@ -1197,7 +1197,7 @@ public partial class SchedulePlayer : IDisposable
 
         if (!BassMix.BASS_Mixer_StreamAddChannel(_subMixer, newStream, BASSFlag.BASS_DEFAULT))
         {
-            _logger.LogError("[Schedule] Zone {Zone}: Failed to add track to mixer: {Error}", S(_zoneId), Bass.BASS_ErrorGetCode());
+            _logger.LogError("[Schedule] Zone {Zone}: Failed to add track to mixer: {Error}", Short(_zoneId), Bass.BASS_ErrorGetCode());
             // The stream never reached the mixer, so freeing it is enough.
             Bass.BASS_StreamFree(newStream);
             return TrackStart.Halted;
@@ -1257,7 +1257,7 @@ public partial class SchedulePlayer : IDisposable
         _currentEndSync = BassMix.BASS_Mixer_ChannelSetSync(newStream,
             BASSSync.BASS_SYNC_MIXTIME | BASSSync.BASS_SYNC_END, 0, _onTrackEndProc, IntPtr.Zero);
 
-        _logger.LogInformation("[Schedule] Zone {Zone}: ▶ {Title} - {Artist} [{Index}/{Total}]", S(_zoneId), track.Title, track.Artist, _queue.Index + 1, _queue.Count);
+        _logger.LogInformation("[Schedule] Zone {Zone}: ▶ {Title} - {Artist} [{Index}/{Total}]", Short(_zoneId), track.Title, track.Artist, _queue.Index + 1, _queue.Count);
 
         // The look-ahead is read again after every start, since the current list may have changed.
         LookAhead();
@@ -1294,14 +1294,14 @@ public partial class SchedulePlayer : IDisposable
         var subMixer = BassMix.BASS_Mixer_StreamCreate(44100, 2, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_NONSTOP);
         if (subMixer == 0)
         {
-            logger.LogError("[{Tag}] Zone {Zone}: Sub-mixer create failed: {Error}", tag, S(zoneId), Bass.BASS_ErrorGetCode());
+            logger.LogError("[{Tag}] Zone {Zone}: Sub-mixer create failed: {Error}", tag, Short(zoneId), Bass.BASS_ErrorGetCode());
             return 0;
         }
 
         // The MATRIX flag is required for the later BASS_Mixer_ChannelSetMatrix calls to apply.
         if (!BassMix.BASS_Mixer_StreamAddChannel(masterMixer, subMixer, BASSFlag.BASS_MIXER_MATRIX))
         {
-            logger.LogError("[{Tag}] Zone {Zone}: Failed to add to master: {Error}", tag, S(zoneId), Bass.BASS_ErrorGetCode());
+            logger.LogError("[{Tag}] Zone {Zone}: Failed to add to master: {Error}", tag, Short(zoneId), Bass.BASS_ErrorGetCode());
             Bass.BASS_StreamFree(subMixer);
             return 0;
         }
@@ -1349,7 +1349,7 @@ public partial class SchedulePlayer : IDisposable
         if (resumeAt is null && await LoopStartLoggedAsync() is { } start)
         {
             if (start.List != playlistId)
-                _logger.LogInformation("[Schedule] Zone {Zone}: Loop starts with playlist {Playlist}", S(_zoneId), S(start.List));
+                _logger.LogInformation("[Schedule] Zone {Zone}: Loop starts with playlist {Playlist}", Short(_zoneId), Short(start.List));
             (playlistId, shuffle, resumeAfterTrackId) = start;
         }
 
@@ -1363,7 +1363,7 @@ public partial class SchedulePlayer : IDisposable
         // With nothing downloaded, the caller's finally block closes the change the hold opened.
         if (_queue.Count == 0)
         {
-            _logger.LogWarning("[Schedule] Zone {Zone}: No downloaded tracks for playlist {Playlist}", S(_zoneId), S(playlistId));
+            _logger.LogWarning("[Schedule] Zone {Zone}: No downloaded tracks for playlist {Playlist}", Short(_zoneId), Short(playlistId));
             return TrackStart.Halted;
         }
 
@@ -1372,28 +1372,28 @@ public partial class SchedulePlayer : IDisposable
             : null;
 
         // Arrange the round from the saved order and the resume track.
-        var (arrangement, saved) = _queue.Arrange(deviceOrder, resumeAfterTrackId);
+        var (arrangement, resumed) = _queue.Arrange(deviceOrder, resumeAfterTrackId);
         switch (arrangement)
         {
             case TrackQueue.Arrangement.Saved:
                 // On Saved, deviceOrder is non-null, since the arrangement came from it.
-                _logger.LogInformation("[Schedule] Zone {Zone}: Applied persisted shuffle order ({Saved} saved, {Current} current tracks)", S(_zoneId), deviceOrder!.Count, _queue.Count);
-                if (saved) _logger.LogInformation("[Schedule] Zone {Zone}: Resuming at {Idx}/{Total} (persisted shuffle order)", S(_zoneId), _queue.Index + 1, _queue.Count);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Applied persisted shuffle order ({Saved} saved, {Current} current tracks)", Short(_zoneId), deviceOrder!.Count, _queue.Count);
+                if (resumed) _logger.LogInformation("[Schedule] Zone {Zone}: Resuming at {Idx}/{Total} (persisted shuffle order)", Short(_zoneId), _queue.Index + 1, _queue.Count);
                 break;
             case TrackQueue.Arrangement.FreshShuffle:
                 await _savedOrder.PersistAsync(playlistId, _queue); // fresh shuffle, save it for resume
-                _logger.LogInformation("[Schedule] Zone {Zone}: Fresh harmonic shuffle - {Count} tracks", S(_zoneId), _queue.Count);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Fresh harmonic shuffle - {Count} tracks", Short(_zoneId), _queue.Count);
                 break;
             case TrackQueue.Arrangement.Merged:
                 await _savedOrder.PersistAsync(playlistId, _queue);
-                _logger.LogInformation("[Schedule] Zone {Zone}: Content changed while the zone did not play - the rest re-ordered from the resume track, going on at {Idx}/{Total}", S(_zoneId), _queue.Index + 1, _queue.Count);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Content changed while the zone did not play - the rest re-ordered from the resume track, going on at {Idx}/{Total}", Short(_zoneId), _queue.Index + 1, _queue.Count);
                 break;
             case TrackQueue.Arrangement.Reshuffled:
                 await _savedOrder.PersistAsync(playlistId, _queue); // a freshly shuffled order is saved, like any other
-                _logger.LogInformation("[Schedule] Zone {Zone}: Resumed past the last track - re-shuffled harmonically ({Count} tracks)", S(_zoneId), _queue.Count);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Resumed past the last track - re-shuffled harmonically ({Count} tracks)", Short(_zoneId), _queue.Count);
                 break;
             case TrackQueue.Arrangement.Catalog:
-                if (saved) _logger.LogInformation("[Schedule] Zone {Zone}: Resuming at {Idx}/{Total}", S(_zoneId), _queue.Index + 1, _queue.Count);
+                if (resumed) _logger.LogInformation("[Schedule] Zone {Zone}: Resuming at {Idx}/{Total}", Short(_zoneId), _queue.Index + 1, _queue.Count);
                 break;
         }
 
@@ -1404,13 +1404,13 @@ public partial class SchedulePlayer : IDisposable
             if (_queue.ContinueAt(at.Track, at.AtSec) is { } atSec)
             {
                 _startAtSec = atSec;
-                _logger.LogInformation("[Schedule] Zone {Zone}: Continuing {Idx}/{Total} at {Pos}s (output returned)", S(_zoneId), _queue.Index + 1, _queue.Count, _startAtSec);
+                _logger.LogInformation("[Schedule] Zone {Zone}: Continuing {Idx}/{Total} at {Pos}s (output returned)", Short(_zoneId), _queue.Index + 1, _queue.Count, _startAtSec);
                 if (newRound)
                 {
                     // The shuffle rule changed off the air: a new round, the continued track first.
                     _queue.NewRound(shuffle, catalog: null, keepCurrent: true);
                     if (_queue.DeviceOrder) await _savedOrder.PersistAsync(playlistId, _queue);
-                    _logger.LogInformation("[Schedule] Zone {Zone}: Shuffle rule changed while the output was gone - new round ({Rule}), the continued track first", S(_zoneId), shuffle);
+                    _logger.LogInformation("[Schedule] Zone {Zone}: Shuffle rule changed while the output was gone - new round ({Rule}), the continued track first", Short(_zoneId), shuffle);
                 }
             }
         }
@@ -1453,7 +1453,7 @@ public partial class SchedulePlayer : IDisposable
         // The flag is set first, so SetVolume stops touching the mixer mid-slide.
         _isDucked = true;
         SlideTo(duckVolume, fadeDurationMs);
-        _logger.LogInformation("[Schedule] Zone {Zone}: Ducking to {Vol}%", S(_zoneId), duckVolume);
+        _logger.LogInformation("[Schedule] Zone {Zone}: Ducking to {Vol}%", Short(_zoneId), duckVolume);
     }
 
     /// <summary>Slides the zone to a volume. A non-positive duration jumps instead of sliding.</summary>
@@ -1482,7 +1482,7 @@ public partial class SchedulePlayer : IDisposable
         _isDucked = true;
         Bass.BASS_ChannelSetAttribute(_subMixer,
             BASSAttribute.BASS_ATTRIB_VOL, duckVolume / 100f);
-        _logger.LogInformation("[Schedule] Zone {Zone}: Starting ducked at {Vol}%", S(_zoneId), duckVolume);
+        _logger.LogInformation("[Schedule] Zone {Zone}: Starting ducked at {Vol}%", Short(_zoneId), duckVolume);
     }
 
     /// <param name="fadeDurationMs">Ducking restore fade.</param>
@@ -1493,7 +1493,7 @@ public partial class SchedulePlayer : IDisposable
         _isDucked = false;
         // The slide targets the latest _volume, including any value set while ducked.
         SlideTo(_volume, fadeDurationMs);
-        _logger.LogInformation("[Schedule] Zone {Zone}: Restoring volume", S(_zoneId));
+        _logger.LogInformation("[Schedule] Zone {Zone}: Restoring volume", Short(_zoneId));
     }
 
     /// <summary>

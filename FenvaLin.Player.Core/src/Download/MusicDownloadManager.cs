@@ -215,10 +215,10 @@ public class MusicDownloadManager : QueuedDownloadManager
                     .Where(t => neededTrackIds.Contains(t.Id) && t.LocalPath != null)
                     .Select(t => new { t.Id, t.LocalPath })
                     .ToListAsync(ct);
-                var held = ownedFiles.ToDictionary(t => t.Id, t => Path.GetFileName(t.LocalPath!));
+                var fileNames = ownedFiles.ToDictionary(t => t.Id, t => Path.GetFileName(t.LocalPath!));
                 // A wanted track with no recorded path is expected under its id as the file name;
                 // one with a path keeps that file, which may carry a replacement name.
-                neededFiles = neededTrackIds.Select(id => held.TryGetValue(id, out var file) ? file : id.ToString()).ToHashSet();
+                neededFiles = neededTrackIds.Select(id => fileNames.TryGetValue(id, out var file) ? file : id.ToString()).ToHashSet();
             }
 
             var files = Directory.GetFiles(FilesDirectory);

@@ -59,7 +59,7 @@ public static class BlockHearing
         FenvaLin.Player.Localization.ILocalizationService loc)
     {
         var s = loc.Current.Player.Schedule.Schedule;
-        var priority = new Stretches();
+        var inTurn = new Stretches();
         var sharedPlaylist = new Stretches();
         var notHeard = new Stretches();
         var heardMinutes = 0;
@@ -74,7 +74,7 @@ public static class BlockHearing
                     heardMinutes += sg.EndMinute - sg.StartMinute;
                     var with = sg.Heard.Where(h => h != block).ToList();
                     if (with.Count > 0)
-                        priority.Add(with, day, sg);
+                        inTurn.Add(with, day, sg);
                     continue;
                 }
 
@@ -106,16 +106,16 @@ public static class BlockHearing
 
         var result = new List<ScheduleHearLine>();
 
-        foreach (var (who, parts) in priority.Groups())
+        foreach (var (who, parts) in inTurn.Groups())
         {
             // A soft block simply yields sound to an in-turn block; calling that "all"
             // would say it is heard here too. Only in-turn blocks are guaranteed a turn.
-            var speaker = block.HasPriority && who.All(w => w.HasPriority)
+            var prioritySuffix = block.HasPriority && who.All(w => w.HasPriority)
                 ? (who.Count == 1 ? s.HearBothPriority : s.HearAllPriority) : "";
             result.Add(new ScheduleHearLine(ScheduleHearKind.InTurn,
                 string.Format(s.HearInTurnFormat,
                     JoinNames(loc, who.Select(b => NameOf(b, loc))),
-                    speaker, PartsText(loc, parts))));
+                    prioritySuffix, PartsText(loc, parts))));
         }
         foreach (var (who, parts) in sharedPlaylist.Groups())
             result.Add(new ScheduleHearLine(ScheduleHearKind.SamePlaylist, string.Format(

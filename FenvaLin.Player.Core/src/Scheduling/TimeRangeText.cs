@@ -48,9 +48,9 @@ public static class TimeRangeText
     public static string OfWindow(Player_Schedule_ScheduleScope s, string start, string end)
     {
         // An unreadable column falls back to 00:00, so two unreadable columns render as all day.
-        var a = TimeOnly.TryParse(start, CultureInfo.InvariantCulture, out var x) ? x : TimeOnly.MinValue;
-        var b = TimeOnly.TryParse(end, CultureInfo.InvariantCulture, out var z) ? z : TimeOnly.MinValue;
-        return Of(s, a, b, DefaultSeparator);
+        var startTime = TimeOnly.TryParse(start, CultureInfo.InvariantCulture, out var parsedStart) ? parsedStart : TimeOnly.MinValue;
+        var endTime = TimeOnly.TryParse(end, CultureInfo.InvariantCulture, out var parsedEnd) ? parsedEnd : TimeOnly.MinValue;
+        return Of(s, startTime, endTime, DefaultSeparator);
     }
 
     /// <summary>The wire arrives as minutes since midnight, with 1440 standing for 24:00.</summary>

@@ -90,8 +90,8 @@ public static class ZoneDecision
 
         // A held playlist inside the loop retargets only on a shuffle change for that entry;
         // otherwise on a different playlist or rule.
-        var patched = target.Loop.FirstOrDefault(t => t.PlaylistId == hold.PlaylistId);
-        var keepTarget = patched is null ? hold.PlaylistId != play.PlaylistId || RuleChanged(hold.Shuffle, play.Shuffle) : RuleChanged(hold.Shuffle, patched.Shuffle);
+        var heldEntry = target.Loop.FirstOrDefault(t => t.PlaylistId == hold.PlaylistId);
+        var keepTarget = heldEntry is null ? hold.PlaylistId != play.PlaylistId || RuleChanged(hold.Shuffle, play.Shuffle) : RuleChanged(hold.Shuffle, heldEntry.Shuffle);
         return new ZoneActions
         {
             Pause = situation.Paused && !hold.Paused,
@@ -118,14 +118,14 @@ public static class ZoneDecision
         }
 
         // The stream stays; a new round starts only if its loop entry asks for another rule.
-        var locus = target.Loop.FirstOrDefault(t => t.PlaylistId == stream.PlaylistId);
+        var streamEntry = target.Loop.FirstOrDefault(t => t.PlaylistId == stream.PlaylistId);
 
         return new ZoneActions
         {
             Resume = paused,
             SetVolume = stream.Volume != situation.Volume ? situation.Volume : null,
-            NewRound = locus is not null && RuleChanged(stream.Shuffle, locus.Shuffle)
-                ? new ZoneRound(locus.Shuffle, locus.RuleChangeCutsTrack)
+            NewRound = streamEntry is not null && RuleChanged(stream.Shuffle, streamEntry.Shuffle)
+                ? new ZoneRound(streamEntry.Shuffle, streamEntry.RuleChangeCutsTrack)
                 : null,
         };
     }

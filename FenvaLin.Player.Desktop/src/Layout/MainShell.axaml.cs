@@ -402,6 +402,6 @@ public partial class MainShell : UserControl
             c.Connected, c.Disconnected, connectedFor);
         ConnectionBadgeText.Text = badge.Label;
         // The "off" class swaps the pill, its dot and its text to the error brushes.
-        ConnectionPill.Classes.Set("off", !badge.Connected);
+        ConnectionPill.Classes.Set(ConnectionBadge.OffClass, !badge.Connected);
     }
 }

@@ -405,13 +405,13 @@ public sealed class ActivityPresenter
     private string DayHeader(DateTime day)
     {
         CultureInfo culture = LanguageCulture.For(loc);
-        var n = day.ToString("ddd d MMM", culture);
+        var dateText = day.ToString("ddd d MMM", culture);
         // Both values are local dates, so Days counts whole calendar days.
         var label = (Today - day).Days switch
         {
-            0 => Text.Today + " · " + n,
-            1 => Text.Yesterday + " · " + n,
-            _ => n,
+            0 => Text.Today + " · " + dateText,
+            1 => Text.Yesterday + " · " + dateText,
+            _ => dateText,
         };
         // The screen writes day headers in capitals, cased for the screen's language.
         return LanguageCulture.ToUpper(label, culture);
@@ -428,7 +428,7 @@ public sealed class ActivityPresenter
     {
         var list = new List<Entry>();
         Entry? missRun = null;
-        Entry? referenceRun = null;
+        Entry? announcementRun = null;
 
         foreach (ActivityFeedEvent e in events)
         {
@@ -446,7 +446,7 @@ public sealed class ActivityPresenter
                     missRun = new Entry(e);
                     // A miss ends any announcement fold, so the same announcement played after a
                     // miss starts a new row.
-                    referenceRun = null;
+                    announcementRun = null;
                     list.Add(missRun);
                 }
             }
@@ -465,26 +465,26 @@ public sealed class ActivityPresenter
                 {
                     // The same announcement played in several zones logs one event per zone; those within
                     // SameFire of each other become one row listing the zones.
-                    if (referenceRun != null && SameAnnouncement(referenceRun.Newest, e) && referenceRun.Oldest.Timestamp - e.Timestamp <= SameFire)
+                    if (announcementRun != null && SameAnnouncement(announcementRun.Newest, e) && announcementRun.Oldest.Timestamp - e.Timestamp <= SameFire)
                     {
-                        referenceRun.Count++;
-                        referenceRun.Oldest = e;
-                        if (!string.IsNullOrEmpty(e.ZoneName) && !referenceRun.Zones.Contains(e.ZoneName!))
+                        announcementRun.Count++;
+                        announcementRun.Oldest = e;
+                        if (!string.IsNullOrEmpty(e.ZoneName) && !announcementRun.Zones.Contains(e.ZoneName!))
                         {
-                            referenceRun.Zones.Add(e.ZoneName!);
+                            announcementRun.Zones.Add(e.ZoneName!);
                         }
                     }
                     else
                     {
-                        referenceRun = new Entry(e);
-                        list.Add(referenceRun);
+                        announcementRun = new Entry(e);
+                        list.Add(announcementRun);
                     }
                 }
                 else
                 {
                     // Anything other than a miss, a track or a played announcement ends the
                     // announcement fold.
-                    referenceRun = null;
+                    announcementRun = null;
                     list.Add(new Entry(e));
                 }
             }
@@ -552,12 +552,12 @@ public sealed class ActivityPresenter
         }
 
         // Each track keeps its own row, used as the children when the run is opened.
-        var begins = run.Select(RowOf).ToList();
+        var trackRows = run.Select(RowOf).ToList();
 
         // A single track is shown as its own row, never as a run of one.
         if (run.Count == 1)
         {
-            yield return begins[0];
+            yield return trackRows[0];
             run.Clear();
             yield break;
         }
@@ -576,7 +576,7 @@ public sealed class ActivityPresenter
             "", false, false, false,
             true,
             opened,
-            opened ? new ViewList<ActivityRow>(begins) : new ViewList<ActivityRow>());
+            opened ? new ViewList<ActivityRow>(trackRows) : new ViewList<ActivityRow>());
         run.Clear();
     }
 

@@ -33,7 +33,7 @@ public sealed class NowPlayingPresenter
     public NowPlayingHero Hero(SyncState state, int zoneCount, int playingCount, bool playbackBlocked)
     {
         var hero = _loc.Current.Player.Playback.Hero;
-        var shellHero = _loc.Current.Player.Schedule.Hero;
+        var scheduleHero = _loc.Current.Player.Schedule.Hero;
         if (zoneCount == 0) return new NowPlayingHero(hero.NoZones, hero.WaitingForZones);
 
         // Billing/blocked playback: counts reflect the blocked stance, not configured playback.
@@ -56,13 +56,13 @@ public sealed class NowPlayingPresenter
         // The countdown runs from now to the start. For example, a start at 21:30 seen at 19:05
         // reads as 2 hours 25 minutes.
         if (nextFire is { } at)
-            return new NowPlayingHero(string.Format(shellHero.MusicStartsAt, at.ToString("HH:mm")),
-                                      string.Format(shellHero.InTimeRemaining, Duration(at - LocalNow)));
+            return new NowPlayingHero(string.Format(scheduleHero.MusicStartsAt, at.ToString("HH:mm")),
+                                      string.Format(scheduleHero.InTimeRemaining, Duration(at - LocalNow)));
         // This is reached only when no playable block starts later today.
         var nextBroadcast = NextBroadcast(state, LocalNow);
         return nextBroadcast is { } nb
-            ? new NowPlayingHero(shellHero.NextBroadcastTitle, FormatNextBroadcast(nb))
-            : new NowPlayingHero(shellHero.QuietHours, shellHero.NoMoreToday);
+            ? new NowPlayingHero(scheduleHero.NextBroadcastTitle, FormatNextBroadcast(nb))
+            : new NowPlayingHero(scheduleHero.QuietHours, scheduleHero.NoMoreToday);
     }
 
     // Uses the single shared runtime interpretation (no per-presenter duplicate).
@@ -154,12 +154,12 @@ public sealed class NowPlayingPresenter
 
     private string FormatNextBroadcast((DateTime At, string Label) nb)
     {
-        var shellHero = _loc.Current.Player.Schedule.Hero;
+        var scheduleHero = _loc.Current.Player.Schedule.Hero;
         var day = LocalizedDayLabel(nb.At);
         var time = nb.At.ToString("HH:mm");
         return string.IsNullOrEmpty(nb.Label)
-            ? string.Format(shellHero.NextBroadcastTimeFormat, day, time)
-            : string.Format(shellHero.NextBroadcastFormat, day, time, nb.Label);
+            ? string.Format(scheduleHero.NextBroadcastTimeFormat, day, time)
+            : string.Format(scheduleHero.NextBroadcastFormat, day, time, nb.Label);
     }
 
     /// <summary>Localized "Tomorrow" / just the weekday for further out —
@@ -194,7 +194,7 @@ public sealed class NowPlayingPresenter
     public IEnumerable<TodayBlockRowViewModel> TodayRows(SyncState state, int max)
     {
         var now = _clock.GetUtcNow();
-        var shellScheduleCard = _loc.Current.Player.Schedule.Schedule;
+        var scheduleTexts = _loc.Current.Player.Schedule.Schedule;
 
         // Current broadcast highlight: use the configured active-state label.
         var activeLabel = _loc.Current.Player.Schedule.WorkingHours.Active;
@@ -206,9 +206,9 @@ public sealed class NowPlayingPresenter
             .Take(max)
             .Select(t => new TodayBlockRowViewModel
             {
-                TimeRangeText = TimeRangeText.Of(shellScheduleCard, t.Block.StartTime, t.Block.EndTime, " - "),
+                TimeRangeText = TimeRangeText.Of(scheduleTexts, t.Block.StartTime, t.Block.EndTime, " - "),
                 PlaylistName = !string.IsNullOrEmpty(t.Block.Label) ? t.Block.Label! :
-                               !string.IsNullOrEmpty(t.Block.PlaylistName) ? t.Block.PlaylistName! : shellScheduleCard.BlockFallback,
+                               !string.IsNullOrEmpty(t.Block.PlaylistName) ? t.Block.PlaylistName! : scheduleTexts.BlockFallback,
                 ZoneName = state.Zones.TryGetValue(t.Block.ZoneId, out var zone) ? zone.Name : "",
                 // Current broadcast highlight: only where the block's current occurrence started
                 // on this part's start day.

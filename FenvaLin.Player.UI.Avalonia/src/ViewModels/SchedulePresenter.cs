@@ -617,8 +617,8 @@ public sealed class SchedulePresenter
                 int end = Math.Min(seg.EndMinute, part.EndMinute);
                 if (runs.Count > 0 && runs[^1].Kind == kind && runs[^1].End == start)
                 {
-                    (int PS, _, SchedulePieceKind PK) = runs[^1];
-                    runs[^1] = (PS, end, PK);
+                    (int previousStart, _, SchedulePieceKind previousKind) = runs[^1];
+                    runs[^1] = (previousStart, end, previousKind);
                 }
                 else
                 {
@@ -636,12 +636,12 @@ public sealed class SchedulePresenter
 
         string name = NameOf(b);
         string range = Range(part.StartMinute, part.EndMinute);
-        var apart = runs.Where(static r => r.Kind == SchedulePieceKind.NotHeard).ToList();
-        var gone = runs.Where(static r => r.Kind == SchedulePieceKind.OutOfHours).ToList();
+        var notHeardRuns = runs.Where(static r => r.Kind == SchedulePieceKind.NotHeard).ToList();
+        var outOfHoursRuns = runs.Where(static r => r.Kind == SchedulePieceKind.OutOfHours).ToList();
         // All not heard means active, with at least one not-heard piece and no heard piece.
         // Out-of-hours pieces may still be present.
-        bool allApart = b.IsActive && apart.Count > 0 && runs.All(r => r.Kind != SchedulePieceKind.Heard);
-        string notHeardRanges = string.Join(", ", apart.Select(r => Range(r.Start, r.End)));
+        bool allNotHeard = b.IsActive && notHeardRuns.Count > 0 && runs.All(r => r.Kind != SchedulePieceKind.Heard);
+        string notHeardRanges = string.Join(", ", notHeardRuns.Select(r => Range(r.Start, r.End)));
         var sentence = new List<string> { b.HasPriority ? name + ", " + s.Priority : name, range };
         if (!b.IsActive)
         {
@@ -653,28 +653,28 @@ public sealed class SchedulePresenter
             sentence.Add(string.Format(s.TipInTurnFormat, JoinNames(inTurn.Select(NameOf))));
         }
 
-        if (apart.Count > 0)
+        if (notHeardRuns.Count > 0)
         {
             sentence.Add(PriorityText(s.HearNotHeardFormat, s.HearNotHeardManyFormat, notHeardRanges, notHeard));
         }
 
         // The plain out-of-hours note is used only when every piece is out of hours. The
         // runs.Count check keeps a block with no pieces from getting it.
-        if (gone.Count == runs.Count && runs.Count > 0)
+        if (outOfHoursRuns.Count == runs.Count && runs.Count > 0)
         {
             sentence.Add(s.OutOfHours);
         }
-        else if (gone.Count > 0)
+        else if (outOfHoursRuns.Count > 0)
         {
-            sentence.Add(string.Format(s.OutOfHoursRangesFormat, string.Join(", ", gone.Select(r => Range(r.Start, r.End)))));
+            sentence.Add(string.Format(s.OutOfHoursRangesFormat, string.Join(", ", outOfHoursRuns.Select(r => Range(r.Start, r.End)))));
         }
 
         return new ScheduleBar(
             Lane: lane, LeftPercent: Percent(part.StartMinute), WidthPercent: Percent(part.EndMinute - part.StartMinute),
             Name: name, Range: range,
-            NotHeard: apart.Count == 0 ? "" : allApart ? s.NotHeard : string.Format(s.NotHeardRangesFormat, notHeardRanges),
+            NotHeard: notHeardRuns.Count == 0 ? "" : allNotHeard ? s.NotHeard : string.Format(s.NotHeardRangesFormat, notHeardRanges),
             Tip: Join(sentence.ToArray()), ShowRange: (part.EndMinute - part.StartMinute) >= MinutesForRange,
-            HasPriority: b.HasPriority, IsPaused: !b.IsActive, IsAllNotHeard: allApart,
+            HasPriority: b.HasPriority, IsPaused: !b.IsActive, IsAllNotHeard: allNotHeard,
             Tint: tint, Edge: edge, Pieces: new ViewList<ScheduleBarPiece>(pieces));
     }
 

@@ -74,12 +74,12 @@ public sealed class ScheduleViewModel : ObservableObject, IDisposable
         _lastMusic = progress.Latest(MusicStream);
         _loc = loc;
         _logger = logger;
-        var clkImpl = clock ?? TimeProvider.System;
-        _presenter = new SchedulePresenter(loc, clkImpl);
+        var timeProvider = clock ?? TimeProvider.System;
+        _presenter = new SchedulePresenter(loc, timeProvider);
         Labels = loc.Current.Player.Schedule.Schedule;
         AnnouncementLabels = loc.Current.Player.Announcement.Announcement;
         AnnouncementsTitle = loc.Current.Player.Sync.Downloads.Announcements;
-        Prayer = new PrayerTimelineViewModel(clkImpl);
+        Prayer = new PrayerTimelineViewModel(timeProvider);
 
         // Filled from the clock and the sync state before any read, so the page binds to real
         // values rather than nulls while the first read runs.

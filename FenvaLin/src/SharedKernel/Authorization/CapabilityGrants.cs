@@ -8,11 +8,7 @@ namespace FenvaLin.SharedKernel.Authorization;
 /// </summary>
 public static class CapabilityGrants
 {
-    /// <summary>
-    /// O must stay equal to OrganizationRoles.Owner. IsGranted compares role names ordinally, so
-    /// any spelling or case difference silently drops every owner grant.
-    /// </summary>
-    private const string O = "owner", A = OrganizationRoles.Admin, M = OrganizationRoles.Manager, V = OrganizationRoles.Viewer,
+    private const string O = OrganizationRoles.Owner, A = OrganizationRoles.Admin, M = OrganizationRoles.Manager, V = OrganizationRoles.Viewer,
         Super = PlatformRoles.SuperAdmin, Customer = PlatformRoles.CustomerAdmin, Billing = PlatformRoles.BillingAdmin,
         Support = PlatformRoles.Support, Catalog = PlatformRoles.CatalogAdmin;
 
