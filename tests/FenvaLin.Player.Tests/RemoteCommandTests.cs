@@ -50,7 +50,7 @@ public class RemoteCommandTests
     }
 
     [Fact]
-    public async Task Zone_commands_pause_resume_set_the_volume_of_skip_and_stop_a_zones_stream_and_its_status_follows()
+    public async Task Zone_commands_pause_resume_skip_stop_and_set_the_volume_of_a_zones_stream_and_its_status_follows()
     {
         await using var backend = await BackendHost.StartAsync(paid: true);
         var player = await PlaybackSupport.PairAndStartAsync(backend, QuickDownloads);
