@@ -112,6 +112,12 @@ public sealed class PlayerHost : IDisposable
         }
     }
 
-    /// <summary>The schedule engine disposes only asynchronously, so the provider must too.</summary>
-    public void Dispose() => (Services as IAsyncDisposable)?.DisposeAsync().AsTask().GetAwaiter().GetResult();
+    /// <summary>
+    /// The schedule engine disposes only asynchronously, so the provider must too. It runs off the
+    /// calling thread: blocking a headless UI thread on continuations that resume on it would hang.
+    /// </summary>
+    public void Dispose() => Task.Run(async () =>
+    {
+        if (Services is IAsyncDisposable services) await services.DisposeAsync();
+    }).GetAwaiter().GetResult();
 }
