@@ -582,7 +582,7 @@ public class MqttService : IMqttService, IDisposable
 
         lock (_reconnectLock)
         {
-            if (_stopRequested || _connectingGeneration != _connectionGeneration || !_mqttClient.IsConnected)
+            if (IsSuperseded(_connectingGeneration) || !_mqttClient.IsConnected)
             {
                 return;
             }

@@ -347,7 +347,7 @@ public sealed class LiveTimelineViewModel : ObservableObject, IDisposable
                 // = 12.5%.
                 var left = ((startMinute / 60.0) - _minHour) * 100 / _totalHours;
                 var width = ((endMinute - startMinute) / 60.0) * 100 / _totalHours;
-                var name = !string.IsNullOrEmpty(b.Label) ? b.Label : b.PlaylistName ?? fallback;
+                var name = ZoneListNames.NameOf(b, fallback);
                 zone.Blocks.Add(new TimelineBlockViewModel
                 {
                     PlaylistId = b.PlaylistId,
@@ -386,7 +386,7 @@ public sealed class LiveTimelineViewModel : ObservableObject, IDisposable
                 Legend.Add(new TimelineLegendItemViewModel
                 {
                     Color = SolidColorBrush.Parse(ColorOf(b)),
-                    Name = !string.IsNullOrEmpty(b.Label) ? b.Label : b.PlaylistName ?? playlistFallback
+                    Name = ZoneListNames.NameOf(b, playlistFallback)
                 });
             }
         }
