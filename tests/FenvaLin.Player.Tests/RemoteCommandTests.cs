@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using FenvaLin.Player.Core.Control;
+using FenvaLin.Player.Core.Data;
 using FenvaLin.Player.Core.Delivery;
 using FenvaLin.Player.Core.Device;
 using FenvaLin.Player.Core.Mqtt;
@@ -11,6 +12,7 @@ using FenvaLin.Player.Core.Sync;
 using FenvaLin.Player.Host.Shell;
 using FenvaLin.Player.Tests.Support;
 using static FenvaLin.Player.Tests.Support.StandInData;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Un4seen.Bass;
 
@@ -242,6 +244,15 @@ public class RemoteCommandTests
             var reports = await RemoteCommandSupport.ReportsAsync(backend, twice.ToString());
             Assert.Equal(["received", "applied"], reports.Select(r => r["stage"]!.GetValue<string>()));
             Assert.Equal(devices + 1, (await backend.RecordsAsync("sound-devices")).Count);
+
+            // A store failure other than a repeat is no repeat: with the reports' table gone, a
+            // fresh command still runs, untracked.
+            using (var scope = player.Get<IServiceScopeFactory>().CreateScope())
+                await scope.ServiceProvider.GetRequiredService<PlayerDbContext>().Database.ExecuteSqlRawAsync("DROP TABLE \"DeliveryReports\"");
+            await RemoteCommandSupport.PublishCommandAsync(backend, playerId,
+                RemoteCommandSupport.Command("play", Guid.NewGuid(), parameters: new { zone_id = MainFloor }));
+            await PlayerHost.WaitUntil(() => !player.Get<ZoneStateStore>().Get(MainFloor).Paused,
+                TimeSpan.FromSeconds(10), "the untracked resume");
         }
         finally
         {

@@ -1,5 +1,6 @@
 using FenvaLin.Player.Core.Data;
 using FenvaLin.Player.Core.Data.Entities;
+using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -87,15 +88,15 @@ public sealed class DeliveryStore
         db.InboxMessages.Add(message);
         if (reports.Count > 0) db.DeliveryReports.AddRange(reports);
 
-        // Any DbUpdateException on this save is reported as a duplicate, not only the unique-index
-        // clash.
+        // Only the unique-index clash on CommandId is reported as a duplicate; any other failure
+        // reaches the caller.
         try
         {
             await db.SaveChangesAsync(ct);
             // SaveChanges fills in the generated Id.
             return message.Id;
         }
-        catch (DbUpdateException)
+        catch (DbUpdateException ex) when (ex.InnerException is SqliteException { SqliteExtendedErrorCode: SQLitePCL.raw.SQLITE_CONSTRAINT_UNIQUE })
         {
             // The window between the AnyAsync check and the insert is closed by the unique
             // index on CommandId; whichever loses that race is treated as a duplicate.
