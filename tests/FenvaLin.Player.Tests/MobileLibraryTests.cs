@@ -79,7 +79,7 @@ public class MobileLibraryTests
     public async Task Pairing_shows_the_stand_ins_code_and_once_paired_and_synced_the_paired_notice()
     {
         await using var backend = await BackendHost.StartAsync();
-        using var player = PlayerHost.Create(backend);
+        await using var player = PlayerHost.Create(backend);
         using var shown = new ShownRoot(new TestMobileHead());
         shown.Root.ShowPairing();
         var page = Assert.IsType<PairingMobilePage>(shown.Current);

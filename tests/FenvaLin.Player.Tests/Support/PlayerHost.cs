@@ -18,7 +18,7 @@ namespace FenvaLin.Player.Tests.Support;
 /// Bootstrap itself reads the process-wide configuration once, so tests that need their own
 /// folders build through here; DesktopStartTests go through Bootstrap.Build itself.
 /// </summary>
-public sealed class PlayerHost : IDisposable
+public sealed class PlayerHost : IDisposable, IAsyncDisposable
 {
     public IServiceProvider Services { get; }
     public string Folder { get; }
@@ -114,10 +114,16 @@ public sealed class PlayerHost : IDisposable
 
     /// <summary>
     /// The schedule engine disposes only asynchronously, so the provider must too. It runs off the
-    /// calling thread: blocking a headless UI thread on continuations that resume on it would hang.
+    /// calling thread; a headless UI test awaits <see cref="DisposeAsync"/> instead, since parts
+    /// still resuming on its UI thread would hang while that thread blocks here.
     /// </summary>
     public void Dispose() => Task.Run(async () =>
     {
         if (Services is IAsyncDisposable services) await services.DisposeAsync();
     }).GetAwaiter().GetResult();
+
+    public async ValueTask DisposeAsync()
+    {
+        if (Services is IAsyncDisposable services) await services.DisposeAsync();
+    }
 }
