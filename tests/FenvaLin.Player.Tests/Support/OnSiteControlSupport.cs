@@ -62,7 +62,7 @@ internal sealed class PairedPlayer(PlayerHost host) : IAsyncDisposable
         try { await Get<PlayerLifecycleService>().ShutdownAsync().WaitAsync(TimeSpan.FromSeconds(10)); }
         catch (Exception) { /* a test that failed mid-way still frees its provider */ }
         // A part disposed twice by the container must not hide what the test itself found.
-        try { await ((IAsyncDisposable)host.Services).DisposeAsync(); }
+        try { await host.DisposeAsync(); }
         catch (ObjectDisposedException) { }
     }
 }

@@ -117,10 +117,7 @@ public sealed class PlayerHost : IDisposable, IAsyncDisposable
     /// calling thread; a headless UI test awaits <see cref="DisposeAsync"/> instead, since parts
     /// still resuming on its UI thread would hang while that thread blocks here.
     /// </summary>
-    public void Dispose() => Task.Run(async () =>
-    {
-        if (Services is IAsyncDisposable services) await services.DisposeAsync();
-    }).GetAwaiter().GetResult();
+    public void Dispose() => Task.Run(async () => await DisposeAsync()).GetAwaiter().GetResult();
 
     public async ValueTask DisposeAsync()
     {
